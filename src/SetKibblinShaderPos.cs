@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// This class has no members, so attaching it has no effect.
+/// </summary>
+public class SetKibblinShaderPos : MonoBehaviour
+{
+}

@@ -1,0 +1,21 @@
+using InControl;
+using PixelCrushers.DialogueSystem;
+using UnityEngine;
+
+public class UsableIncontrol : MonoBehaviour
+{
+    public ProximitySelector selector;
+    private MousePlayerController _player;
+    void Start()
+    {
+        _player = PlayerGlobalData.Instance.PLAYER;
+    }
+
+    public void Update()
+    {
+        // Fires every frame while Interact is held, not only on the press, and only in the Game
+        // state.
+        if (PlayerGlobalData.Instance.GAMESTATE == PlayerGlobalData.GameState.Game && _player.PlayerInputs.Interact.IsPressed) selector.UseCurrentSelection();
+
+    }
+}
