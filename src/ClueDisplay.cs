@@ -100,12 +100,12 @@ public class ClueDisplay : MonoBehaviour
 
     public void OverrideClues()
     {
-        // If any superior note is anything other than NotFound, the whole override is skipped.
+        // If any superior note is anything other than Hidden, the whole override is skipped.
         if (skipIfSuperiorNoteNotHidden)
         {
             for (int i = 0; i < superiorsNotes.Length; i++)
             {
-                if (PlayerGlobalData.Instance.NOTES.StatefromID(superiorsNotes[i]) != NoteDialogs.EntryState.NotFound)
+                if (PlayerGlobalData.Instance.NOTES.StatefromID(superiorsNotes[i]) != NotesManager.EntryState.Hidden)
                 {
                     return;
                 }

@@ -598,7 +598,7 @@ public class LightbulbsManager : MonoBehaviour
     /// </summary>
     void SetLightbulbPin(bool onoff, PinData _pinData)
     {
-        _pinData.SetState(onoff ? PinData.State.Show : PinData.State.Hide);
+        _pinData.SetState(onoff ? PinData.State.On : PinData.State.Off);
         _pinData.SetInteractable(false);
         _pinData.SetSelectable(false);
     }
@@ -629,7 +629,7 @@ public class LightbulbsManager : MonoBehaviour
 
         if (__p != null)
         {
-            __p.SetState(onoff ? PinData.State.Show : PinData.State.Hide);
+            __p.SetState(onoff ? PinData.State.On : PinData.State.Off);
             __p.SetInteractable(false);
             __p.SetSelectable(false);
         }

@@ -42,11 +42,11 @@ public class MinigameObjectiveZone : MonoBehaviour
                     return;
                 if (TargetMinigame._SpiritFragment == null)
                     return;
-                if (TargetMinigame._SpiritFragment._spiritState == SpiritFragment.SpiritState.NotStarted)
+                if (TargetMinigame._SpiritFragment._spiritState == SpiritFragment.SpiritState.Hidden)
                     return;
 
                 // Unlike TryShow, which needs the Started state, Stay accepts any state after
-                // NotStarted but only after the first conversation.
+                // Hidden but only after the first conversation.
                 if (!TargetMinigame._SpiritFragment.alreadyTalkedOnce)
                     return;
 

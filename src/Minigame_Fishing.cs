@@ -148,7 +148,7 @@ public class Minigame_Fishing : Minigame
         currentIngredientsCount = 0;
         currentRequestsDone = 0;
         Invoke("RequestIngredient", 0.75f);
-        PlayerGlobalData.Instance.MUSIC.RestartKibblinGameMusic();
+        RestartMusic();
     }
 
     public override void StartMinigame()

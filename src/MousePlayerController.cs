@@ -2838,7 +2838,7 @@ public class MousePlayerController : BasicWalkerController
     /// </summary>
     public void StartLightbulbDetection()
     {
-        if (PlayerGlobalData.Instance.StoryFlag < 4)
+        if (PlayerGlobalData.Instance.CurrentStoryFlag < 4)
         {
             return;
         }

@@ -185,7 +185,7 @@ public class MusicManager : MonoBehaviour
     /// </summary>
     public void OnZoneEnter(NeighborhoodManager n)
     {
-        if (n.AutoStartMusic == false || _playerGlobalData.GetStoryFlag() == PlayerGlobalData.StoryFlag.SR_Opening)
+        if (n.AutoStartMusic == false || _playerGlobalData.GetStoryFlag() == (int) PlayerGlobalData.StoryFlag.SR_Opening)
         {
             return;
         }
@@ -279,7 +279,7 @@ public class MusicManager : MonoBehaviour
         {
             _ZoneMusicPlaylistController.StartPlaylist(loopPlaylist.playlistName, GetWestTrack());
         }
-        else if (currentZone == TownZone.East && PlayerGlobalData.Instance.StoryFlag >= PlayerGlobalData.StoryFlag.EG_Kidive_Intro_4)
+        else if (currentZone == TownZone.East && PlayerGlobalData.Instance.CurrentStoryFlag >= (int) PlayerGlobalData.StoryFlag.EG_Kidive_Intro_4)
         {
             Debug.Log("Play east complete!");
             _ZoneMusicPlaylistController.StartPlaylist(loopPlaylist.playlistName, clip_EAST_complete);

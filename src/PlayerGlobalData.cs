@@ -100,9 +100,23 @@ public class PlayerGlobalData : MonoBehaviour
         shop
     }
 
+    /// <summary>
+    /// Story flag values the music follows: SR_ and EG_ are values of the main "StoryFlag" Lua
+    /// variable, the others values of "West.StoryFlag" (see West_StoryFlow).
+    /// </summary>
+    public enum StoryFlag
+    {
+        SR_Opening = 0,
+        EG_Kidive_Intro_4 = 4,
+        NormalPreKibblin = 0,
+        WG_First_Meet_Kibblin = 1,
+        WG_Complete_WestJill_fetch = 2,
+        SavedKibblinFromWest = 9
+    }
+
 
     [ReadOnly]
-    public int StoryFlag;
+    public int CurrentStoryFlag;
 
     public ItemShopData[] upgrades;
 
@@ -295,7 +309,7 @@ public class PlayerGlobalData : MonoBehaviour
         PLAYER.isBetweenNeibghs = false;
 
 
-        if (CurrentZone == TownZone.South && StoryFlag < 3) //force dry materials at start
+        if (CurrentZone == TownZone.South && CurrentStoryFlag < 3) //force dry materials at start
         {
             FindObjectOfType<South_StoryFlow>().SetMaterialsDry();
             Debug.Log("Force Materials dry");
@@ -323,7 +337,7 @@ public class PlayerGlobalData : MonoBehaviour
         UIMANAGER.gameView.ShowRadarEquipped(upg_radar.equipped);
         // The golden skin is only applied once StoryFlag is above 3, so equipping it earlier stays
         // invisible until a later call.
-        if (StoryFlag > 3)
+        if (CurrentStoryFlag > 3)
         {
             PLAYER.OnGoldenSkinEquipped(upg_golden.equipped);
         }
@@ -693,8 +707,8 @@ public class PlayerGlobalData : MonoBehaviour
     {
         // Re-reads StoryFlag from Dialogue System Lua on each call, so the cached field is only
         // current after a call here.
-        StoryFlag = DialogueLua.GetVariable("StoryFlag").AsInt;
-        return StoryFlag;
+        CurrentStoryFlag = DialogueLua.GetVariable("StoryFlag").AsInt;
+        return CurrentStoryFlag;
     }
 
     public void LoadData()

@@ -10,14 +10,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Video;
 
-public enum NumberSelectorType
-{
-    PIN,
-    PIN_LIGHTBOX,
-    KIBBLIN,
-    DIALOGUE_NPC
-}
-
 public class UI_GameViewManager : MonoBehaviour
 {
     public PlayerGlobalData _playerGlobalData;

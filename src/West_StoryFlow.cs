@@ -665,7 +665,7 @@ public class West_StoryFlow : MonoBehaviour
   {
     OnCutsceneEnd(cutscene_KibblinExit);
     DialogueLua.SetVariable(WestStoryFlag, 9);
-    PlayerGlobalData.Instance.MUSIC.RefreshWestMusic();
+    PlayerGlobalData.Instance.MUSIC.RefreshWestMusic(9);
     HideAllKibblins();
     kidive_bags.SetActive(false);
     antenna_model.SetActive(false);

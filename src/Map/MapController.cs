@@ -201,9 +201,9 @@ namespace Map
 				return;
 			}		
 			float zoomMutliplier = 1f;
-			// Scales stick zoom up twenty times for the default device when no keyboard is in use;
-			// keyboard and other devices keep the base rate.
-			if (PlayerGlobalData.Instance.ActiveDevice == default(InputDeviceMode) &&!PlayerGlobalData.Instance.UsingKeyboard) 
+			// Scales zoom up twenty times while the mouse drives it (keyboard-and-mouse device, last
+			// input not a key), as scroll wheel steps are small; keys and gamepads keep the base rate.
+			if (PlayerGlobalData.Instance.ActiveDevice == ControlsType.keyboard &&!PlayerGlobalData.Instance.UsingKeyboard) 
 				zoomMutliplier = 20f;
 			
 			float zoomInput = _inputs.MoveSecondaryY.Value * 5 *zoomMutliplier;
@@ -276,7 +276,7 @@ namespace Map
 		}
 		/// <summary>
 		/// Pins are shared data assets, so their states are rebuilt from quest and story progress
-		/// each time the map opens. Entry 2 of each quest decides whether its box pin shows Full.
+		/// each time the map opens. Entry 2 of each quest decides whether its box pin shows Complete.
 		/// </summary>
 		public void RestorePinStates()
 		{
@@ -344,8 +344,8 @@ namespace Map
 			{
 				case QuestState.Unassigned:
 					// An unassigned quest stays hidden until the story flag reaches the pin's
-					// minStoryFlag; after that it shows as Available with a notification.
-					_villagerPin.SetState((storyflag < _villagerPin.minStoryFlag)? PinData.State.Off: PinData.State.Available);
+					// minStoryFlag; after that it shows On with a notification.
+					_villagerPin.SetState((storyflag < _villagerPin.minStoryFlag)? PinData.State.Off: PinData.State.On);
 					_villagerPin.SetSelectable(true);
 					_villagerPin.DisplayNotification = true;
 					if (_KibblinBoxPin != null)
@@ -361,7 +361,7 @@ namespace Map
 					_villagerPin.DisplayNotification = false;
 					if (_KibblinBoxPin != null)
 					{
-						_KibblinBoxPin.SetState(kboxfull ?PinData.State.Full : PinData.State.Empty);
+						_KibblinBoxPin.SetState(kboxfull ?PinData.State.Complete : PinData.State.On);
 						_KibblinBoxPin.SetSelectable(true);
 						_KibblinBoxPin.DisplayNotification = false;
 					}

@@ -1,0 +1,106 @@
+// Stand-in for Unity's RectTransform members: working replacement, anchored layout math on top of the core Transform
+// (anchoredPosition is the local position relative to the anchors; rect from sizeDelta and the parent's rect).
+using System;
+
+namespace UnityEngine
+{
+    public partial class RectTransform : Transform
+    {
+        public enum Axis { Horizontal = 0, Vertical = 1 }
+        public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
+
+        Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f), m_AnchorMax = new Vector2(0.5f, 0.5f);
+        Vector2 m_Pivot = new Vector2(0.5f, 0.5f), m_SizeDelta = new Vector2(100f, 100f);
+
+        RectTransform ParentRect => parent as RectTransform;
+        Vector2 AnchorReference()
+        {
+            var p = ParentRect;
+            if (p == null) return Vector2.zero;
+            Rect r = p.rect;
+            var a = new Vector2(Mathf.Lerp(m_AnchorMin.x, m_AnchorMax.x, m_Pivot.x), Mathf.Lerp(m_AnchorMin.y, m_AnchorMax.y, m_Pivot.y));
+            return new Vector2(r.x + r.width * a.x, r.y + r.height * a.y);
+        }
+
+        public Vector2 anchoredPosition
+        {
+            get { var lp = localPosition; var a = AnchorReference(); return new Vector2(lp.x - a.x, lp.y - a.y); }
+            set { var a = AnchorReference(); localPosition = new Vector3(value.x + a.x, value.y + a.y, localPosition.z); }
+        }
+        public Vector3 anchoredPosition3D
+        {
+            get { var p = anchoredPosition; return new Vector3(p.x, p.y, localPosition.z); }
+            set { var a = AnchorReference(); localPosition = new Vector3(value.x + a.x, value.y + a.y, value.z); }
+        }
+        public Vector2 anchorMin { get => m_AnchorMin; set { var ap = anchoredPosition; m_AnchorMin = value; anchoredPosition = ap; } }
+        public Vector2 anchorMax { get => m_AnchorMax; set { var ap = anchoredPosition; m_AnchorMax = value; anchoredPosition = ap; } }
+        public Vector2 pivot { get => m_Pivot; set { var ap = anchoredPosition; m_Pivot = value; anchoredPosition = ap; } }
+        public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
+
+        public Rect rect
+        {
+            get
+            {
+                Vector2 size = m_SizeDelta;
+                var p = ParentRect;
+                if (p != null)
+                {
+                    var ps = p.rect.size;
+                    size = new Vector2(size.x + ps.x * (m_AnchorMax.x - m_AnchorMin.x), size.y + ps.y * (m_AnchorMax.y - m_AnchorMin.y));
+                }
+                return new Rect(-m_Pivot.x * size.x, -m_Pivot.y * size.y, size.x, size.y);
+            }
+        }
+
+        public Vector2 offsetMin
+        {
+            get => anchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot);
+            set
+            {
+                var off = value - (anchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot));
+                m_SizeDelta -= off;
+                anchoredPosition += Vector2.Scale(off, Vector2.one - m_Pivot);
+            }
+        }
+        public Vector2 offsetMax
+        {
+            get => anchoredPosition + Vector2.Scale(m_SizeDelta, Vector2.one - m_Pivot);
+            set
+            {
+                var off = value - (anchoredPosition + Vector2.Scale(m_SizeDelta, Vector2.one - m_Pivot));
+                m_SizeDelta += off;
+                anchoredPosition += Vector2.Scale(off, m_Pivot);
+            }
+        }
+
+        public void SetSizeWithCurrentAnchors(Axis axis, float size)
+        {
+            int i = (int)axis;
+            float parentSize = 0f;
+            var p = ParentRect;
+            if (p != null) parentSize = p.rect.size[i] * (m_AnchorMax[i] - m_AnchorMin[i]);
+            var sd = m_SizeDelta; sd[i] = size - parentSize; m_SizeDelta = sd;
+        }
+
+        public void GetLocalCorners(Vector3[] fourCornersArray)
+        {
+            Rect r = rect;
+            fourCornersArray[0] = new Vector3(r.xMin, r.yMin, 0f);
+            fourCornersArray[1] = new Vector3(r.xMin, r.yMax, 0f);
+            fourCornersArray[2] = new Vector3(r.xMax, r.yMax, 0f);
+            fourCornersArray[3] = new Vector3(r.xMax, r.yMin, 0f);
+        }
+        public void GetWorldCorners(Vector3[] fourCornersArray)
+        {
+            GetLocalCorners(fourCornersArray);
+            for (int i = 0; i < 4; i++) fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
+        }
+
+        // World-space rectangle on the XY plane (screen space for an overlay canvas): used by the UI raycaster.
+        internal bool ContainsWorldPoint(Vector2 point)
+        {
+            var local = InverseTransformPoint(new Vector3(point.x, point.y, position.z));
+            return rect.Contains(new Vector2(local.x, local.y));
+        }
+    }
+}
