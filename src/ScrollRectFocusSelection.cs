@@ -20,8 +20,9 @@ public class ScrollRectFocusSelection : MonoBehaviour
     }
 
     /// <summary>
-    /// Moves the content on the scroll rect's enabled axes only. The content never uncovers the
-    /// view, so items near an end stop short of the middle; content smaller than the view stays put.
+    /// Moves the content on the scroll rect's enabled axes only, and stops any inertia that would
+    /// carry it on. The content never uncovers the view, so items near an end stop short of the
+    /// middle; content smaller than the view stays put.
     /// </summary>
     public void CenterOnItem(RectTransform item)
     {
@@ -36,6 +37,7 @@ public class ScrollRectFocusSelection : MonoBehaviour
         shift.x = mScrollRect.horizontal ? ClampShift(shift.x, contentRect.xMin, contentRect.xMax, viewRect.xMin, viewRect.xMax) : 0f;
         shift.y = mScrollRect.vertical ? ClampShift(shift.y, contentRect.yMin, contentRect.yMax, viewRect.yMin, viewRect.yMax) : 0f;
 
+        mScrollRect.StopMovement();
         content.position += view.TransformVector(new Vector3(shift.x, shift.y, 0f));
     }
 

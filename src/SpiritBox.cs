@@ -14,7 +14,6 @@ using Map.Pins;
 
 using UnityEngine.Playables;
 using UnityEngine.Events;
-using EventSystem;
 
 public class SpiritBox : MonoBehaviour
 {

@@ -1,6 +1,7 @@
 using Cinemachine;
 using DarkTonic.MasterAudio;
 using DG.Tweening;
+using PixelCrushers;
 using PixelCrushers.DialogueSystem;
 using System.Collections.Generic;
 using TMPro;

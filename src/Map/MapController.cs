@@ -220,21 +220,21 @@ namespace Map
 				canPan = true;
 			}
 
-			if (Input.GetMouseButtonDown(0))
+			if (UnityEngine.Input.GetMouseButtonDown(0))
 			{
-				mouseDragOrigin = Input.mousePosition;
+				mouseDragOrigin = UnityEngine.Input.mousePosition;
 				isPanningMouse = true;
 			}
 			// Drag offset is measured from the press point, not the last frame, so the pan speed
 			// grows the further the mouse is dragged.
-			if(isPanningMouse && Input.GetMouseButton(0))
+			if(isPanningMouse && UnityEngine.Input.GetMouseButton(0))
 			{
-				Vector3 dif = (mouseDragOrigin - Input.mousePosition);
+				Vector3 dif = (mouseDragOrigin - UnityEngine.Input.mousePosition);
 				dif *= MousePanMultiplier;
 				panInput.x = -dif.x;
 				panInput.y = -dif.y;
 			}
-			if (isPanningMouse && !Input.GetMouseButton(0))
+			if (isPanningMouse && !UnityEngine.Input.GetMouseButton(0))
 			{
 				isPanningMouse = false;
 			}

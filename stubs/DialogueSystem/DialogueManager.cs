@@ -356,6 +356,7 @@ namespace PixelCrushers.DialogueSystem
                     continue;
                 }
                 if (string.IsNullOrWhiteSpace(sequence)) sequence = displaySettings.cameraSettings.defaultSequence;
+                else sequence = sequence.Replace("{{default}}", displaySettings.cameraSettings.defaultSequence);
                 state.subtitle.sequence = sequence;
                 var s = displaySettings.subtitleSettings;
                 var seq = ConversationSequencer;

@@ -54,10 +54,21 @@ namespace PixelCrushers.DialogueSystem
             public override string ToString() => asString;
         }
 
+        static readonly bool s_platformSet = SetPlatform();
         public static readonly Result noResult = new Result(DynValue.Nil);
         static Script s_script;
         static readonly Dictionary<string, DynValue> s_functions = new Dictionary<string, DynValue>();
         static Lua() { Engine.OnReset += () => { s_script = null; s_functions.Clear(); }; }
+
+        // MoonSharp takes any loaded UnityEngine.* type for a Unity player; tell it it runs on plain .NET.
+        static bool SetPlatform()
+        {
+            var t = typeof(DynValue).Assembly.GetType("MoonSharp.Interpreter.Platforms.PlatformAutoDetector");
+            var flags = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
+            t?.GetField("m_AutoDetectionsDone", flags)?.SetValue(null, true);
+            t?.GetProperty("IsRunningOnClr4", flags)?.SetValue(null, true);
+            return true;
+        }
 
         public static Script environment
         {
@@ -174,7 +185,11 @@ namespace PixelCrushers.DialogueSystem
             s.Globals["ShowAlert"] = DynValue.NewCallback((c, a) => { DialogueManager.ShowAlert(a[0].CastToString()); return DynValue.Nil; });
         }
 
-        internal static Table GetTable(string tableName) => Lua.environment.Globals.Get(tableName).Table;
+        internal static Table GetTable(string tableName)
+        {
+            if (DialogueManager.hasInstance) { var _ = DialogueManager.instance.masterDatabase; }
+            return Lua.environment.Globals.Get(tableName).Table;
+        }
 
         internal static Table GetRecord(string tableName, string element, bool create)
         {

@@ -523,6 +523,29 @@ namespace UnityEngine
             return f.GetCustomAttributes(true).Any(a => a.GetType().Name == "SerializeField" || a.GetType().Name == "SerializeFieldAttribute" || a.GetType().Name == "SerializeReference");
         }
 
+        // As Unity's serializer does, a serialized field is never null: strings, arrays, lists and
+        // [Serializable] classes start empty.
+        internal static void InitSerializedFields(object o, int depth)
+        {
+            if (depth > 6) return;
+            for (var t = o.GetType(); t != null && t != typeof(object) && !coreTypes.Contains(t); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!IsSerializedField(f) || f.GetValue(o) != null) continue;
+                    var ft = f.FieldType;
+                    if (ft == typeof(string)) f.SetValue(o, "");
+                    else if (ft.IsArray && ft.GetArrayRank() == 1) f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(ft));
+                    else if (ft.IsClass && !ft.IsAbstract && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft)
+                             && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                    {
+                        var v = Activator.CreateInstance(ft, true);
+                        InitSerializedFields(v, depth + 1);
+                        f.SetValue(o, v);
+                    }
+                }
+        }
+
         static void CopyFields(object src, object dst, Dictionary<object, object> map)
         {
             for (var t = src.GetType(); t != null && t != typeof(object) && !coreTypes.Contains(t); t = t.BaseType)

@@ -117,6 +117,7 @@ namespace UnityEngine
                 return tr;
             }
             var c = (Component)Activator.CreateInstance(type, true);
+            Engine.InitSerializedFields(c, 0);
             c.go = this;
             components.Add(c);
             Engine.ComponentAdded(c);
@@ -292,6 +293,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            Engine.InitSerializedFields(so, 0);
             so.name = "";
             Engine.CallIfPresent(so, "Awake");
             Engine.CallIfPresent(so, "OnEnable");
