@@ -15,6 +15,7 @@ public abstract class EngineTest : IDisposable
         DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", DataPath);
         Engine.Reset();
+        Engine.EchoLogs = false;
         BuildList.Register();
     }
 

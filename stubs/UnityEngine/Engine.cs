@@ -15,6 +15,7 @@ namespace UnityEngine
         public static event Action OnFrameUpdate, OnFixedStep, OnLateFrame, OnReset;
         public static float FrameTime = 1f / 60f;
         public static bool QuitRequested;
+        public static bool EchoLogs = true;
         public static readonly List<string> Logs = new List<string>();
         public static readonly List<Exception> Exceptions = new List<Exception>();
 

@@ -36,7 +36,7 @@ namespace UnityEngine
         {
             var line = kind + message;
             Engine.Logs.Add(line);
-            Console.Out.WriteLine(line);
+            if (Engine.EchoLogs) Console.Out.WriteLine(line);
         }
         public static void Log(object message) => Write("", message);
         public static void Log(object message, Object context) => Write("", message);
@@ -51,7 +51,7 @@ namespace UnityEngine
         {
             Engine.Exceptions.Add(e);
             Engine.Logs.Add("Exception: " + e);
-            Console.Error.WriteLine("Exception: " + e);
+            if (Engine.EchoLogs) Console.Error.WriteLine("Exception: " + e);
         }
         public static void LogException(Exception e, Object context) => LogException(e);
         public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
