@@ -116,6 +116,9 @@ namespace UnityEngine
                 if (type == typeof(RectTransform) && !(tr is RectTransform)) tr = Transform.Replace(tr, new RectTransform());
                 return tr;
             }
+            foreach (var req in type.GetCustomAttributes<RequireComponent>(true))
+                foreach (var rt in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                    if (rt != null && GetComponent(rt) == null) AddComponent(rt);
             var c = (Component)Activator.CreateInstance(type, true);
             Engine.InitSerializedFields(c, 0);
             c.go = this;
