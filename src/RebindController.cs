@@ -516,7 +516,7 @@ public class RebindController : MonoBehaviour
 
             if (currentSubScreen == RebindSubScreen.Controller)
             {
-                if (!dataLinked.canRemapController)
+                if (dataLinked == null || !dataLinked.canRemapController)
                 {
                     CancelForbbidenBind(modifiedAction, "forbidden");
                     return false;
@@ -532,7 +532,7 @@ public class RebindController : MonoBehaviour
 
             if (currentSubScreen == RebindSubScreen.Keyboard)
             {
-                if (!dataLinked.canRemapKbd)
+                if (dataLinked == null || !dataLinked.canRemapKbd)
                 {
                     CancelForbbidenBind(modifiedAction, "forbidden");
                     return false;
@@ -918,6 +918,7 @@ public class RebindController : MonoBehaviour
     private void OnResetBindingAccept()
     {
         manager.popup.OnAccept -= OnResetBindingAccept;
+        manager.popup.OnRefuse -= OnResetBindingRefuse;
 
         for (int a = 0; a < rebinds.Count; a++)
         {
@@ -938,6 +939,7 @@ public class RebindController : MonoBehaviour
     private void OnResetBindingRefuse()
     {
         manager.popup.OnRefuse -= OnResetBindingRefuse;
+        manager.popup.OnAccept -= OnResetBindingAccept;
     }
 
     /// <summary>

@@ -41,7 +41,8 @@ public class SettingMenuOption_Slider : SettingMenuOption
     }
     public override void OnChooseLeft()
     {
-        base.OnChooseLeft();
+        if (!canInteract())
+            return;
         if (DoStep)
         {
             currentvalue = currentvalue - StepAmount;
@@ -60,7 +61,8 @@ public class SettingMenuOption_Slider : SettingMenuOption
     }
     public override void OnChooseRight()
     {
-        base.OnChooseRight();
+        if (!canInteract())
+            return;
         if (DoStep)
         {
             currentvalue = currentvalue + StepAmount;

@@ -184,9 +184,8 @@ public class UI_SettingViewManager : MonoBehaviour {
         valueid = opt_Framerate.currentIndex;
         maxIndex = opt_Framerate.values.Count - 1;
         valueid = Mathf.Clamp(valueid, 0, maxIndex);
-        // The index is mapped to 30, 60 or 90, and any later index to 300. OnFramerateChanged
-        // instead reads the option's text and falls back to 120, so the same list can give
-        // different caps on restore and on live change.
+        // The index is mapped to 30, 60 or 90, and any later index to 120, the cap
+        // OnFramerateChanged gives the same row on a live change.
         if (valueid == 0) {
             PlayerGlobalData.Instance.QUALITY.SetFramerate(30);
         } else if (valueid == 1) {
@@ -194,7 +193,7 @@ public class UI_SettingViewManager : MonoBehaviour {
         } else if (valueid == 2) {
             PlayerGlobalData.Instance.QUALITY.SetFramerate(90);
         } else {
-            PlayerGlobalData.Instance.QUALITY.SetFramerate(300);
+            PlayerGlobalData.Instance.QUALITY.SetFramerate(120);
         }
 
         intvalue = opt_Brightness.currentvalue; max = opt_Brightness.Max;

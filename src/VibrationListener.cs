@@ -3,7 +3,7 @@ using UnityEngine;
 public class VibrationListener : MonoBehaviour
 {
     /// <summary>
-    /// Given as 0 to 1 and scaled by 100 in VibrationManager before use.
+    /// Given as 0 to 1, as the motors take it.
     /// </summary>
     [SerializeField, Range (0,1)] private float intensity = 0.1f;
     [SerializeField] private float duration = 0.75f;

@@ -41,9 +41,8 @@ public class VibrationManager : MonoBehaviour
             StopAllCoroutines();
         }
 
-        // Intensity is multiplied by 100 here, e.g. 0.1 becomes 10, but the fade-out clamp below
-        // limits it to 1 after the first frame.
-        StartCoroutine(Vibrate(intensity * 100, duration, fadeout));
+        // Intensity goes to the motors as given, 0 to 1.
+        StartCoroutine(Vibrate(intensity, duration, fadeout));
     }
 
     public void DoVibration(VibrationData v)
@@ -55,7 +54,7 @@ public class VibrationManager : MonoBehaviour
             StopAllCoroutines();
         }
 
-        StartCoroutine(Vibrate(v.intensity * 100, v.duration));
+        StartCoroutine(Vibrate(v.intensity, v.duration));
     }
 
 

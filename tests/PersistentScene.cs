@@ -20,6 +20,7 @@ public static class PersistentScene
     };
 
     public static readonly Dictionary<Type, Component> Singletons = new Dictionary<Type, Component>();
+    static UnityEngine.Audio.AudioMixer mixer; // the one mixer asset the scene's fields share
     static readonly Assembly GameAssembly = typeof(PlayerGlobalData).Assembly;
 
     public static PlayerGlobalData Global => PlayerGlobalData.Instance ?? Get<PlayerGlobalData>();
@@ -34,6 +35,7 @@ public static class PersistentScene
     public static void Build()
     {
         Singletons.Clear();
+        mixer = null;
         Engine.Build(() =>
         {
             var root = new GameObject("PERSISTENT");
@@ -107,7 +109,14 @@ public static class PersistentScene
             so.name = name;
             return so;
         }
+        if (type == typeof(UnityEngine.Audio.AudioMixer)) return mixer ?? (mixer = new UnityEngine.Audio.AudioMixer { name = name });
         if (!typeof(Component).IsAssignableFrom(type)) return null;
+        if (typeof(SettingMenuOption).IsAssignableFrom(type)) // each settings row is its own object
+        {
+            var row = Child(owner, name, true).AddComponent(type);
+            pending.Enqueue((row, depth + 1));
+            return row;
+        }
         foreach (var kv in Singletons) if (type.IsAssignableFrom(kv.Key)) return kv.Value;
         if (type.Assembly == GameAssembly)
         {
