@@ -23,7 +23,7 @@ public static class PersistentScene
     static UnityEngine.Audio.AudioMixer mixer; // the one mixer asset the scene's fields share
     static readonly Assembly GameAssembly = typeof(PlayerGlobalData).Assembly;
 
-    public static PlayerGlobalData Global => PlayerGlobalData.Instance ?? Get<PlayerGlobalData>();
+    public static PlayerGlobalData Global => PlayerGlobalData.Instance ? PlayerGlobalData.Instance : Get<PlayerGlobalData>();
     public static T Get<T>() where T : Component => (T)Singletons[typeof(T)];
 
     public static void Register(int buildIndex = 1)
