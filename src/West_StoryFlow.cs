@@ -582,6 +582,7 @@ public class West_StoryFlow : MonoBehaviour
     _player.movementSpeed = _player.initSpeed;
     PlayerGlobalData.Instance.MUSIC.ResumeZoneMusic();
     PlayerGlobalData.Instance.currentMinigame = null;
+    PlayerGlobalData.Instance.SaveData();
     PlayerGlobalData.Instance.UIMANAGER.pauseView.forceDisableUnstuckFeature = false;
   }
   

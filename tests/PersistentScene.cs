@@ -45,6 +45,8 @@ public static class PersistentScene
             player.AddComponent<CapsuleCollider>();
             player.AddComponent<Animator>();
             Add<MousePlayerController>(player);
+            Add<MouseAnimationController>(player);
+            Add<MouseCameraController>(Child(player.GetComponent<MousePlayerController>(), "Camera Controls", false));
             Add<PlayerGlobalData>(root);
             Add<GameSettingsSaver>(root);
             Add<DialogueSystemController>(new GameObject("Dialogue Manager"));
@@ -53,6 +55,9 @@ public static class PersistentScene
             var pending = new Queue<(Component, int)>(Singletons.Values.Select(c => (c, 0)));
             pending.Enqueue((cam.GetComponent<Camera>(), 0));
             while (pending.Count > 0) { var (c, d) = pending.Dequeue(); Wire(c, pending, d); }
+            Get<MousePlayerController>().VIZ_Electrik.AddComponent<Dreamteck.Splines.SplineFollower>();
+            Get<AchievementsManager>().gameObject.AddComponent<GalaxyManager>();
+            Get<UI_ObjectiveMarker>().targetCanvas = Get<UI_ObjectiveMarker>().gameObject.AddComponent<CanvasGroup>();
             var global = Get<PlayerGlobalData>();
             global.cam = cam.GetComponent<Camera>();
             global.upgrades = new[] { global.upg_mapEast, global.upg_mapNorth, global.upg_mapWest, global.upg_mapSouth, global.upg_photo, global.upg_stamps,

@@ -53,6 +53,9 @@ namespace QuataTro
 
 		public void End()
 		{
+			// The roll is over: no more speed-up, and time runs normally again for the title.
+			canSpeedUp = false;
+			CancelSkip();
 			// SetUpdate(true) keeps the music fade on unscaled time, so a sped-up or paused
 			// timeScale does not change its length.
 			musicsource.DOFade(0f, 1.75f).SetUpdate(true).OnComplete(BackToTitle);
@@ -92,8 +95,7 @@ namespace QuataTro
 		private void StartSkip()
 		{
 			isSkipping = true;
-			// This changes timeScale for the whole game; anything ending the credits other than
-			// CancelSkip leaves it at speedUp.
+			// This changes timeScale for the whole game, until CancelSkip (on release or at End).
 			Time.timeScale = speedUp;
 		}
 
