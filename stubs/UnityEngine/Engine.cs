@@ -123,6 +123,7 @@ namespace UnityEngine
             axes.Clear(); pad.Clear(); mousePosition = Vector3.zero; mouseScroll = Vector2.zero;
             QuitRequested = false; Logs.Clear(); Exceptions.Clear();
             PlayerPrefs.Unload();
+            Random.InitState(12345);
             SceneManager.ClearEvents();
             Application.ClearEvents();
             Cursor.visible = true; Cursor.lockState = CursorLockMode.None;
