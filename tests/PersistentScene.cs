@@ -36,6 +36,7 @@ public static class PersistentScene
     {
         Singletons.Clear();
         mixer = null;
+        var before = new HashSet<GameObject>(Engine.AllGameObjects);
         Engine.Build(() =>
         {
             var root = new GameObject("PERSISTENT");
@@ -58,13 +59,15 @@ public static class PersistentScene
             pending.Enqueue((cam.GetComponent<Camera>(), 0));
             while (pending.Count > 0) { var (c, d) = pending.Dequeue(); Wire(c, pending, d); }
             Get<MousePlayerController>().VIZ_Electrik.AddComponent<Dreamteck.Splines.SplineFollower>();
-            Get<AchievementsManager>().gameObject.AddComponent<GalaxyManager>();
             Get<UI_ObjectiveMarker>().targetCanvas = Get<UI_ObjectiveMarker>().gameObject.AddComponent<CanvasGroup>();
             var global = Get<PlayerGlobalData>();
             global.cam = cam.GetComponent<Camera>();
             global.upgrades = new[] { global.upg_mapEast, global.upg_mapNorth, global.upg_mapWest, global.upg_mapSouth, global.upg_photo, global.upg_stamps,
                 global.upg_radar, global.upg_teleport1, global.upg_teleport2, global.upg_sprint, global.upg_golden, global.upg_clue };
             saverKeys(global);
+            // PlayerGlobalData keeps its root across scene loads; the scene holds the rest under it.
+            foreach (var g in Engine.AllGameObjects.Where(g => g.transform.parent == null && g != root && !before.Contains(g)))
+                g.transform.SetParent(root.transform, false);
         });
     }
 
