@@ -75,6 +75,7 @@ public class KibblinSlot : MonoBehaviour
                 break;
             case KibblinSlotState.Lost:
                 OnActivated?.Invoke();
+                currentState = KibblinSlotState.Lost;
                 LinkedKibblin.pinref.SetOff();
                 break;
             case KibblinSlotState.Tracked:

@@ -145,7 +145,8 @@ public class KibblinTrackingView : MonoBehaviour
 
     public void RemoveTracking()
     {
-        selectedSlot.Untrack();
+        // The neighborhood untracks its slot and hides the tracking line.
+        PlayerGlobalData.Instance._neighborhoodManager.Untrack();
     }
 
 

@@ -244,8 +244,9 @@ public class SpiritBox : MonoBehaviour
                 if (count > 10 && requiredEnergy >= 5)
                 {
                     // speed gains 0.03 per loop and resets to 0 on release, so the 5-unit step
-                    // needs about four straight loops (0.12) of holding.
-                    if (speed >= 0.1f)
+                    // needs about four straight loops (0.12) of holding, and the player must still
+                    // hold 5 energy: with less, single units are given.
+                    if (speed >= 0.1f && PlayerGlobalData.Instance.ENERGY >= 5)
                     {
                         PlayerGlobalData.Instance.CollectEnergy(-5);
                         requiredEnergy -= 5;

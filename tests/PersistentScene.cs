@@ -45,6 +45,8 @@ public static class PersistentScene
             player.AddComponent<CapsuleCollider>();
             player.AddComponent<Animator>();
             Add<MousePlayerController>(player);
+            Add<MouseAnimationController>(player);
+            Add<MouseCameraController>(Child(player.transform, "Camera Controls", false));
             Add<PlayerGlobalData>(root);
             Add<GameSettingsSaver>(root);
             Add<DialogueSystemController>(new GameObject("Dialogue Manager"));
@@ -58,6 +60,14 @@ public static class PersistentScene
             global.upgrades = new[] { global.upg_mapEast, global.upg_mapNorth, global.upg_mapWest, global.upg_mapSouth, global.upg_photo, global.upg_stamps,
                 global.upg_radar, global.upg_teleport1, global.upg_teleport2, global.upg_sprint, global.upg_golden, global.upg_clue };
             saverKeys(global);
+            Get<MousePlayerController>().VIZ_Electrik.AddComponent<Dreamteck.Splines.SplineFollower>();
+            Get<MousePlayerController>().defaultDialogueCam.m_LookAt = Child(Get<MousePlayerController>(), "DialogueLookAt", false).transform;
+            var selector = Get<MousePlayerController>().selector;
+            selector.gameObject.AddComponent<SphereCollider>().isTrigger = true;
+            Add<UsableIncontrol>(selector.gameObject).selector = selector;
+            Get<UI_ObjectiveMarker>().targetCanvas = Child(Get<UI_ObjectiveMarker>(), "targetCanvas", true).AddComponent<CanvasGroup>();
+            Get<UI_MainQuestTracker>().targetTable = ScriptableObject.CreateInstance<TextTable>();
+            Get<AchievementsManager>().gameObject.AddComponent<GalaxyManager>();
         });
     }
 
@@ -101,6 +111,7 @@ public static class PersistentScene
         if (type == typeof(GameObject)) return Child(owner, name, false);
         if (type == typeof(Transform)) return Child(owner, name, false).transform;
         if (type == typeof(RectTransform)) return Child(owner, name, true).transform;
+        if (type == typeof(UnityEngine.Audio.AudioMixerSnapshot)) return new UnityEngine.Audio.AudioMixerSnapshot { name = name };
         if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
         {
             var so = ScriptableObject.CreateInstance(type);

@@ -23,8 +23,8 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
             // Parameter 0 picks a state in field order: 0 is Speak Normal through 6,
             // StandLookup_LOOP.
             int animation = GetParameterAsInt(0);
-            // Out-of-range values return here, before any crossfade.
-            if (animation < 0 || animation > 6) return;
+            // Out-of-range values end the command here, before any crossfade.
+            if (animation < 0 || animation > 6) { Stop(); return; }
             string _String ="";
             if(animation == 0)
             {
@@ -66,6 +66,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
             // CrossFade's 0.075 is normalized to the current state's length, so the blend takes
             // 7.5% of that clip, not seconds.
             Player.animControllerTEMP.animator.CrossFade(_String, 0.075f);
+            Stop();
         }
 
         public void OnDestroy()

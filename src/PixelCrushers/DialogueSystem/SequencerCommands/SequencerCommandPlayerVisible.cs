@@ -18,6 +18,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
             
             // Shows or hides only the model root; the player object itself stays active.
             Player.modelRoot.gameObject.SetActive(visible);
+            Stop();
         }
 
         public void OnDestroy()

@@ -14,6 +14,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
             Player = PlayerGlobalData.Instance.PLAYER;
             // A missing parameter 0 reads as false and is passed straight to CallSoundLoop.
             Player.CallSoundLoop(loop);
+            Stop();
         }
 
         public void OnDestroy()
