@@ -65,6 +65,11 @@ public static class PersistentScene
             global.upgrades = new[] { global.upg_mapEast, global.upg_mapNorth, global.upg_mapWest, global.upg_mapSouth, global.upg_photo, global.upg_stamps,
                 global.upg_radar, global.upg_teleport1, global.upg_teleport2, global.upg_sprint, global.upg_golden, global.upg_clue };
             saverKeys(global);
+            Get<MousePlayerController>().defaultDialogueCam.m_LookAt = Child(Get<MousePlayerController>(), "DialogueLookAt", false).transform;
+            var selector = Get<MousePlayerController>().selector;
+            selector.gameObject.AddComponent<SphereCollider>().isTrigger = true;
+            Add<UsableIncontrol>(selector.gameObject).selector = selector;
+            Get<UI_MainQuestTracker>().targetTable = ScriptableObject.CreateInstance<TextTable>();
             // PlayerGlobalData keeps its root across scene loads; the scene holds the rest under it.
             foreach (var g in Engine.AllGameObjects.Where(g => g.transform.parent == null && g != root && !before.Contains(g)))
                 g.transform.SetParent(root.transform, false);
@@ -111,6 +116,7 @@ public static class PersistentScene
         if (type == typeof(GameObject)) return Child(owner, name, false);
         if (type == typeof(Transform)) return Child(owner, name, false).transform;
         if (type == typeof(RectTransform)) return Child(owner, name, true).transform;
+        if (type == typeof(UnityEngine.Audio.AudioMixerSnapshot)) return new UnityEngine.Audio.AudioMixerSnapshot { name = name };
         if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
         {
             var so = ScriptableObject.CreateInstance(type);
