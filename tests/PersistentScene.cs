@@ -70,6 +70,9 @@ public static class PersistentScene
             selector.gameObject.AddComponent<SphereCollider>().isTrigger = true;
             Add<UsableIncontrol>(selector.gameObject).selector = selector;
             Get<UI_MainQuestTracker>().targetTable = ScriptableObject.CreateInstance<TextTable>();
+            var events = Get<DialogueSystemController>().gameObject.AddComponent<DialogueSystemEvents>().conversationEvents;
+            events.onConversationStart.AddListener(_ => Get<MousePlayerController>().StartConversation());
+            events.onConversationEnd.AddListener(_ => Get<MousePlayerController>().EndConversation());
             // PlayerGlobalData keeps its root across scene loads; the scene holds the rest under it.
             foreach (var g in Engine.AllGameObjects.Where(g => g.transform.parent == null && g != root && !before.Contains(g)))
                 g.transform.SetParent(root.transform, false);

@@ -244,6 +244,20 @@ namespace PixelCrushers.DialogueSystem
     {
         public StandardUIDialogueControls conversationUIElements = new StandardUIDialogueControls();
     }
+    // The scene's Dialogue System Events: its UnityEvents run on the conversation messages its object receives.
+    public class DialogueSystemEvents : MonoBehaviour
+    {
+        [Serializable] public class TransformEvent : UnityEvent<Transform> { }
+        [Serializable]
+        public class ConversationEvents
+        {
+            public TransformEvent onConversationStart = new TransformEvent();
+            public TransformEvent onConversationEnd = new TransformEvent();
+        }
+        public ConversationEvents conversationEvents = new ConversationEvents();
+        void OnConversationStart(Transform actor) => conversationEvents.onConversationStart.Invoke(actor);
+        void OnConversationEnd(Transform actor) => conversationEvents.onConversationEnd.Invoke(actor);
+    }
 }
 
 namespace PixelCrushers.DialogueSystem.Wrappers

@@ -35,9 +35,19 @@ namespace UnityEngine.SceneManagement
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityAction<Scene> sceneUnloaded;
         public static event UnityAction<Scene, Scene> activeSceneChanged;
-        internal static void FireLoaded(Scene s, LoadSceneMode m) => sceneLoaded?.Invoke(s, m);
-        internal static void FireUnloaded(Scene s) => sceneUnloaded?.Invoke(s);
-        internal static void FireActiveChanged(Scene a, Scene b) => activeSceneChanged?.Invoke(a, b);
+        // As in Unity, an exception in one handler is logged and the others still run.
+        static void Fire(Delegate d, params object[] args)
+        {
+            if (d == null) return;
+            foreach (var h in d.GetInvocationList())
+            {
+                try { h.DynamicInvoke(args); }
+                catch (System.Reflection.TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+            }
+        }
+        internal static void FireLoaded(Scene s, LoadSceneMode m) => Fire(sceneLoaded, s, m);
+        internal static void FireUnloaded(Scene s) => Fire(sceneUnloaded, s);
+        internal static void FireActiveChanged(Scene a, Scene b) => Fire(activeSceneChanged, a, b);
         internal static void ClearEvents() { sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null; }
 
         public static int sceneCount => Engine.LoadedScenes.Count;
