@@ -282,9 +282,8 @@ public class UI_SaveSelection : MonoBehaviour
     public void SelectSlotMouse(int i)
     {
         if (!Application.isFocused) return;
-        // This returns while canInteract is true, so mouse selection only takes effect while
-        // interaction is locked.
-        if (isLoading || canInteract)
+        // Mouse selection is ignored while loading and while interaction is locked.
+        if (isLoading || !canInteract)
             return;
         currentIndex = i;
         PlayerGlobalData.Instance.currentSaveSlot = i;

@@ -36,6 +36,7 @@ public static class PersistentScene
         Singletons.Clear();
         Engine.Build(() =>
         {
+            var existing = Engine.AllGameObjects.ToList();
             var root = new GameObject("PERSISTENT");
             new GameObject("EventSystem").AddComponent<EventSystem>();
             var cam = new GameObject("Main Camera") { tag = "MainCamera" };
@@ -45,19 +46,39 @@ public static class PersistentScene
             player.AddComponent<CapsuleCollider>();
             player.AddComponent<Animator>();
             Add<MousePlayerController>(player);
+            Add<MouseAnimationController>(player);
+            Add<MouseCameraController>(player);
             Add<PlayerGlobalData>(root);
             Add<GameSettingsSaver>(root);
             Add<DialogueSystemController>(new GameObject("Dialogue Manager"));
-            foreach (var t in new[] { typeof(LightbulbsSaver), typeof(AchievementProgressSaver), typeof(PlayerUpgradesSaver), typeof(HatsSaver) })
+            foreach (var t in new[] { typeof(LightbulbsSaver), typeof(AchievementProgressSaver), typeof(PlayerUpgradesSaver), typeof(HatsSaver), typeof(GameSummarySaver) })
                 Add(t, new GameObject(t.Name));
             var pending = new Queue<(Component, int)>(Singletons.Values.Select(c => (c, 0)));
             pending.Enqueue((cam.GetComponent<Camera>(), 0));
             while (pending.Count > 0) { var (c, d) = pending.Dequeue(); Wire(c, pending, d); }
             var global = Get<PlayerGlobalData>();
+            Get<MousePlayerController>().VIZ_Electrik.AddComponent<Dreamteck.Splines.SplineFollower>();
+            foreach (var k in new[] { "questjournal", "notes", "settings", "lang.en", "lang.fr", "lang.es", "lang.de", "lang.zhcn" })
+                Get<UI_SettingViewManager>().tableSettings.SetFieldTextForLanguage(k, 0, k);
+            Get<UI_PauseViewManager>().tableSettings = Get<UI_SettingViewManager>().tableSettings;
+            Get<UI_SettingViewManager>().opt_language.values.AddRange(new[] { "lang.en", "lang.fr", "lang.es", "lang.de", "lang.zhcn" });
+            Get<UI_SettingViewManager>().screenResOptions.DontLocalize = true;
+            Get<HatsManager>().hatsPrefabs = Enumerable.Range(0, 6).Select(i => new GameObject("Hat" + i)).ToArray();
+            Get<UI_ObjectiveMarker>().targetCanvas = Child(Get<UI_ObjectiveMarker>(), "targetCanvas", true).AddComponent<CanvasGroup>();
             global.cam = cam.GetComponent<Camera>();
-            global.upgrades = new[] { global.upg_mapEast, global.upg_mapNorth, global.upg_mapWest, global.upg_mapSouth, global.upg_photo, global.upg_stamps,
-                global.upg_radar, global.upg_teleport1, global.upg_teleport2, global.upg_sprint, global.upg_golden, global.upg_clue };
+            global.upgrades = new[] { global.upg_clue, global.upg_mapSouth, global.upg_mapEast, global.upg_photo, global.upg_teleport1, global.upg_mapNorth, // OnUpgradeApplied's order
+                global.upg_stamps, global.upg_sprint, global.upg_mapWest, global.upg_radar, global.upg_golden, global.upg_teleport2 };
             saverKeys(global);
+            Get<GameSummarySaver>().key = "GameSummary";
+            // The Save System's scene transition goes through the loading scene and calls the loading hooks.
+            var transition = new GameObject("Save System", typeof(SaveSystem)).AddComponent<StandardSceneTransitionManager>();
+            transition.loadingSceneName = "LoadingScreen";
+            transition.leaveSceneTransition.onTransitionStart.AddListener(global.loadLeaveSceneSTART);
+            transition.leaveSceneTransition.onTransitionEnd.AddListener(global.loadLeaveSceneEND);
+            transition.enterSceneTransition.onTransitionStart.AddListener(global.loadEnterSceneSTART);
+            transition.enterSceneTransition.onTransitionEnd.AddListener(global.loadEnterSceneEND);
+            // The persistent objects outlive the towns' single-mode loads (SaveSystem.LoadScene).
+            foreach (var go in root.scene.GetRootGameObjects().Except(existing)) UnityEngine.Object.DontDestroyOnLoad(go);
         });
     }
 
@@ -107,8 +128,10 @@ public static class PersistentScene
             so.name = name;
             return so;
         }
+        if (type == typeof(UnityEngine.Audio.AudioMixer)) return new UnityEngine.Audio.AudioMixer { name = name };
         if (!typeof(Component).IsAssignableFrom(type)) return null;
-        foreach (var kv in Singletons) if (type.IsAssignableFrom(kv.Key)) return kv.Value;
+        if (!typeof(SettingMenuOption).IsAssignableFrom(type)) // each settings row is its own object
+            foreach (var kv in Singletons) if (type.IsAssignableFrom(kv.Key)) return kv.Value;
         if (type.Assembly == GameAssembly)
         {
             if (type.IsAbstract || TownContent.Any(x => x.IsAssignableFrom(type)) || depth > 3) return null;

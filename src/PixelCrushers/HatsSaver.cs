@@ -67,18 +67,10 @@ namespace PixelCrushers
                 d.TriedOn[k] = false;
             }
 
-            // Slot j is unlocked only when initalUnlocks[j] equals j, e.g. initalUnlocks[2] == 2.
-            // initalUnlocks must not hold more entries than there are prefabs.
+            // Every hat index listed in initalUnlocks starts unlocked; each must be a valid prefab index.
             for (int j = 0; j < _playerGlobalData.HATS.initalUnlocks.Count; j++)
             {
-                if (j == _playerGlobalData.HATS.initalUnlocks[j])
-                {
-                    d.Unlocked[j] = true;
-                }
-                else
-                {
-                    d.Unlocked[j] = false;
-                }
+                d.Unlocked[_playerGlobalData.HATS.initalUnlocks[j]] = true;
             }
             // After a reset, hat 0 is always unlocked, tried on and equipped, whatever
             // initalUnlocks holds.
