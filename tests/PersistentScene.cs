@@ -53,7 +53,7 @@ public static class PersistentScene
             Add<PlayerGlobalData>(root);
             Add<GameSettingsSaver>(root);
             Add<DialogueSystemController>(new GameObject("Dialogue Manager"));
-            foreach (var t in new[] { typeof(LightbulbsSaver), typeof(AchievementProgressSaver), typeof(PlayerUpgradesSaver), typeof(HatsSaver) })
+            foreach (var t in new[] { typeof(LightbulbsSaver), typeof(AchievementProgressSaver), typeof(PlayerUpgradesSaver), typeof(HatsSaver), typeof(GameSummarySaver) })
                 Add(t, new GameObject(t.Name));
             var pending = new Queue<(Component, int)>(Singletons.Values.Select(c => (c, 0)));
             pending.Enqueue((cam.GetComponent<Camera>(), 0));
@@ -61,9 +61,15 @@ public static class PersistentScene
             Get<MousePlayerController>().VIZ_Electrik.AddComponent<Dreamteck.Splines.SplineFollower>();
             Get<UI_ObjectiveMarker>().targetCanvas = Get<UI_ObjectiveMarker>().gameObject.AddComponent<CanvasGroup>();
             var global = Get<PlayerGlobalData>();
+            foreach (var k in new[] { "questjournal", "notes", "settings", "lang.en", "lang.fr", "lang.es", "lang.de", "lang.zhcn" })
+                Get<UI_SettingViewManager>().tableSettings.SetFieldTextForLanguage(k, 0, k);
+            Get<UI_PauseViewManager>().tableSettings = Get<UI_SettingViewManager>().tableSettings;
+            Get<UI_SettingViewManager>().opt_language.values.AddRange(new[] { "lang.en", "lang.fr", "lang.es", "lang.de", "lang.zhcn" });
+            Get<UI_SettingViewManager>().screenResOptions.DontLocalize = true;
+            Get<HatsManager>().hatsPrefabs = Enumerable.Range(0, 6).Select(i => new GameObject("Hat" + i)).ToArray();
             global.cam = cam.GetComponent<Camera>();
-            global.upgrades = new[] { global.upg_mapEast, global.upg_mapNorth, global.upg_mapWest, global.upg_mapSouth, global.upg_photo, global.upg_stamps,
-                global.upg_radar, global.upg_teleport1, global.upg_teleport2, global.upg_sprint, global.upg_golden, global.upg_clue };
+            global.upgrades = new[] { global.upg_clue, global.upg_mapSouth, global.upg_mapEast, global.upg_photo, global.upg_teleport1, global.upg_mapNorth, // OnUpgradeApplied's order
+                global.upg_stamps, global.upg_sprint, global.upg_mapWest, global.upg_radar, global.upg_golden, global.upg_teleport2 };
             saverKeys(global);
             Get<MousePlayerController>().defaultDialogueCam.m_LookAt = Child(Get<MousePlayerController>(), "DialogueLookAt", false).transform;
             var selector = Get<MousePlayerController>().selector;
@@ -73,6 +79,14 @@ public static class PersistentScene
             var events = Get<DialogueSystemController>().gameObject.AddComponent<DialogueSystemEvents>().conversationEvents;
             events.onConversationStart.AddListener(_ => Get<MousePlayerController>().StartConversation());
             events.onConversationEnd.AddListener(_ => Get<MousePlayerController>().EndConversation());
+            Get<GameSummarySaver>().key = "GameSummary";
+            // The Save System's scene transition goes through the loading scene and calls the loading hooks.
+            var transition = new GameObject("Save System", typeof(SaveSystem)).AddComponent<StandardSceneTransitionManager>();
+            transition.loadingSceneName = "LoadingScreen";
+            transition.leaveSceneTransition.onTransitionStart.AddListener(global.loadLeaveSceneSTART);
+            transition.leaveSceneTransition.onTransitionEnd.AddListener(global.loadLeaveSceneEND);
+            transition.enterSceneTransition.onTransitionStart.AddListener(global.loadEnterSceneSTART);
+            transition.enterSceneTransition.onTransitionEnd.AddListener(global.loadEnterSceneEND);
             // PlayerGlobalData keeps its root across scene loads; the scene holds the rest under it.
             foreach (var g in Engine.AllGameObjects.Where(g => g.transform.parent == null && g != root && !before.Contains(g)))
                 g.transform.SetParent(root.transform, false);
