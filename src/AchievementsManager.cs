@@ -370,6 +370,8 @@ public class AchievementsManager : MonoBehaviour
             if (isAchi == false)
             {
                 GalaxyManager.Instance.StatsAndAchievements.SetAchievement(key);
+                // next frame
+                storeStatNextFrame = true;
                 // A local save follows each new unlock.
                 _playerGlobalData.SaveData();
 

@@ -75,12 +75,10 @@ public class LightbulbsStatueManager : MonoBehaviour
         int statueLightbulbs = DialogueLua.GetVariable(LightbulbsOnStatue).AsInt;
         int story = DialogueLua.GetVariable(StoryFlag).AsInt;
 
-        // Below story stage 4 the statue is hidden. The coroutine keeps running after
-        // SetActive(false) only because Start continues as it was started; the later steps still
-        // run on the inactive object.
+        // Below story stage 4 the statue is hidden, at the end of Start: deactivating the object
+        // stops this coroutine, so the later steps must run first.
         if (story < 4)
         {
-            gameObject.SetActive(false);
             pin.SetOff();
         }
 
@@ -114,6 +112,11 @@ public class LightbulbsStatueManager : MonoBehaviour
         {
             SetRainbowGarland();
             DialogueLua.SetVariable(GoldenVar, true);
+        }
+
+        if (story < 4)
+        {
+            gameObject.SetActive(false);
         }
     }
 

@@ -67,9 +67,9 @@ public class LilaNoPowers_CutsceneModel : MonoBehaviour
 
 	public void Awake()
 	{
-		// With no no-power swap, no golden skin and hats allowed, there is nothing left to do, so
-		// the component removes itself before Start spawns a hat.
-		if (!NoPowerModel && !allowGoldenSkin && allowHats)
+		// With no no-power swap, no golden skin and no hats, there is nothing left to do, so the
+		// component removes itself before Start.
+		if (!NoPowerModel && !allowGoldenSkin && !allowHats)
 		{
 			DestroyThis();
 			return;

@@ -112,6 +112,7 @@ public class UI_ShopViewManager : MonoBehaviour
         // currentDelay is only raised toward 0.25 in Update and is never compared to gate input,
         // so this value has no effect on navigation.
         currentDelay = 1;
+        _boughtSomething = false;
         // The items must exist before SelectItem(0), which indexes ShopItems[0] and would throw if
         // every upgrade were hidden.
         InitShopItems();
@@ -146,6 +147,8 @@ public class UI_ShopViewManager : MonoBehaviour
             // root while the new ones are added.
             Destroy(transform.gameObject);
         }
+        // The separator is among them: it still compares non-null this frame, so it is let go here.
+        Separator = null;
 
         var upgradesList = PlayerGlobalData.Instance.upgrades;
         var golden = DialogueLua.GetVariable(statueManager.GoldenVar).AsBool;
@@ -225,8 +228,8 @@ public class UI_ShopViewManager : MonoBehaviour
 
         if (priority > 0)
         {
-            // The separator is created once and reused. Being a child of the root, it is also
-            // destroyed by InitShopItems, so this null check recreates it after a rebuild.
+            // The separator is created once per rebuild. Being a child of the root, it is also
+            // destroyed and let go by InitShopItems, so this null check recreates it after a rebuild.
             if (Separator == null)
             {
                 Separator = Instantiate(SeparatorPrefab, ShopItemsListRoot);
@@ -708,7 +711,7 @@ public void UpdateDescription()
                 // The label names the action to take: an equipped item shows the "deactivate"
                 // field key.
                 TMP_ActionLabelButton.text = "<style=\"menu/submit\"> " +
-                                             locTable.GetField(!selectedUpgrade.equipped ? "deactivate" : "activate")
+                                             locTable.GetField(selectedUpgrade.equipped ? "deactivate" : "activate")
                                                  .GetTextForLanguage(PlayerGlobalData.Instance.LANGUAGE_ID);
                 return;
             }

@@ -45,6 +45,8 @@ public static class PersistentScene
             player.AddComponent<CapsuleCollider>();
             player.AddComponent<Animator>();
             Add<MousePlayerController>(player);
+            Add<MouseAnimationController>(player);
+            Add<MouseCameraController>(player);
             Add<PlayerGlobalData>(root);
             Add<GameSettingsSaver>(root);
             Add<DialogueSystemController>(new GameObject("Dialogue Manager"));
@@ -54,9 +56,13 @@ public static class PersistentScene
             pending.Enqueue((cam.GetComponent<Camera>(), 0));
             while (pending.Count > 0) { var (c, d) = pending.Dequeue(); Wire(c, pending, d); }
             var global = Get<PlayerGlobalData>();
+            Get<MousePlayerController>().VIZ_Electrik.AddComponent<Dreamteck.Splines.SplineFollower>();
+            var zoneCollider = Get<MousePlayerController>().zoneDetectionObject.gameObject; // what zones and kibblin boxes detect
+            zoneCollider.tag = "PlayerZoneCollider";
+            zoneCollider.AddComponent<SphereCollider>().isTrigger = true;
             global.cam = cam.GetComponent<Camera>();
-            global.upgrades = new[] { global.upg_mapEast, global.upg_mapNorth, global.upg_mapWest, global.upg_mapSouth, global.upg_photo, global.upg_stamps,
-                global.upg_radar, global.upg_teleport1, global.upg_teleport2, global.upg_sprint, global.upg_golden, global.upg_clue };
+            global.upgrades = new[] { global.upg_clue, global.upg_mapSouth, global.upg_mapEast, global.upg_photo, global.upg_teleport1, global.upg_mapNorth,
+                global.upg_stamps, global.upg_sprint, global.upg_mapWest, global.upg_radar, global.upg_golden, global.upg_teleport2 }; // OnUpgradeApplied's order
             saverKeys(global);
         });
     }

@@ -354,7 +354,7 @@ namespace DG.Tweening
                 if (t.TargetDestroyed()) { t.KillSilently(); continue; }
                 if (!t.playing || t.complete || t.createdFrame == frame) continue;
                 float dt = type == UpdateType.Fixed ? Time.fixedDeltaTime : t.independent ? Time.unscaledDeltaTime : Time.deltaTime;
-                try { t.Advance(dt * t.timeScale); } catch (Exception e) { Debug.LogException(e); }
+                try { t.Advance(dt * t.timeScale); } catch (Exception e) { Debug.LogException(e); t.KillSilently(); } // safe mode: a failing tween is killed
             }
             tweens.RemoveAll(x => !x.active);
         }

@@ -378,6 +378,7 @@ namespace PixelCrushers.DialogueSystem
         void Advance(ActiveConversation conv)
         {
             if (m_active != conv) return;
+            conv.continueRequested = false; // a continue asked for a line is spent when the line is left
             if (m_sequencer != null) m_sequencer.Stop();
             var next = NextEntry(conv);
             if (next == null) StopConversation();

@@ -252,7 +252,7 @@ namespace UnityEngine
                 if (todo.Count == 0) return;
                 foreach (var mb in todo)
                 {
-                    if (mb.started || !mb.IsAlive || !mb.onEnableCalled) continue;
+                    if (mb.started || !mb.IsAlive || !mb.onEnableCalled || DueForDestroy(mb)) continue;
                     mb.started = true;
                     var m = FindMethod(mb.GetType(), "Start", 0);
                     if (m == null) continue;
@@ -261,6 +261,10 @@ namespace UnityEngine
                 }
             }
         }
+
+        // As in Unity, a behaviour destroyed before its first frame (in Awake, say) is gone before it would start.
+        static bool DueForDestroy(MonoBehaviour mb)
+            => destroyQueue.Any(d => d.at <= Time.time && (ReferenceEquals(d.obj, mb) || d.obj is GameObject g && mb.transform.IsChildOf(g.transform)));
 
         static readonly Dictionary<(Type, string, int), MethodInfo> methodCache = new Dictionary<(Type, string, int), MethodInfo>();
         internal static MethodInfo FindMethod(Type type, string name, int paramCount)

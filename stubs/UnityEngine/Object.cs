@@ -116,6 +116,9 @@ namespace UnityEngine
                 if (type == typeof(RectTransform) && !(tr is RectTransform)) tr = Transform.Replace(tr, new RectTransform());
                 return tr;
             }
+            foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (var req in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
+                    if (req != null && GetComponent(req) == null) AddComponent(req);
             var c = (Component)Activator.CreateInstance(type, true);
             Engine.InitSerializedFields(c, 0);
             c.go = this;

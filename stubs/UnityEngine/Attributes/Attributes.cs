@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's serialization and editor attributes: plain stand-in, markers only
-// (SerializeField is read by JsonUtility; the rest have no behaviour outside the editor).
+// (SerializeField is read by JsonUtility, RequireComponent by AddComponent; the rest have no behaviour outside the editor).
 using System;
 
 namespace UnityEngine
