@@ -70,6 +70,9 @@ public static class PersistentScene
             global.cam = cam.GetComponent<Camera>();
             global.upgrades = new[] { global.upg_clue, global.upg_mapSouth, global.upg_mapEast, global.upg_photo, global.upg_teleport1, global.upg_mapNorth, // OnUpgradeApplied's order
                 global.upg_stamps, global.upg_sprint, global.upg_mapWest, global.upg_radar, global.upg_golden, global.upg_teleport2 };
+            var zoneCollider = Get<MousePlayerController>().zoneDetectionObject.gameObject; // what zones and kibblin boxes detect
+            zoneCollider.tag = "PlayerZoneCollider";
+            zoneCollider.AddComponent<SphereCollider>().isTrigger = true;
             saverKeys(global);
             Get<MousePlayerController>().defaultDialogueCam.m_LookAt = Child(Get<MousePlayerController>(), "DialogueLookAt", false).transform;
             var selector = Get<MousePlayerController>().selector;
