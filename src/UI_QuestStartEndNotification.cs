@@ -88,9 +88,8 @@ public class UI_QuestStartEndNotification : MonoBehaviour
         gameObject.SetActive(false);
         gameObject.SetActive(true);
         Invoke("Hide", _showDuration);
-        // Invoke by name uses reflection and only runs if a method with exactly this name exists
-        // on this component.
-        Invoke("showQuestNotification", _showDuration);
+        // When the banner ends, the UI manager shows the quest notice, updates the tracker and saves.
+        PlayerGlobalData.Instance.UIMANAGER.Invoke("showQuestNotification", _showDuration);
     }
 
     public void Hide()

@@ -30,8 +30,10 @@ public static class PersistentScene
         Engine.SetSceneBuilder(BuildList.Scenes[buildIndex], Build);
     }
 
-    // Builds the persistent objects into the scene being built (or the active scene).
-    public static void Build()
+    // Builds the persistent objects into the scene being built (or the active scene); data, when given, sets the
+    // scene's data on them before they wake.
+    public static void Build() => Build(null);
+    public static void Build(Action data)
     {
         Singletons.Clear();
         Engine.Build(() =>
@@ -45,6 +47,8 @@ public static class PersistentScene
             player.AddComponent<CapsuleCollider>();
             player.AddComponent<Animator>();
             Add<MousePlayerController>(player);
+            Add<MouseAnimationController>(player);
+            Add<MouseCameraController>(player);
             Add<PlayerGlobalData>(root);
             Add<GameSettingsSaver>(root);
             Add<DialogueSystemController>(new GameObject("Dialogue Manager"));
@@ -53,12 +57,65 @@ public static class PersistentScene
             var pending = new Queue<(Component, int)>(Singletons.Values.Select(c => (c, 0)));
             pending.Enqueue((cam.GetComponent<Camera>(), 0));
             while (pending.Count > 0) { var (c, d) = pending.Dequeue(); Wire(c, pending, d); }
+            Get<MousePlayerController>().VIZ_Electrik.AddComponent<Dreamteck.Splines.SplineFollower>();
             var global = Get<PlayerGlobalData>();
             global.cam = cam.GetComponent<Camera>();
             global.upgrades = new[] { global.upg_mapEast, global.upg_mapNorth, global.upg_mapWest, global.upg_mapSouth, global.upg_photo, global.upg_stamps,
                 global.upg_radar, global.upg_teleport1, global.upg_teleport2, global.upg_sprint, global.upg_golden, global.upg_clue };
             saverKeys(global);
+            // The persistent scene's objects outlive the towns that load in single mode.
+            foreach (var go in new[] { player, cam, Get<DialogueSystemController>().gameObject, UnityEngine.Object.FindObjectOfType<EventSystem>().gameObject })
+                UnityEngine.Object.DontDestroyOnLoad(go);
+            uiParts(Get<UI_Manager>(), global.cam);
+            data?.Invoke();
         });
+    }
+
+    // The UI's scene data that the generic wiring does not make: the mixer snapshots, fields whose names read as
+    // runtime state, the objective marker on the HUD with the main camera, the journal's scrolled list, one object
+    // per HUD notice, the map's parts and interaction handler, and the screens that start hidden.
+    static void uiParts(UI_Manager ui, Camera cam)
+    {
+        mapParts(ui.mapController);
+        var mixer = new UnityEngine.Audio.AudioMixer();
+        foreach (var n in new[] { "Snap_PauseMenu", "Snap_Dialogue", "Snap_Game", "Snap_Telepathy" })
+            typeof(UI_Manager).GetField(n, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(ui, new UnityEngine.Audio.AudioMixerSnapshot { name = n, audioMixer = mixer });
+        var marker = ui.pauseView.questView.ObjectiveMarker;
+        marker.transform.SetParent(ui.transform, false);
+        marker.targetCanvas = Child(marker, "targetCanvas", true).AddComponent<CanvasGroup>();
+        marker.MainCam = cam;
+        marker.cam = cam.transform;
+        ui.gameView.mainQuestTracker.targetTable = ScriptableObject.CreateInstance<TextTable>();
+        var notes = ui.pauseView.noteJournalView;
+        var scroll = Child(notes, "Scroll", true).AddComponent<UnityEngine.UI.ScrollRect>();
+        scroll.content = (RectTransform)Child(scroll, "Content", true).transform;
+        notes.EntriesRoot = scroll.content;
+        notes.scrollSnap = scroll.gameObject.AddComponent<ScrollRectFocusSelection>();
+        ui.gameView.noteJournalNotification = Child(ui.gameView, "noteJournalNotification", true).AddComponent<UI_QuestNotification>();
+        ui.gameView.lightbulbUpgradeNotification = Child(ui.gameView, "lightbulbUpgradeNotification", true).AddComponent<UI_QuestNotification>();
+        Wire(Add<MapInteractions>(ui.mapController.gameObject), new Queue<(Component, int)>(), 0);
+        ui.mapController.gameObject.SetActive(false);
+        ui.photoModeManager.gameObject.SetActive(false);
+        ui.pauseView.settingsView.popup.gameObject.SetActive(false);
+        Get<TutorialPopUpManager>().popupRoot.gameObject.SetActive(false);
+    }
+
+    // One map: the zoom transform scales the map rect that pans, pins and zones sit on the map and only its graphics
+    // are raycast; the cursor is the view's centre; a zone is its own image.
+    static void mapParts(Map.MapController map)
+    {
+        void set(object o, string field, object v) => o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(o, v);
+        Component part(string field) => (Component)typeof(Map.MapController).GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(map);
+        var zoom = Child(map, "Zoom", true).transform;
+        var rect = new GameObject("Map", typeof(RectTransform)).transform;
+        rect.SetParent(zoom, false);
+        set(part("_zoom"), "_zoomTransform", zoom);
+        set(part("_pan"), "_mapRect", rect);
+        foreach (var c in new[] { part("_pinController"), part("_zoneController") }) { set(c, "_mapRect", rect); set(c, "_cursorRect", part("_cursor").transform); }
+        set(part("_zoneController"), "_graphicRaycaster", rect.gameObject.AddComponent<UnityEngine.UI.GraphicRaycaster>());
+        var zone = Singletons[typeof(Map.Zones.Zone)];
+        set(zone, "_image", zone.gameObject.AddComponent<UnityEngine.UI.Image>());
+        set(zone, "_rectTransform", zone.transform);
     }
 
     static void saverKeys(PlayerGlobalData g)

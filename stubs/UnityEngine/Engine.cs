@@ -396,7 +396,12 @@ namespace UnityEngine
             foreach (var c in coroutines.Where(c => ReferenceEquals(c.owner, owner)).ToList()) { c.done = true; coroutines.Remove(c); }
         }
 
-        internal static void AddInvoke(MonoBehaviour mb, string method, float time, float rate) => invokes.Add((mb, method, Time.time + time, rate));
+        // As Unity: a method the behaviour lacks is an error at once; a pending call runs even while its object is inactive.
+        internal static void AddInvoke(MonoBehaviour mb, string method, float time, float rate)
+        {
+            if (FindMethod(mb.GetType(), method, 0) == null) { Debug.LogError("Trying to Invoke method: " + mb.GetType().Name + "." + method + " couldn't be called."); return; }
+            invokes.Add((mb, method, Time.time + time, rate));
+        }
         internal static void CancelInvoke(MonoBehaviour mb, string method) => invokes.RemoveAll(i => ReferenceEquals(i.mb, mb) && (method == null || i.method == method));
         internal static bool IsInvoking(MonoBehaviour mb, string method) => invokes.Any(i => ReferenceEquals(i.mb, mb) && (method == null || i.method == method));
         static void RunInvokes()
@@ -404,7 +409,7 @@ namespace UnityEngine
             foreach (var inv in invokes.ToList())
             {
                 if (!inv.mb.IsAlive) { invokes.Remove(inv); continue; }
-                if (Time.time < inv.due || !inv.mb.gameObject.activeInHierarchy) continue;
+                if (Time.time < inv.due) continue;
                 int i = invokes.IndexOf(inv);
                 if (i < 0) continue;
                 if (inv.rate > 0) invokes[i] = (inv.mb, inv.method, inv.due + inv.rate, inv.rate); else invokes.RemoveAt(i);

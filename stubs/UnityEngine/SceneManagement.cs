@@ -35,9 +35,16 @@ namespace UnityEngine.SceneManagement
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityAction<Scene> sceneUnloaded;
         public static event UnityAction<Scene, Scene> activeSceneChanged;
-        internal static void FireLoaded(Scene s, LoadSceneMode m) => sceneLoaded?.Invoke(s, m);
-        internal static void FireUnloaded(Scene s) => sceneUnloaded?.Invoke(s);
-        internal static void FireActiveChanged(Scene a, Scene b) => activeSceneChanged?.Invoke(a, b);
+        // As Unity, a handler that throws is logged and the others still run.
+        internal static void FireLoaded(Scene s, LoadSceneMode m) => Each(sceneLoaded, h => h(s, m));
+        internal static void FireUnloaded(Scene s) => Each(sceneUnloaded, h => h(s));
+        internal static void FireActiveChanged(Scene a, Scene b) => Each(activeSceneChanged, h => h(a, b));
+        static void Each<T>(T handlers, Action<T> call) where T : Delegate
+        {
+            if (handlers == null) return;
+            foreach (T h in handlers.GetInvocationList())
+                try { call(h); } catch (Exception e) { Debug.LogException(e); }
+        }
         internal static void ClearEvents() { sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null; }
 
         public static int sceneCount => Engine.LoadedScenes.Count;

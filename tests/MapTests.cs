@@ -1,0 +1,108 @@
+using System.Linq;
+using Map;
+using Map.Legend;
+using Map.Pins;
+using Map.Utilities;
+using Map.Zones;
+using PixelCrushers;
+using PixelCrushers.DialogueSystem;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class MapTests : ScreenTest
+{
+    MapController map;
+    PinData teleport, cafe;
+
+    // The map's assets as the scene holds them: a south zone, a teleport pin to the north town east of the centre,
+    // the cafe villager pin west of it, two legend entries; three south lightbulbs, one found.
+    void MapTown()
+    {
+        Town(() =>
+        {
+            map = PersistentScene.Get<MapController>();
+            var db = Get<MapDatabase>(map, "_mapDatabase");
+            Set(Get<MapSettings>(map, "_mapSettings"), "_bounds", new Bounds(Vector3.zero, new Vector3(2000, 2000, 0)));
+            var texts = ScriptableObject.CreateInstance<TextTable>();
+            Texts(texts, "pin.north", "pin.cafe", "pin.lumion");
+            teleport = Pin(ScriptableObject.CreateInstance<PinData>(), PinInteractionType.Teleport, new Vector3(300, 0, 0), "pin.north", texts);
+            teleport.SetInteractable(true);
+            teleport.Teleport_Zone = TownZone.North;
+            teleport.Teleport_SpawnPoint = "northSpawn";
+            cafe = Pin(map.villager_cafe, PinInteractionType.None, new Vector3(-300, 0, 0), "pin.cafe", texts);
+            db.AddPin(Pin(map.lumion, PinInteractionType.None, new Vector3(0, 300, 0), "pin.lumion", texts));
+            db.AddPin(teleport);
+            db.AddPin(cafe);
+            var zone = ScriptableObject.CreateInstance<ZoneData>();
+            zone.zone = TownZone.South;
+            Set(zone, "_keyTitle", "zone.south");
+            zone.SetScale(new Vector3(1000, 1000, 100));
+            db.AddZone(zone);
+            foreach (var key in new[] { "legend.teleport", "legend.villager" })
+            {
+                var item = ScriptableObject.CreateInstance<LegendItemData>();
+                Set(item, "_keyTitle", key);
+                db.LegendItems.Add(item);
+                Texts(Get<TextTable>(Get<LegendController>(map, "_legendController"), "table"), key);
+            }
+        }, "002.Cafe Owner");
+        Texts(Get<TextTable>(Get<ZoneDetails>(map, "_zoneDetails"), "table"), "zone.south");
+        G.upg_mapSouth.purchased = true;
+        G.LIGHTBULBS.LightbulbsSouth = new[] { true, false, false };
+        G.LIGHTBULBS.south_found = 1;
+    }
+
+    static PinData Pin(PinData pin, PinInteractionType interaction, Vector3 location, string title, TextTable texts)
+    {
+        var type = ScriptableObject.CreateInstance<PinTypeData>();
+        Set(type, "_interactionType", interaction);
+        Set(pin, "_pinType", type);
+        Set(pin, "_textTable", texts);
+        Set(pin, "_keyTitle", title);
+        pin.SetLocation(location);
+        return pin;
+    }
+
+    RectTransform MapRect => Get<RectTransform>(Get<Pan>(map, "_pan"), "_mapRect");
+
+    [Fact]
+    public void J49_Map_OpensPansSnapsToAPinAndTeleportsToTheTown()
+    {
+        MapTown();
+        Engine.SetSceneBuilder("GYM_NORTH", () =>
+        {
+            Scenery<NeighborhoodManager>(n => { n.doFade = false; n.zone = TownZone.North; });
+            new GameObject("northSpawn").transform.position = new Vector3(40, 0, 12);
+        });
+        var details = Get<SelectionDetails>(map, "_selectionDetails");
+        var zoneDetails = Get<ZoneDetails>(map, "_zoneDetails");
+
+        Press(KeyCode.M);
+        Engine.RunFor(0.3f);
+        Assert.True(map.IsShown && map.gameObject.activeSelf);
+        Assert.Equal(PlayerGlobalData.GameState.map, G.GAMESTATE);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.Equal(("zone.south", "<sprite=4> 01/03"), (Get<TMPro.TextMeshProUGUI>(zoneDetails, "_zoneTitleText").text, Get<TMPro.TextMeshProUGUI>(zoneDetails, "_zoneSubtitleText").text));
+        Assert.Equal(new[] { "legend.teleport", "legend.villager" }, Get<LegendController>(map, "_legendController").GetComponentsInChildren<LegendItem>().Where(l => l.transform.parent.GetComponent<LegendController>() != null && l.name != "LegendItem").Select(l => l.Text.text));
+        Assert.False(details.gameObject.activeSelf);
+
+        Press(KeyCode.D, 25);
+        Engine.RunFor(1f);
+        Assert.Equal(new Vector2(-300, 0), MapRect.anchoredPosition);
+        Assert.True(details.gameObject.activeSelf);
+        Assert.Equal("pin.north", Get<TMPro.TextMeshProUGUI>(details, "_nameField").text);
+        Assert.True(Get<RectTransform>(details, "_interactableGroup").gameObject.activeSelf);
+
+        Press(KeyCode.Space);
+        Engine.RunFor(0.3f);
+        Assert.False(map.IsShown);
+        Assert.Equal(PlayerGlobalData.GameState.Game, G.GAMESTATE);
+        Assert.True(G.PLAYER.isInTeleportSequence);
+        Engine.RunFor(6f);
+        Assert.Equal("GYM_NORTH", SceneManager.GetActiveScene().name);
+        Assert.Equal(TownZone.North, G.CurrentZone);
+        Assert.Equal(new Vector3(40, 0, 12), G.PLAYER.transform.position);
+        Assert.Empty(Engine.Exceptions);
+    }
+}
