@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Debug object that is hidden at Start and toggled with F1.
+/// Debug object whose content (its children) is hidden at Start and toggled with F1; the object
+/// itself stays active so its F1 check keeps running.
 /// </summary>
 public class DebugObject_Toggle : MonoBehaviour
 {
@@ -10,7 +11,7 @@ public class DebugObject_Toggle : MonoBehaviour
     {
 
 
-        this.gameObject.SetActive(false);
+        foreach (Transform child in transform) child.gameObject.SetActive(false);
         isActive = false; 
 
     }
@@ -21,7 +22,7 @@ public class DebugObject_Toggle : MonoBehaviour
         if(Input.GetKeyDown(KeyCode.F1))
         {
             isActive = !isActive;
-            this.gameObject.SetActive(isActive);
+            foreach (Transform child in transform) child.gameObject.SetActive(isActive);
         }
     }
 }

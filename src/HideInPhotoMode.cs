@@ -72,7 +72,7 @@ public class HideInPhotoMode : MonoBehaviour
 
         if (_renderer != null)
         {
-            _renderer.enabled = false; // because its checking again after exit
+            _renderer.enabled = prevState;
         }
         else
         {

@@ -70,7 +70,7 @@ public class SROptions : INotifyPropertyChanged
         PlayerGlobalData.Instance.upg_mapNorth.purchased = true;
         PlayerGlobalData.Instance.upg_mapWest.purchased = true;
         PlayerGlobalData.Instance.upg_mapSouth.purchased = true;
-        PlayerGlobalData.Instance.upg_mapSouth.purchased = true;
+        PlayerGlobalData.Instance.upg_clue.purchased = true;
         PlayerGlobalData.Instance.upg_photo.purchased = true;
         PlayerGlobalData.Instance.upg_stamps.purchased = true;
         PlayerGlobalData.Instance.upg_radar.purchased = true;

@@ -163,7 +163,7 @@ public class UI_Manager : MonoBehaviour
         }
 
         //TOGGLE PHOTO MODE
-        if (_playerGlobalData.PLAYER.PlayerInputs.PhotoMode.IsPressed && _playerGlobalData.upg_photo.purchased == true)
+        if (_playerGlobalData.PLAYER.PlayerInputs.PhotoMode.WasPressed && _playerGlobalData.upg_photo.purchased == true)
         {
             if (_playerGlobalData.GAMESTATE == PlayerGlobalData.GameState.Game && _playerGlobalData.PLAYER.currentPlayerState != MousePlayerController.PlayerState.inConversation && _playerGlobalData.PLAYER.isInTeleportSequence == false)
             {
@@ -539,6 +539,8 @@ public class UI_Manager : MonoBehaviour
 
     public void ShowAutoSaveProgress()
     {
+        CanvasAutoSave.gameObject.SetActive(true);
+        Invoke("HideAutoSaveProgress", 2f);
     }
 
     public void HideAutoSaveProgress()

@@ -105,4 +105,75 @@ public class MapTests : ScreenTest
         Assert.Equal(new Vector3(40, 0, 12), G.PLAYER.transform.position);
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void Map_ZoomsByWheelAndStickAndPansByMouseDragWithinItsBounds()
+    {
+        MapTown();
+        var zoom = Get<Zoom>(map, "_zoom");
+        var pin = Get<PinController>(map, "_pinController").GetPin(teleport);
+        Press(KeyCode.M);
+        Engine.RunFor(0.3f);
+        Assert.Equal(4f, zoom.Current);
+
+        Engine.SetMouseScroll(new Vector2(0, 1));
+        Engine.RunFor(2f);
+        Engine.SetMouseScroll(Vector2.zero);
+        Assert.Equal(7.5f, zoom.Current);
+        Assert.Equal(Vector3.one / 7.5f, pin.transform.localScale);
+        Engine.SetPadControl("RightStickDown", 1);
+        Engine.RunFor(1f);
+        Engine.SetPadControl("RightStickDown", 0);
+        Assert.Equal(2.5f, zoom.Current, 3);
+
+        Engine.SetMousePosition(new Vector3(500, 500, 0));
+        Engine.SetMouseButton(0, true);
+        Engine.Step();
+        Engine.SetMousePosition(new Vector3(700, 500, 0));
+        Engine.RunFor(0.5f);
+        Assert.InRange(MapRect.anchoredPosition.x, 300f, 999f);
+        Engine.RunFor(1f);
+        Engine.SetMouseButton(0, false);
+        Engine.Step();
+        Assert.Equal(new Vector2(1000, 0), MapRect.anchoredPosition);
+
+        Keyboard();
+        Press(KeyCode.M);
+        Engine.RunFor(0.3f);
+        Assert.False(map.IsShown || map.gameObject.activeSelf);
+        Assert.Equal((PlayerGlobalData.GameState.Game, 1f), (G.GAMESTATE, Time.timeScale));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void Map_PinStatesFollowTheQuestsAndTheStoryFlagEachTimeItOpens()
+    {
+        MapTown();
+        cafe.minStoryFlag = 2;
+        var pins = Get<PinController>(map, "_pinController");
+        Press(KeyCode.M);
+        Engine.RunFor(0.3f);
+        Assert.False(pins.GetPin(cafe).gameObject.activeSelf);
+        Assert.False(pins.GetPin(map.lumion).gameObject.activeSelf);
+        Press(KeyCode.M);
+        Engine.RunFor(0.3f);
+
+        DialogueLua.SetVariable("StoryFlag", 2);
+        Press(KeyCode.M);
+        Engine.RunFor(0.3f);
+        Assert.Equal((PinData.State.On, true), (cafe.CurrentState, cafe.DisplayNotification));
+        Assert.True(pins.GetPin(cafe).gameObject.activeSelf);
+        Press(KeyCode.M);
+        Engine.RunFor(0.3f);
+
+        DialogueLua.SetVariable("StoryFlag", 3);
+        Lua.Run("ActivateQuest('002.Cafe Owner'); SetQuestEntryState('002.Cafe Owner', 2, 'success')");
+        Press(KeyCode.M);
+        Engine.RunFor(0.3f);
+        Assert.Equal((PinData.State.On, false), (cafe.CurrentState, cafe.DisplayNotification));
+        Assert.Equal(PinData.State.Complete, map.kbox_cafe.CurrentState);
+        Assert.True(pins.GetPin(map.lumion).gameObject.activeSelf);
+        Assert.False(cafe.Interactable());
+        Assert.Empty(Engine.Exceptions);
+    }
 }

@@ -96,6 +96,7 @@ public static class PersistentScene
         Wire(Add<MapInteractions>(ui.mapController.gameObject), new Queue<(Component, int)>(), 0);
         ui.mapController.gameObject.SetActive(false);
         ui.photoModeManager.gameObject.SetActive(false);
+        ui.CanvasAutoSave.SetActive(false);
         ui.pauseView.settingsView.popup.gameObject.SetActive(false);
         Get<TutorialPopUpManager>().popupRoot.gameObject.SetActive(false);
     }
