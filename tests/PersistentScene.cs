@@ -31,8 +31,10 @@ public static class PersistentScene
         Engine.SetSceneBuilder(BuildList.Scenes[buildIndex], Build);
     }
 
-    // Builds the persistent objects into the scene being built (or the active scene).
-    public static void Build()
+    // Builds the persistent objects into the scene being built (or the active scene); data, when given, sets the
+    // scene's data on them before they wake.
+    public static void Build() => Build(null);
+    public static void Build(Action data)
     {
         Singletons.Clear();
         mixer = null;
@@ -59,7 +61,6 @@ public static class PersistentScene
             pending.Enqueue((cam.GetComponent<Camera>(), 0));
             while (pending.Count > 0) { var (c, d) = pending.Dequeue(); Wire(c, pending, d); }
             Get<MousePlayerController>().VIZ_Electrik.AddComponent<Dreamteck.Splines.SplineFollower>();
-            Get<UI_ObjectiveMarker>().targetCanvas = Get<UI_ObjectiveMarker>().gameObject.AddComponent<CanvasGroup>();
             var global = Get<PlayerGlobalData>();
             foreach (var k in new[] { "questjournal", "notes", "settings", "lang.en", "lang.fr", "lang.es", "lang.de", "lang.zhcn" })
                 Get<UI_SettingViewManager>().tableSettings.SetFieldTextForLanguage(k, 0, k);
@@ -90,10 +91,60 @@ public static class PersistentScene
             transition.leaveSceneTransition.onTransitionEnd.AddListener(global.loadLeaveSceneEND);
             transition.enterSceneTransition.onTransitionStart.AddListener(global.loadEnterSceneSTART);
             transition.enterSceneTransition.onTransitionEnd.AddListener(global.loadEnterSceneEND);
+            uiParts(Get<UI_Manager>(), global.cam);
+            data?.Invoke();
             // PlayerGlobalData keeps its root across scene loads; the scene holds the rest under it.
             foreach (var g in Engine.AllGameObjects.Where(g => g.transform.parent == null && g != root && !before.Contains(g)))
                 g.transform.SetParent(root.transform, false);
         });
+    }
+
+    // The UI's scene data that the generic wiring does not make: the mixer snapshots, fields whose names read as
+    // runtime state, the objective marker on the HUD with the main camera, the journal's scrolled list, one object
+    // per HUD notice, the map's parts and interaction handler, and the screens that start hidden.
+    static void uiParts(UI_Manager ui, Camera cam)
+    {
+        mapParts(ui.mapController);
+        var mixer = new UnityEngine.Audio.AudioMixer();
+        foreach (var n in new[] { "Snap_PauseMenu", "Snap_Dialogue", "Snap_Game", "Snap_Telepathy" })
+            typeof(UI_Manager).GetField(n, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(ui, new UnityEngine.Audio.AudioMixerSnapshot { name = n, audioMixer = mixer });
+        var marker = ui.pauseView.questView.ObjectiveMarker;
+        marker.transform.SetParent(ui.transform, false);
+        marker.targetCanvas = Child(marker, "targetCanvas", true).AddComponent<CanvasGroup>();
+        marker.MainCam = cam;
+        marker.cam = cam.transform;
+        ui.gameView.mainQuestTracker.targetTable = ScriptableObject.CreateInstance<TextTable>();
+        var notes = ui.pauseView.noteJournalView;
+        var scroll = Child(notes, "Scroll", true).AddComponent<UnityEngine.UI.ScrollRect>();
+        scroll.content = (RectTransform)Child(scroll, "Content", true).transform;
+        notes.EntriesRoot = scroll.content;
+        notes.scrollSnap = scroll.gameObject.AddComponent<ScrollRectFocusSelection>();
+        ui.gameView.noteJournalNotification = Child(ui.gameView, "noteJournalNotification", true).AddComponent<UI_QuestNotification>();
+        ui.gameView.lightbulbUpgradeNotification = Child(ui.gameView, "lightbulbUpgradeNotification", true).AddComponent<UI_QuestNotification>();
+        Wire(Add<MapInteractions>(ui.mapController.gameObject), new Queue<(Component, int)>(), 0);
+        ui.mapController.gameObject.SetActive(false);
+        ui.photoModeManager.gameObject.SetActive(false);
+        ui.CanvasAutoSave.SetActive(false);
+        ui.pauseView.settingsView.popup.gameObject.SetActive(false);
+        Get<TutorialPopUpManager>().popupRoot.gameObject.SetActive(false);
+    }
+
+    // One map: the zoom transform scales the map rect that pans, pins and zones sit on the map and only its graphics
+    // are raycast; the cursor is the view's centre; a zone is its own image.
+    static void mapParts(Map.MapController map)
+    {
+        void set(object o, string field, object v) => o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(o, v);
+        Component part(string field) => (Component)typeof(Map.MapController).GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(map);
+        var zoom = Child(map, "Zoom", true).transform;
+        var rect = new GameObject("Map", typeof(RectTransform)).transform;
+        rect.SetParent(zoom, false);
+        set(part("_zoom"), "_zoomTransform", zoom);
+        set(part("_pan"), "_mapRect", rect);
+        foreach (var c in new[] { part("_pinController"), part("_zoneController") }) { set(c, "_mapRect", rect); set(c, "_cursorRect", part("_cursor").transform); }
+        set(part("_zoneController"), "_graphicRaycaster", rect.gameObject.AddComponent<UnityEngine.UI.GraphicRaycaster>());
+        var zone = Singletons[typeof(Map.Zones.Zone)];
+        set(zone, "_image", zone.gameObject.AddComponent<UnityEngine.UI.Image>());
+        set(zone, "_rectTransform", zone.transform);
     }
 
     static void saverKeys(PlayerGlobalData g)
