@@ -40,11 +40,7 @@ public static class PersistentScene
             new GameObject("EventSystem").AddComponent<EventSystem>();
             var cam = new GameObject("Main Camera") { tag = "MainCamera" };
             cam.AddComponent<Camera>();
-            var player = new GameObject("Player") { tag = "Player" };
-            player.AddComponent<Rigidbody>();
-            player.AddComponent<CapsuleCollider>();
-            player.AddComponent<Animator>();
-            Add<MousePlayerController>(player);
+            Player(cam.GetComponent<Camera>());
             Add<PlayerGlobalData>(root);
             Add<GameSettingsSaver>(root);
             Add<DialogueSystemController>(new GameObject("Dialogue Manager"));
@@ -59,6 +55,88 @@ public static class PersistentScene
                 global.upg_radar, global.upg_teleport1, global.upg_teleport2, global.upg_sprint, global.upg_golden, global.upg_clue };
             saverKeys(global);
         });
+    }
+
+    // The persistent player as the scene holds it: body (layer 11) with controller, mover, capsule and animation
+    // controller; the model root turning toward the velocity with the rig (animator, footstep events, bones) under
+    // it; the camera controls, the free-look cameras, the wire spark (VIZ_Electrik) with its spline follower, the
+    // zone collider and the auto-shock trail prefab. Sizes are the mouse's; masks are the project's layers
+    // (0 ground and walls, 7 electric walls, 11 player, 25 interactables, 26 conductive props).
+    public const int ElectricWallLayer = 7, PlayerLayer = 11, InteractableLayer = 25, ConductiveLayer = 26;
+    static void Player(Camera cam)
+    {
+        Engine.SetLayerName(PlayerLayer, "Player");
+        Engine.SetLayerName(InteractableLayer, "Interactable");
+        Engine.SetLayerName(ConductiveLayer, "Conductive");
+        var player = new GameObject("Player") { tag = "Player", layer = PlayerLayer };
+        player.AddComponent<Rigidbody>();
+        var capsule = player.AddComponent<CapsuleCollider>();
+        capsule.radius = 0.03f; capsule.height = 0.1f; capsule.center = new Vector3(0, 0.05f, 0);
+        player.AddComponent<Mover>().stepHeight = 0.2f;
+        var p = Add<MousePlayerController>(player);
+        p.capsuleCollider = capsule;
+        p.movementSpeed = 1f; p.gravity = 10f; p.jumpSpeed = 0f; p.crouchSpeed = 0.5f;
+        p.ShockMeleeRadius = 0.3f; p.ShockablePropsLayers = (1 << InteractableLayer) | (1 << ConductiveLayer);
+        p.AutoClimbLedgeLayer = 1 | (1 << ElectricWallLayer); p.ClimbingLayer = 1; p.FallDetectionLayers = 1;
+        p.maxGrabHeight = 0.25f; p.minGrabHeight = 0.06f; p.AutoClimbWallMaxDistance = 0.1f; p.horizontalDistanceCheck = 0.1f;
+        p.capsuleCastCheckDistance = 0.1f; p.WallClimbDetection = 0.08f; p.VineClimbStartOffset = 0.04f;
+        p.finalClimbPosOffset = new Vector3(0, 0, -0.05f); p.AnimClimbOffset = new Vector3(0, 0.01f, -0.05f);
+        p.FallCatchClimbOffset = new Vector3(0, 0.01f, -0.05f); p.FallCatchHeight = 0.3f;
+        p.fallHeight = 1f; p.smallFallHeight = 0.2f; p.KibblinFollowingVar = "KibblinFollowing";
+        p.modelRoot = Node("Model", player.transform);
+        p._VelocityTurner = p.modelRoot.gameObject.AddComponent<TurnTowardControllerVelocity>();
+        p.ForwardHelper = Node("ForwardHelper", player.transform).gameObject.AddComponent<TurnTowardControllerVelocity>();
+        var rig = Node("Rig", p.modelRoot);
+        var anim = player.AddComponent<MouseAnimationController>();
+        Singletons[typeof(MouseAnimationController)] = anim;
+        anim.animator = rig.gameObject.AddComponent<Animator>();
+        anim.ModelRoot = p.modelRoot; anim.ModelRootTurnVelocity = p._VelocityTurner;
+        anim.Spine2 = Node("Spine2", rig); anim.Spine3 = Node("Spine3", anim.Spine2); anim.Neck = Node("Neck", anim.Spine3);
+        p.animControllerTEMP = anim;
+        p.FootStepController = Add<MouseAnimationEvents>(rig.gameObject);
+        foreach (var f in typeof(MouseAnimationEvents).GetFields().Where(f => f.FieldType == typeof(string)))
+            f.SetValue(p.FootStepController, f.Name);
+        typeof(MouseAnimationController).GetField("squeakSound", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(anim, "squeak");
+        foreach (var f in new[] { "phys_wood", "phys_metal", "phys_gravel", "phys_grass", "phys_cloth", "phys_water" })
+            typeof(MousePlayerController).GetField(f, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(p, new PhysicMaterial { name = f });
+        var look = Node("CameraControls", player.transform).gameObject.AddComponent<MouseCameraController>();
+        look.tr = look.transform; look.cam = cam;
+        Singletons[typeof(MouseCameraController)] = look;
+        p.CamLookUp = Node("CamLookUp", player.transform);
+        foreach (var f in new[] { "playerCam", "crouchCam", "tunnelCam", "vineClimbCam", "defaultDialogueCam", "sewerCam" })
+        {
+            var c = new GameObject(f).AddComponent<Cinemachine.CinemachineFreeLook>();
+            c.m_LookAt = f == "defaultDialogueCam" ? new GameObject("DialogueLookAt").transform : p.CamLookUp;
+            c.m_Follow = player.transform;
+            c.gameObject.AddComponent<CinemachineFreeLook_InputSwapSpeed>();
+            typeof(MousePlayerController).GetField(f).SetValue(p, c);
+        }
+        p.VIZ_Electrik = Node("VIZ_Electrik", player.transform).gameObject;
+        p.VIZ_Electrik.AddComponent<Dreamteck.Splines.SplineFollower>();
+        p.eletrickSource = p.VIZ_Electrik.AddComponent<AudioSource>();
+        p.zoneDetectionObject = Node("ZoneDetection", player.transform);
+        p.zoneDetectionObject.gameObject.tag = "PlayerZoneCollider";
+        p.zoneDetectionObject.gameObject.AddComponent<SphereCollider>().isTrigger = true;
+        p.zoneDetectionObject.GetComponent<SphereCollider>().radius = 0.03f;
+        var trail = new GameObject("FX_AutoShockTrail");
+        trail.SetActive(false);
+        var fx = trail.AddComponent<FX_AutoShockTrail>();
+        fx._trail = trail.AddComponent<TrailRenderer>(); fx._trail.time = 0.1f;
+        fx._particles = trail.AddComponent<ParticleSystem>();
+        fx.jumpMinMax = new Vector2(0.05f, 0.1f); fx.durationMinMax = new Vector2(0.1f, 0.2f);
+        p.VFX_PrefabAutoshock = trail;
+        p.MouseSkinnedMesh = Node("Body", rig).gameObject.AddComponent<SkinnedMeshRenderer>();
+        p.Mat_Body = new[] { new Material((Shader)null), new Material((Shader)null) };
+        p.Mat_Pwr_Body = new[] { new Material((Shader)null), new Material((Shader)null) };
+        p.MouseSkinnedMesh.sharedMaterials = new[] { p.Mat_Body[0], p.Mat_Body[1] };
+        anim.Lila_Body = p.MouseSkinnedMesh;
+    }
+
+    static Transform Node(string name, Transform parent)
+    {
+        var t = new GameObject(name).transform;
+        t.SetParent(parent, false);
+        return t;
     }
 
     static void saverKeys(PlayerGlobalData g)
@@ -107,6 +185,7 @@ public static class PersistentScene
             so.name = name;
             return so;
         }
+        if (type == typeof(UnityEngine.Audio.AudioMixer) || type == typeof(UnityEngine.Audio.AudioMixerSnapshot)) return Activator.CreateInstance(type);
         if (!typeof(Component).IsAssignableFrom(type)) return null;
         foreach (var kv in Singletons) if (type.IsAssignableFrom(kv.Key)) return kv.Value;
         if (type.Assembly == GameAssembly)

@@ -262,7 +262,7 @@ namespace UnityEngine
             bool triggers = q == QueryTriggerInteraction.Collide || (q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
             return LiveColliders().Where(c => ((1 << c.gameObject.layer) & layerMask) != 0 && (triggers || !c.isTrigger));
         }
-        static List<RaycastHit> Cast(Vector3 origin, Vector3 direction, float radius, Vector3 box, float maxDistance, int layerMask, QueryTriggerInteraction q)
+        internal static List<RaycastHit> Cast(Vector3 origin, Vector3 direction, float radius, Vector3 box, float maxDistance, int layerMask, QueryTriggerInteraction q)
         {
             var hits = new List<RaycastHit>();
             if (direction.sqrMagnitude < 1e-12f) return hits;

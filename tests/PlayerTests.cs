@@ -1,0 +1,196 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using DarkTonic.MasterAudio;
+using PixelCrushers.DialogueSystem;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The player character (J9-J15): the persistent player of the shared fixture in a town built here.
+public class PlayerTests : EngineTest
+{
+    MousePlayerController player;
+    PlayerGlobalData global;
+    NeighborhoodManager town;
+
+    // A town (GYM_SOUTH) as its scene holds it: a floor, the neighborhood manager with its checkpoint, fade and
+    // zone-title canvas, and the caller's content. It is loaded additively as the game loads towns, and the
+    // transition's enter-scene event (loadEnterSceneEND) ends the load.
+    void EnterTown(Action content = null, bool revealed = true)
+    {
+        PersistentScene.Build();
+        player = PersistentScene.Get<MousePlayerController>();
+        global = PersistentScene.Global;
+        DialogueLua.SetVariable("South.Revealed", revealed);
+        foreach (var key in new[] { "climb", "fall", "release" })
+            global.UIMANAGER.gameView.textTable_Usable.SetFieldTextForLanguage(key, 0, key);
+        Engine.SetSceneBuilder("GYM_SOUTH", () =>
+        {
+            Box("Floor", new Vector3(0, -0.5f, 0), new Vector3(4, 1, 4));
+            var root = new GameObject("SOUTH");
+            town = root.AddComponent<NeighborhoodManager>();
+            town.zone = TownZone.South;
+            town.zoneRevealvar = "South.Revealed";
+            town.Checkpoint_default = new GameObject("Checkpoint_south").transform;
+            town.Checkpoint_default.position = new Vector3(1, 0, 1);
+            town.fadeRoot = new GameObject("Fade");
+            town.fadeGroup = town.fadeRoot.AddComponent<CanvasGroup>();
+            town.zoneEnterCanvas = new GameObject("ZoneTitle").AddComponent<CanvasGroup>();
+            town.zoneEnterCanvas.gameObject.SetActive(false);
+            town.TrackVisualPrefab = new GameObject("TrackVisual");
+            town.lineAnim = town.TrackVisualPrefab.AddComponent<Animator>();
+            town.particles = town.TrackVisualPrefab.AddComponent<ParticleSystem>();
+            content?.Invoke();
+        });
+        SceneManager.LoadScene("GYM_SOUTH", LoadSceneMode.Additive);
+        Engine.Step();
+        global.loadEnterSceneEND();
+        Engine.RunFor(0.2f);
+    }
+
+    static GameObject Box(string name, Vector3 center, Vector3 size, int layer = 0)
+    {
+        var go = new GameObject(name) { layer = layer };
+        go.transform.position = center;
+        go.AddComponent<BoxCollider>().size = size;
+        return go;
+    }
+
+    // Holds a key for the given time, as the player would.
+    static void Hold(KeyCode key, float seconds)
+    {
+        Engine.SetKey(key, true);
+        Engine.RunFor(seconds);
+        Engine.SetKey(key, false);
+        Engine.Step();
+    }
+
+    // The ground material asset the player's footstep detection compares against (its phys_* fields).
+    PhysicMaterial GroundMaterial(string field) =>
+        (PhysicMaterial)typeof(MousePlayerController).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(player);
+
+    static Animator Rig(MousePlayerController p) => p.animControllerTEMP.animator;
+
+    [Fact]
+    public void J9_MoveAndLook_MovesRelativeToCameraTurnsCameraCrouchesSqueaksAndPauses()
+    {
+        EnterTown();
+        Camera.main.transform.rotation = Quaternion.Euler(0, 90, 0);
+        Engine.SetKey(KeyCode.W, true);
+        Engine.RunFor(0.5f);
+        Assert.True(Rig(player).GetFloat("HorizontalSpeed") > 0.5f);
+        Engine.SetKey(KeyCode.W, false);
+        Engine.RunFor(0.2f);
+        var walked = player.transform.position;
+        Assert.InRange(walked.x, 0.4f, 0.6f);
+        Assert.InRange(Math.Abs(walked.z), 0f, 0.01f);
+        Assert.InRange(walked.y, -0.001f, 0.001f);
+
+        Engine.SetKey(KeyCode.LeftShift, true);
+        Engine.SetKey(KeyCode.W, true);
+        Engine.RunFor(0.5f);
+        Assert.True(player.isCrouching);
+        Engine.SetKey(KeyCode.W, false);
+        Engine.SetKey(KeyCode.LeftShift, false);
+        Engine.RunFor(0.2f);
+        Assert.InRange(player.transform.position.x - walked.x, 0.2f, 0.3f);
+
+        Engine.RunFor(2f);
+        var cam = player.playerCam;
+        Assert.False(global.ControllerInputs);
+        Assert.Equal(0.05f * 70 * 1.5f, cam.m_XAxis.m_MaxSpeed, 3);
+        global.cameraSpeedController = 40;
+        global.INVERTCAMX = true;
+        Engine.SetPadControl("RightStickRight", 1f);
+        Engine.RunFor(0.1f);
+        Assert.True(global.ControllerInputs);
+        Assert.Equal(3f * 40 * 1.5f, cam.m_XAxis.m_MaxSpeed, 3);
+        Assert.True(cam.m_XAxis.m_InputAxisValue < 0);
+        Engine.SetPadControl("RightStickRight", 0f);
+
+        for (int i = 0; i < 2; i++) { Engine.SetMouseButton(1, true); Engine.RunFor(0.1f); Engine.SetMouseButton(1, false); Engine.RunFor(0.1f); }
+        Engine.RunFor(2.1f);
+        Assert.Equal(2, global.ACHIEVEMENTS.current_stat_squeak);
+        Assert.Equal(2, MasterAudio.PlayedSounds.Count(s => s == "squeak"));
+
+        GameObject.Find("Floor").GetComponent<Collider>().sharedMaterial = GroundMaterial("phys_grass");
+        Engine.RunFor(0.1f);
+        player.FootStepController.step();
+        Assert.Equal("footstepSound_grass", MasterAudio.PlayedSounds.Last());
+        var gravelPath = Box("GravelPath", player.transform.position, Vector3.one * 0.5f);
+        gravelPath.GetComponent<Collider>().isTrigger = true;
+        gravelPath.AddComponent<StepSoundOverride>();
+        Engine.RunFor(0.1f);
+        player.FootStepController.step();
+        Assert.Equal("footstepSound_gravel", MasterAudio.PlayedSounds.Last());
+
+        Assert.Empty(Engine.Exceptions);
+        Hold(KeyCode.Escape, 0.05f);
+        Assert.Equal(PlayerGlobalData.GameState.Pause, global.GAMESTATE);
+        Assert.Equal(0f, Time.timeScale);
+    }
+
+    [Fact]
+    public void J10_Traversal_ClimbsALedgeUsesTheSewersAndRespawnsAfterAFall()
+    {
+        FlipdoorGround hatch = null;
+        GameObject sewerCam = null;
+        int sewerEvents = 0;
+        EnterTown(() =>
+        {
+            Box("Ledge", new Vector3(0, 0.075f, 0.35f), new Vector3(0.4f, 0.15f, 0.4f));
+            sewerCam = new GameObject("SewerCam");
+            sewerCam.SetActive(false);
+            var entry = Box("SewerEntry", new Vector3(0, 0.05f, -0.6f), new Vector3(0.3f, 0.1f, 0.1f));
+            entry.GetComponent<Collider>().isTrigger = true;
+            entry.AddComponent<SewerTrigger>().SewerCam = sewerCam;
+            var sewer = new GameObject("Sewer").AddComponent<SewerEvent>();
+            sewer.OnEnterSewer.AddListener(() => sewerEvents++);
+            sewer.OnExitSewer.AddListener(() => sewerEvents += 10);
+            hatch = Box("Flipdoor", new Vector3(0, 0.01f, -0.9f), new Vector3(0.1f, 0.02f, 0.1f), PersistentScene.InteractableLayer).AddComponent<FlipdoorGround>();
+            hatch.GetComponent<Collider>().isTrigger = true;
+            hatch.isBlocked = false;
+            hatch.animator = hatch.gameObject.AddComponent<Animator>();
+            hatch.SewerCam = sewerCam;
+            hatch.TopPos = new GameObject("HatchTop").transform;
+            hatch.TopPos.position = new Vector3(1.8f, 0, -0.9f);
+            hatch.BottomPos = hatch.transform;
+        });
+        Engine.SetKey(KeyCode.W, true);
+        Engine.RunFor(0.4f);
+        Assert.InRange(player.transform.position.z, 0.11f, 0.125f);
+        Assert.True(global.UIMANAGER.gameView.InteractButton.activeSelf);
+        Engine.SetKey(KeyCode.Space, true);
+        Engine.RunFor(0.1f);
+        Engine.SetKey(KeyCode.Space, false);
+        Engine.SetKey(KeyCode.W, false);
+        Assert.True(Engine.RunUntil(() => Rig(player).GetCurrentAnimatorStateInfo(0).IsName("AutoClimbEnd"), 2f));
+        player.animControllerTEMP.OnAutoClimbEnd();
+        Engine.RunFor(0.3f);
+        Assert.Equal(0.15f, player.transform.position.y, 3);
+        Assert.True(player.transform.position.z > 0.15f);
+
+        Engine.RunFor(2f);
+        Hold(KeyCode.S, 0.9f);
+        Assert.True(player.isInSewers);
+        Assert.True(sewerCam.activeSelf);
+        Assert.Equal(1, sewerEvents);
+        Engine.SetMouseButton(0, true);
+        Engine.RunFor(0.1f);
+        Engine.SetMouseButton(0, false);
+        Engine.RunFor(0.7f);
+        Assert.False(player.isInSewers);
+        Assert.False(sewerCam.activeSelf);
+        Assert.Equal(11, sewerEvents);
+        Assert.Equal(new Vector3(1.8f, 0, -0.9f), player.transform.position);
+
+        Engine.SetKey(KeyCode.D, true);
+        Assert.True(Engine.RunUntil(() => player.transform.position.y < -2.9f, 3f));
+        Engine.SetKey(KeyCode.D, false);
+        Assert.True(Engine.RunUntil(() => !player.isInReplacingSequence, 4f));
+        Assert.Equal(new Vector3(1, 0, 1), player.transform.position);
+        Assert.Equal("Checkpoint_south", global.lastCheckpoint);
+        Assert.Empty(Engine.Exceptions);
+    }
+}
