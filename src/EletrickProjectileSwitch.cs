@@ -104,6 +104,8 @@ public class EletrickProjectileSwitch : EletrickTarget
 
     public override void OnHit()
     {
+        // A hit during the target's cooldown is ignored here too, as base.OnHit ignores it.
+        if (!canShock) return;
         // base.OnHit already runs the minigame check; the check is repeated so Switch is skipped
         // when an uninterruptible minigame blocks it.
         base.OnHit();

@@ -10,7 +10,7 @@ public class EletrickTarget : MonoBehaviour
 {
     [HideInInspector]
     public MousePlayerController player;
-    bool canShock = true;
+    protected bool canShock = true;
     
     [FoldoutGroup("hoooks")]
     public UnityEvent OnShocked;

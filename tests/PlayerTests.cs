@@ -193,4 +193,138 @@ public class PlayerTests : EngineTest
         Assert.Equal("Checkpoint_south", global.lastCheckpoint);
         Assert.Empty(Engine.Exceptions);
     }
+
+    // A shockable target as the scene holds it: a trigger box on the interactables layer.
+    static T Target<T>(string name, Vector3 at) where T : Component
+    {
+        var box = Box(name, at, Vector3.one * 0.05f, PersistentScene.InteractableLayer);
+        box.GetComponent<Collider>().isTrigger = true;
+        box.tag = "Interactable";
+        return box.AddComponent<T>();
+    }
+
+    static AnimationCurve Linear => AnimationCurve.Linear(0, 0, 1, 1);
+
+    // The town's energy spawner with its pooled energy prefab (an inactive template, as a prefab is).
+    static EnergyCollectibleSpawner EnergySpawner()
+    {
+        var prefab = new GameObject("Energy");
+        prefab.SetActive(false);
+        var energy = prefab.AddComponent<EnergyCollectible>();
+        energy._rigidbody = prefab.AddComponent<Rigidbody>();
+        energy.collision = prefab.AddComponent<SphereCollider>();
+        energy.curve = energy.curveScale = energy.curveAttrack = Linear;
+        energy.Trail = prefab.AddComponent<TrailRenderer>();
+        energy.Trail.time = 0.1f;
+        energy.FX_Collected = new GameObject("FX_Collected");
+        energy.FX_Collected.SetActive(false);
+        var spawner = new GameObject("EnergySpawner").AddComponent<EnergyCollectibleSpawner>();
+        spawner.EnergyPrefab = prefab;
+        return spawner;
+    }
+
+    [Fact]
+    public void J11_Shock_HitsTheTargetsInReach()
+    {
+        EletrickProjectileSwitch lever = null;
+        EletrickProjectileBridge bridge = null;
+        InteractableStaticProp bin = null;
+        InteractablePuzzleGroup puzzle = null;
+        SatelliteDishRotator dish = null;
+        AnimatorReaction bell = null;
+        EnterTown(() =>
+        {
+            lever = Target<EletrickProjectileSwitch>("Switch", new Vector3(0.2f, 0.03f, 0));
+            lever.isON = false;
+            lever.DoOnce = false;
+            lever.WIN_Object = new GameObject("SwitchWin");
+            lever.LOOSE_Object = new GameObject("SwitchLose");
+            bridge = Target<EletrickProjectileBridge>("Bridge", new Vector3(-0.2f, 0.03f, 0));
+            bridge.InitialRotation = Quaternion.identity;
+            bridge.FallenRotation = Quaternion.Euler(90, 0, 0);
+            bridge.RotationCurve = Linear;
+            bridge.AnimationDuration = 0.5f;
+            bridge.LayerFallenAnim = "Default";
+            bin = Target<InteractableStaticProp>("TrashBin", new Vector3(0, 0.03f, 0.2f));
+            bin.animator = bin.gameObject.AddComponent<Animator>();
+            bin.visuals = new[] { new GameObject("BinMesh") { layer = PersistentScene.ConductiveLayer } };
+            bin.visuals[0].AddComponent<MeshRenderer>();
+            bin.MaxEnergy = 2;
+            town.EnergySpawner = EnergySpawner();
+            puzzle = new GameObject("Puzzle").AddComponent<InteractablePuzzleGroup>();
+            puzzle.ITC_Elements = new System.Collections.Generic.List<InteractableElement>
+            {
+                Target<InteractableElement>("Fuse1", new Vector3(0.15f, 0.03f, -0.15f)),
+                Target<InteractableElement>("Fuse2", new Vector3(-0.15f, 0.03f, -0.15f)),
+            };
+            puzzle.dialogTriggerTargetWIN = puzzle.gameObject.AddComponent<DialogueSystemTrigger>();
+            puzzle.dialogTriggerTargetWIN.luaCode = "Variable['FusesOn'] = true";
+            puzzle.dialogTriggerTargetLOOSE = puzzle.gameObject.AddComponent<DialogueSystemTrigger>();
+            var dishTarget = Target<EletrickTarget>("Dish", new Vector3(0, 0.03f, -0.2f));
+            dish = dishTarget.gameObject.AddComponent<SatelliteDishRotator>();
+            dish.trigger = dishTarget.GetComponent<Collider>();
+            dish.VIZ_ball = dish.VIZ_ball2 = dish.gameObject.AddComponent<MeshRenderer>();
+            dish.answer = 0.9f;
+            dish._answerRange = 0.01f;
+            dish.SFX_Wrong = "dish_wrong";
+            dishTarget.OnShocked.AddListener(dish.OnShocked);
+            var bellTarget = Target<EletrickTarget>("Bell", new Vector3(0.14f, 0.03f, 0.14f));
+            bell = bellTarget.gameObject.AddComponent<AnimatorReaction>();
+            bell.animator = bellTarget.gameObject.AddComponent<Animator>();
+            bell.BoolValue = "Ring";
+            bell.LinkedVariable = "BellRung";
+            bellTarget.OnShocked.AddListener(bell.OnUse);
+        });
+        Engine.RunFor(1f);
+        dish.Initialize();
+        Engine.RunFor(0.2f);
+        var energy = global.ENERGY;
+
+        Engine.SetMouseButton(0, true);
+        Engine.RunFor(0.05f);
+        Engine.SetMouseButton(0, false);
+        Engine.RunFor(1f);
+
+        Assert.True(Rig(player).GetBool("Shock"));
+        Assert.True(lever.isON && lever.WIN_Object.activeSelf && !lever.LOOSE_Object.activeSelf);
+        Assert.InRange(Quaternion.Angle(bridge.transform.rotation, bridge.FallenRotation), 0f, 5f);
+        Assert.Equal("Untagged", bridge.tag);
+        Assert.Equal(energy + 1, global.ENERGY);
+        Assert.Equal(0, bin.visuals[0].layer);
+        Assert.True(DialogueLua.GetVariable("FusesOn").asBool);
+        Assert.False(dish.isRotating);
+        Assert.Contains("dish_wrong", MasterAudio.PlayedSounds);
+        Assert.True(bell.animator.GetBool("Ring"));
+        Assert.True(DialogueLua.GetVariable("BellRung").asBool);
+
+        Engine.SetMouseButton(0, true);
+        Engine.RunFor(0.05f);
+        Engine.SetMouseButton(0, false);
+        Engine.RunFor(1f);
+        Assert.False(lever.isON);
+        Assert.Equal(energy + 1, global.ENERGY);
+        Assert.True(dish.isRotating);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void Shock_HeldOnASwitchInItsCooldownSwitchesItOnce()
+    {
+        EletrickProjectileSwitch lever = null;
+        EnterTown(() =>
+        {
+            lever = Target<EletrickProjectileSwitch>("Switch", new Vector3(0.2f, 0.03f, 0));
+            lever.isON = false;
+            lever.DoOnce = false;
+            lever.cooldown = 1f;
+        });
+        int switched = 0;
+        lever.OnSwitched += on => switched++;
+        Engine.SetMouseButton(0, true);
+        Engine.RunFor(0.5f);
+        Engine.SetMouseButton(0, false);
+        Engine.RunFor(0.1f);
+        Assert.Equal(1, switched);
+        Assert.True(lever.isON);
+    }
 }
