@@ -128,6 +128,7 @@ public static class PersistentScene
         p.MouseSkinnedMesh = Node("Body", rig).gameObject.AddComponent<SkinnedMeshRenderer>();
         p.Mat_Body = new[] { new Material((Shader)null), new Material((Shader)null) };
         p.Mat_Pwr_Body = new[] { new Material((Shader)null), new Material((Shader)null) };
+        p.Mat_Fur = new Material((Shader)null); p.Mat_Pwr_Fur = new Material((Shader)null);
         p.MouseSkinnedMesh.sharedMaterials = new[] { p.Mat_Body[0], p.Mat_Body[1] };
         anim.Lila_Body = p.MouseSkinnedMesh;
     }

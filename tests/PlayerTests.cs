@@ -327,4 +327,40 @@ public class PlayerTests : EngineTest
         Assert.Equal(1, switched);
         Assert.True(lever.isON);
     }
+
+    static void Press(KeyCode key) => Hold(key, 0.05f);
+
+    [Fact]
+    public void J12_ElectricMode_SprintsThroughElectricWallsAutoShocksThenCoolsDown()
+    {
+        InteractableStaticProp bin = null;
+        EnterTown(() =>
+        {
+            Box("ElectricWall", new Vector3(0, 0.15f, 0.3f), new Vector3(1, 0.3f, 0.05f), PersistentScene.ElectricWallLayer);
+            bin = Target<InteractableStaticProp>("TrashBin", new Vector3(0.5f, 0.03f, 1f));
+            bin.animator = bin.gameObject.AddComponent<Animator>();
+            town.EnergySpawner = EnergySpawner();
+        });
+        global.upg_sprint.purchased = true;
+        var energy = global.ENERGY;
+        Engine.SetKey(KeyCode.W, true);
+        Engine.RunFor(0.5f);
+        Assert.InRange(player.transform.position.z, 0.24f, 0.25f);
+
+        Press(KeyCode.LeftControl);
+        Assert.True(player.ElectrickMode);
+        Engine.RunFor(0.5f);
+        Engine.SetKey(KeyCode.W, false);
+        Assert.InRange(player.transform.position.z, 1f, 1.15f);
+        Assert.True(Engine.RunUntil(() => global.ENERGY > energy, 3f));
+        Assert.True(Engine.RunUntil(() => !player.ElectrickMode, 3.5f));
+        Assert.InRange(Time.time, 4.5f, 5.5f);
+
+        Press(KeyCode.LeftControl);
+        Assert.False(player.ElectrickMode);
+        Engine.RunFor(2.5f);
+        Press(KeyCode.LeftControl);
+        Assert.True(player.ElectrickMode);
+        Assert.Empty(Engine.Exceptions);
+    }
 }
