@@ -320,12 +320,11 @@ public class WireAnchor : EletrickTarget
             isWaitingToExit = false;
             WireBoxAnimator.enabled = true;
 
-            // UnlockWire clears IsLocked, and UnlockVFX only plays while IsLocked is set, so this
-            // order makes UnlockVFX do nothing here.
+            // UnlockVFX only plays while IsLocked is set, so it runs before UnlockWire clears it.
             if (IsLocked)
             {
-                UnlockWire();
                 UnlockVFX();
+                UnlockWire();
             }
 
             player.ExitWireSequenceEnd();

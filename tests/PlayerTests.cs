@@ -363,4 +363,105 @@ public class PlayerTests : EngineTest
         Assert.True(player.ElectrickMode);
         Assert.Empty(Engine.Exceptions);
     }
+
+    // A wire as its scene holds it: a spline with an anchor box at each end (children of the spline, which pairs
+    // them), each with its box animator and exit point beside it. The far end starts locked.
+    static (WireAnchor near, WireAnchor far) Wire(Vector3 from, Vector3 to)
+    {
+        var wire = new GameObject("Wire").AddComponent<Dreamteck.Splines.SplineComputer>();
+        wire.SetPoints(new[] { new Dreamteck.Splines.SplinePoint(from, Vector3.up), new Dreamteck.Splines.SplinePoint(to, Vector3.up) });
+        WireAnchor End(string name, Vector3 at, WireAnchor.WireAnchorMode mode)
+        {
+            var box = Box(name, at, Vector3.one * 0.1f, PersistentScene.InteractableLayer);
+            box.transform.SetParent(wire.transform, true);
+            box.tag = "Anchor";
+            box.GetComponent<Collider>().isTrigger = true;
+            var anchor = box.AddComponent<WireAnchor>();
+            anchor.Position = mode;
+            anchor.WireBoxAnimator = box.AddComponent<Animator>();
+            anchor.VFXPos = box.transform;
+            anchor.ExitPosition = new GameObject(name + "Exit").transform;
+            anchor.ExitPosition.position = new Vector3(at.x, 0, at.z - 0.15f);
+            anchor.travelSpeed = 2f;
+            return anchor;
+        }
+        var near = End("WireBoxA", from, WireAnchor.WireAnchorMode.Beginning);
+        var far = End("WireBoxB", to, WireAnchor.WireAnchorMode.End);
+        far.IsLocked = true;
+        far.FxUnlock = new GameObject("FX_Unlock");
+        far.FxUnlock.SetActive(false);
+        return (near, far);
+    }
+
+    static bool Playing(Animator animator, string state) => animator.GetCurrentAnimatorStateInfo(0).IsName(state);
+
+    [Fact]
+    public void J13_WireTravel_RidesToTheOtherEndUnlocksItCountsAndSaves()
+    {
+        WireAnchor near = null, far = null;
+        EnterTown(() => (near, far) = Wire(new Vector3(0, 0.05f, 0.2f), new Vector3(1f, 0.05f, 0.2f)));
+        Hold(KeyCode.W, 0.2f);
+        Engine.RunFor(0.1f);
+        Assert.Same(near, player.TargetWireAnchor);
+        Assert.True(global.UIMANAGER.gameView.TravelButton.activeSelf);
+
+        Engine.SetMouseButton(0, true);
+        Engine.RunFor(0.05f);
+        Engine.SetMouseButton(0, false);
+        Assert.True(Engine.RunUntil(() => Playing(near.WireBoxAnimator, "Enter"), 1f));
+        near.AnimEnterEnd();
+        Assert.Equal(MousePlayerController.PlayerState.inWire, player.currentPlayerState);
+        Assert.True(Engine.RunUntil(() => Playing(far.WireBoxAnimator, "Exit"), 1f));
+        Assert.InRange(Time.time, 0.85f, 1.2f);
+        far.AnimExitEnd();
+        Engine.RunFor(0.1f);
+
+        Assert.Equal(MousePlayerController.PlayerState.Normal, player.currentPlayerState);
+        Assert.Equal(far.ExitPosition.position, player.transform.position);
+        Assert.False(near.IsLocked || far.IsLocked);
+        Assert.Equal(1, global.ACHIEVEMENTS.current_stat_wireboxes);
+        Assert.True(PixelCrushers.SaveSystem.HasSavedGameInSlot(global.currentSaveSlot));
+        Assert.Contains(Engine.AllGameObjects, g => g.name.StartsWith("FX_Unlock (") && g.activeSelf);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void WireTravel_ALockedEndRefusesEntryAndARepeatTripCountsOnce()
+    {
+        WireAnchor near = null, far = null;
+        EnterTown(() => (near, far) = Wire(new Vector3(1f, 0.05f, 0.2f), new Vector3(0, 0.05f, 0.2f)));
+        global.AlertTable.SetFieldTextForLanguage("alert.lockside", 0, "Locked from this side");
+        Hold(KeyCode.W, 0.2f);
+        Assert.Same(far, player.TargetWireAnchor);
+        Engine.SetMouseButton(0, true);
+        Engine.RunFor(0.05f);
+        Engine.SetMouseButton(0, false);
+        Engine.RunFor(0.5f);
+        Assert.Equal("Locked from this side", DialogueManager.lastAlert);
+        Assert.Equal(MousePlayerController.PlayerState.Normal, player.currentPlayerState);
+        Assert.False(player.OVERRIDEMOVEMENT);
+
+        Hold(KeyCode.D, 1f);
+        Assert.Same(near, player.TargetWireAnchor);
+        Ride(near, far);
+        Assert.False(far.IsLocked);
+        Hold(KeyCode.W, 0.15f);
+        Ride(far, near);
+        Assert.Equal(near.ExitPosition.position, player.transform.position);
+        Assert.Equal(1, global.ACHIEVEMENTS.current_stat_wireboxes);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // Shocks at the anchor the player stands in and rides to the other end, the boxes' clips ending as they play.
+    static void Ride(WireAnchor from, WireAnchor to)
+    {
+        Engine.SetMouseButton(0, true);
+        Engine.RunFor(0.05f);
+        Engine.SetMouseButton(0, false);
+        Assert.True(Engine.RunUntil(() => Playing(from.WireBoxAnimator, "Enter"), 1f));
+        from.AnimEnterEnd();
+        Assert.True(Engine.RunUntil(() => Playing(to.WireBoxAnimator, "Exit"), 2f));
+        to.AnimExitEnd();
+        Engine.RunFor(0.2f);
+    }
 }
