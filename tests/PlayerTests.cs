@@ -464,4 +464,80 @@ public class PlayerTests : EngineTest
         to.AnimExitEnd();
         Engine.RunFor(0.2f);
     }
+
+    static void Shock()
+    {
+        Engine.SetMouseButton(0, true);
+        Engine.RunFor(0.05f);
+        Engine.SetMouseButton(0, false);
+        Engine.RunFor(0.5f);
+    }
+
+    [Fact]
+    public void J14_PushableBlocks_MovesBetweenWaypointsLocksAtADeadEndAndSaves()
+    {
+        InteractablePushable block = null;
+        PushableWaypoint[] points = null;
+        EnterTown(() =>
+        {
+            block = new GameObject("Pushable").AddComponent<InteractablePushable>();
+            points = new[] { 0.4f, 0.8f, 1.2f }.Select((z, i) =>
+            {
+                var w = new GameObject("Waypoint" + i).AddComponent<PushableWaypoint>();
+                w.transform.SetParent(block.transform, false);
+                w.transform.position = new Vector3(0, 0, z);
+                return w;
+            }).ToArray();
+            points[0].topTarget = points[1];
+            points[2].DeadEnd = true;
+            block.waypoints = points;
+            block._currentWaypoint = points[0];
+            block.speed = 20f;
+            block.Visual = Box("Crate", new Vector3(0, 0, 0.4f), new Vector3(0.2f, 0.3f, 0.2f)).transform;
+            block.Visual.GetComponent<BoxCollider>().center = new Vector3(0, 0.15f, 0);
+            CollisionEventsListener Side(string name, Vector3 offset, Vector3 size)
+            {
+                var side = Box(name, block.Visual.position + offset, size);
+                side.transform.SetParent(block.Visual, true);
+                side.GetComponent<Collider>().isTrigger = true;
+                side.AddComponent<Rigidbody>().isKinematic = true;
+                return side.AddComponent<CollisionEventsListener>();
+            }
+            block.bottom = Side("Bottom", new Vector3(0, 0.05f, -0.15f), new Vector3(0.2f, 0.1f, 0.1f));
+            block.top = Side("Top", new Vector3(0, 0.05f, 0.15f), new Vector3(0.2f, 0.1f, 0.1f));
+            block.left = Side("Left", new Vector3(-0.15f, 0.05f, 0), new Vector3(0.1f, 0.1f, 0.2f));
+            block.right = Side("Right", new Vector3(0.15f, 0.05f, 0), new Vector3(0.1f, 0.1f, 0.2f));
+            var saver = block.gameObject.AddComponent<PixelCrushers.ITCPushableSaver>();
+            saver.key = "Pushable_South1";
+            saver.pushable = block;
+            var lever = Target<EletrickProjectileSwitch>("Lever", new Vector3(0.45f, 0.03f, 0.67f));
+            lever.isON = false;
+            var rewire = lever.gameObject.AddComponent<PushableWaypointModifier>();
+            rewire.linkedSwitch = lever;
+            rewire.waypoints = new[] { new TargetWaypoint { waypoint = points[1], direction = waypointDirection.top, ON_waypoint = points[2] } };
+        });
+        Hold(KeyCode.W, 0.4f);
+        Shock();
+        Assert.Equal(new Vector3(0, 0, 0.8f), block.Visual.position);
+
+        Hold(KeyCode.W, 0.5f);
+        Shock();
+        Assert.Equal(new Vector3(0, 0, 0.8f), block.Visual.position);
+        Hold(KeyCode.D, 0.25f);
+        Shock();
+        Assert.Same(points[2], points[1].topTarget);
+        Hold(KeyCode.A, 0.25f);
+        Shock();
+        Assert.Equal(new Vector3(0, 0, 1.2f), block.Visual.position);
+        Assert.True(block.Locked);
+
+        Hold(KeyCode.W, 0.5f);
+        Shock();
+        Assert.Equal(new Vector3(0, 0, 1.2f), block.Visual.position);
+        var saved = PixelCrushers.SaveSystem.storer.RetrieveSavedGameData(global.currentSaveSlot).GetData("Pushable_South1");
+        var data = PixelCrushers.SaveSystem.Deserialize<PixelCrushers.ITCPushableSaver.PushableData>(saved);
+        Assert.True(data.locked);
+        Assert.Equal(2, data.currentWaypoint);
+        Assert.Empty(Engine.Exceptions);
+    }
 }
