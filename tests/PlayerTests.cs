@@ -540,4 +540,90 @@ public class PlayerTests : EngineTest
         Assert.Equal(2, data.currentWaypoint);
         Assert.Empty(Engine.Exceptions);
     }
+
+    // Walks forward to the ledge ahead and climbs it: Interact at the prompt, the climb clip ending as it plays.
+    void ClimbLedgeAhead()
+    {
+        Engine.SetKey(KeyCode.W, true);
+        Assert.True(Engine.RunUntil(() => player.isLedgeFound, 2f));
+        Engine.SetKey(KeyCode.W, false);
+        Press(KeyCode.Space);
+        Assert.True(Engine.RunUntil(() => Rig(player).GetCurrentAnimatorStateInfo(0).IsName("AutoClimbEnd"), 2f));
+        player.animControllerTEMP.OnAutoClimbEnd();
+        Engine.RunFor(0.2f);
+    }
+
+    static GameObject Zone(string name, Vector3 at, Vector3 size)
+    {
+        var zone = Box(name, at, size);
+        zone.GetComponent<Collider>().isTrigger = true;
+        return zone;
+    }
+
+    // The persistent music manager's zone playlists, as the MasterAudio prefab and the manager hold them.
+    static MusicManager Music()
+    {
+        var music = PersistentScene.Get<MusicManager>();
+        foreach (var (field, songs) in new[] { ("playlist_SOUTH_INTRO", "SouthIntro"), ("playlist_SOUTH_LOOP", "SouthGround,SouthRoof"),
+            ("playlist_EAST_INTRO", "EastIntro"), ("playlist_EAST_LOOP", "EastGround,EastRoof,EastComplete") })
+        {
+            typeof(MusicManager).GetField(field).SetValue(music, field);
+            var list = new MasterAudio.Playlist { playlistName = field };
+            list.MusicSettings.AddRange(songs.Split(',').Select(n => new MusicSetting { songName = n }));
+            MasterAudio.MusicPlaylists.Add(list);
+        }
+        (music.clip_SOUTH_ground, music.clip_SOUTH_roof) = ("SouthGround", "SouthRoof");
+        (music.clip_EAST_ground, music.clip_EAST_roof, music.clip_EAST_complete) = ("EastGround", "EastRoof", "EastComplete");
+        return music;
+    }
+
+    static string Playing(MusicManager music) => PlaylistController.Instances.First(c => c.PlaylistName?.StartsWith("playlist_") == true).CurrentSong?.songName;
+
+    [Fact]
+    public void J15_Zones_RegistersTheTownShowsItsTitleSetsCheckpointsAndPlaysItsMusic()
+    {
+        MusicManager music = null;
+        CanvasGroup title = null;
+        DialogueLua.SetVariable("StoryFlag", 3);
+        EnterTown(() =>
+        {
+            music = Music();
+            title = town.zoneEnterCanvas;
+            town.musicYTreshold = 0.1f;
+            Zone("Checkpoint_fountain", new Vector3(0, 0.05f, 0.15f), new Vector3(0.3f, 0.1f, 0.05f)).AddComponent<TriggerCheckpoint>();
+            Box("Ledge", new Vector3(0, 0.075f, 0.4f), new Vector3(0.4f, 0.15f, 0.2f));
+            var exit = Zone("ZoneExit", new Vector3(0, 0.05f, 0.9f), new Vector3(0.4f, 0.1f, 0.1f)).AddComponent<DialogueSystemTrigger>();
+            exit.trigger = DialogueSystemTriggerEvent.OnTriggerEnter;
+            exit.condition.acceptedTags = new[] { "Player" };
+            var save = exit.gameObject.AddComponent<SaveLastCheckpoint>();
+            save.checkpoint = "Checkpoint_southExit";
+            exit.onExecute.AddListener(save.OnExitNeighboorHood);
+        });
+        Assert.Same(town, global._neighborhoodManager);
+        Assert.Equal(TownZone.South, global.CurrentZone);
+        Assert.Equal("Checkpoint_south", global.lastCheckpoint);
+        Assert.Equal("SouthIntro", Playing(music));
+        Engine.RunFor(2f);
+        Assert.True(title.gameObject.activeSelf && title.alpha > 0.9f);
+        Engine.RunFor(2.5f);
+        Assert.False(title.gameObject.activeSelf);
+        Assert.True(player.neighbIntroDone);
+
+        PlaylistController.Instances.First(c => c.CurrentSong != null).EndCurrentSong();
+        Assert.Equal("SouthGround", Playing(music));
+        ClimbLedgeAhead();
+        Assert.Equal("Checkpoint_fountain", global.lastCheckpoint);
+        Engine.RunFor(0.3f);
+        Assert.Equal("SouthRoof", Playing(music));
+        Engine.SetKey(KeyCode.W, true);
+        Assert.True(Engine.RunUntil(() => player.isBetweenNeibghs, 2f));
+        Engine.SetKey(KeyCode.W, false);
+        Assert.Equal("SouthGround", Playing(music));
+        Assert.Equal("Checkpoint_southExit", global.lastCheckpoint);
+        Assert.True(PixelCrushers.SaveSystem.HasSavedGameInSlot(global.currentSaveSlot));
+        Engine.RunFor(1.6f);
+        Assert.True(PlaylistController.Instances.First(c => c.PlaylistName == "playlist_SOUTH_LOOP").IsPaused);
+        Assert.True(player.OVERRIDEMOVEMENT);
+        Assert.Empty(Engine.Exceptions);
+    }
 }
