@@ -86,7 +86,7 @@ public class NeighborhoodManager : MonoBehaviour
         }
         else
         {
-            fadeRoot.gameObject.SetActive(fadeRoot);
+            fadeRoot.gameObject.SetActive(false);
         }
 
     }

@@ -626,4 +626,17 @@ public class PlayerTests : EngineTest
         Assert.True(player.OVERRIDEMOVEMENT);
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void Zones_ATownWithoutFadeOrRevealShowsNoOverlayNorTitleAndKeepsTheCheckpoint()
+    {
+        CanvasGroup title = null;
+        EnterTown(() => { town.doFade = false; title = town.zoneEnterCanvas; global.lastCheckpoint = "Checkpoint_east"; }, revealed: false);
+        Engine.RunFor(1f);
+        Assert.False(town.fadeRoot.activeSelf);
+        Assert.False(title.gameObject.activeSelf);
+        Assert.False(player.neighbIntroDone);
+        Assert.Equal("Checkpoint_east", global.lastCheckpoint);
+        Assert.Empty(Engine.Exceptions);
+    }
 }
