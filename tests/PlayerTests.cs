@@ -14,25 +14,24 @@ public class PlayerTests : EngineTest
     PlayerGlobalData global;
     NeighborhoodManager town;
 
-    // A town (GYM_SOUTH) as its scene holds it: a floor, the neighborhood manager with its checkpoint, fade and
+    // A town (GYM_SOUTH unless said) as its scene holds it: a floor, the neighborhood manager with its checkpoint, fade and
     // zone-title canvas, and the caller's content. It is loaded additively as the game loads towns, and the
     // transition's enter-scene event (loadEnterSceneEND) ends the load.
-    void EnterTown(Action content = null, bool revealed = true)
+    void EnterTown(Action content = null, bool revealed = true, string scene = "GYM_SOUTH", TownZone zone = TownZone.South)
     {
         PersistentScene.Build();
         player = PersistentScene.Get<MousePlayerController>();
         global = PersistentScene.Global;
-        DialogueLua.SetVariable("South.Revealed", revealed);
+        DialogueLua.SetVariable(zone + ".Revealed", revealed);
         foreach (var key in new[] { "climb", "fall", "release" })
             global.UIMANAGER.gameView.textTable_Usable.SetFieldTextForLanguage(key, 0, key);
-        Engine.SetSceneBuilder("GYM_SOUTH", () =>
+        Engine.SetSceneBuilder(scene, () =>
         {
             Box("Floor", new Vector3(0, -0.5f, 0), new Vector3(4, 1, 4));
-            var root = new GameObject("SOUTH");
-            town = root.AddComponent<NeighborhoodManager>();
-            town.zone = TownZone.South;
-            town.zoneRevealvar = "South.Revealed";
-            town.Checkpoint_default = new GameObject("Checkpoint_south").transform;
+            town = new GameObject(zone.ToString()).AddComponent<NeighborhoodManager>();
+            town.zone = zone;
+            town.zoneRevealvar = zone + ".Revealed";
+            town.Checkpoint_default = new GameObject("Checkpoint_" + zone.ToString().ToLower()).transform;
             town.Checkpoint_default.position = new Vector3(1, 0, 1);
             town.fadeRoot = new GameObject("Fade");
             town.fadeGroup = town.fadeRoot.AddComponent<CanvasGroup>();
@@ -43,7 +42,7 @@ public class PlayerTests : EngineTest
             town.particles = town.TrackVisualPrefab.AddComponent<ParticleSystem>();
             content?.Invoke();
         });
-        SceneManager.LoadScene("GYM_SOUTH", LoadSceneMode.Additive);
+        SceneManager.LoadScene(scene, LoadSceneMode.Additive);
         Engine.Step();
         global.loadEnterSceneEND();
         Engine.RunFor(0.2f);
@@ -637,6 +636,26 @@ public class PlayerTests : EngineTest
         Assert.False(title.gameObject.activeSelf);
         Assert.False(player.neighbIntroDone);
         Assert.Equal("Checkpoint_east", global.lastCheckpoint);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void Music_PastEastsKidiveIntroTheCompletionTrackPlaysOnRoofsToo()
+    {
+        MusicManager music = null;
+        DialogueLua.SetVariable("StoryFlag", 5);
+        EnterTown(() =>
+        {
+            music = Music();
+            town.musicYTreshold = 0.1f;
+            Box("Ledge", new Vector3(0, 0.075f, 0.4f), new Vector3(0.4f, 0.15f, 0.2f));
+        }, scene: "GYM_EAST", zone: TownZone.East);
+        Assert.Equal("EastIntro", Playing(music));
+        PlaylistController.Instances.First(c => c.CurrentSong != null).EndCurrentSong();
+        Assert.Equal("EastComplete", Playing(music));
+        ClimbLedgeAhead();
+        Engine.RunFor(0.3f);
+        Assert.Equal("EastComplete", Playing(music));
         Assert.Empty(Engine.Exceptions);
     }
 }
