@@ -658,4 +658,29 @@ public class PlayerTests : EngineTest
         Assert.Equal("EastComplete", Playing(music));
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void Traversal_WalkingOffAHighEdgeHangsFromItThenClimbsBack()
+    {
+        EnterTown(() =>
+        {
+            Box("Roof", new Vector3(0, 0.25f, 0), new Vector3(0.6f, 0.5f, 0.6f));
+            player.transform.position = new Vector3(0, 0.5f, 0);
+        });
+        Engine.SetKey(KeyCode.W, true);
+        Assert.True(Engine.RunUntil(() => player.currentPlayerState == MousePlayerController.PlayerState.hanging, 1f));
+        Engine.SetKey(KeyCode.W, false);
+        Engine.RunFor(0.6f);
+        Assert.Equal(0.5f, player.transform.position.y, 3);
+        Assert.InRange(player.transform.position.z, 0.3f, 0.32f);
+        Assert.True(global.UIMANAGER.gameView.SecondInteractButton.activeSelf);
+        Press(KeyCode.Space);
+        Assert.True(Playing(Rig(player), "FallCatchClimb"));
+        player.animControllerTEMP.OnAutoClimbEnd();
+        Engine.RunFor(0.3f);
+        Assert.Equal(MousePlayerController.PlayerState.Normal, player.currentPlayerState);
+        Assert.Equal(0.5f, player.transform.position.y, 3);
+        Assert.InRange(player.transform.position.z, 0.2f, 0.3f);
+        Assert.Empty(Engine.Exceptions);
+    }
 }

@@ -240,12 +240,13 @@ namespace UnityEngine
             => First(Cast(origin, direction, radius, Vector3.zero, maxDistance, layerMask, queryTriggerInteraction), out hitInfo);
         public static int SphereCastNonAlloc(Vector3 origin, float radius, Vector3 direction, RaycastHit[] results, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
             => Fill(Cast(origin, direction, radius, Vector3.zero, maxDistance, layerMask, queryTriggerInteraction), results);
-        // A capsule is swept as its enclosing box.
+        // A capsule is swept as spheres along its segment; the first hit of any of them is the capsule's.
         public static bool CapsuleCast(Vector3 point1, Vector3 point2, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
-            var h = point2 - point1;
-            var e = new Vector3(Math.Abs(h.x), Math.Abs(h.y), Math.Abs(h.z)) * 0.5f + Vector3.one * radius;
-            return First(Cast((point1 + point2) * 0.5f, direction, 0f, e, maxDistance, layerMask, queryTriggerInteraction), out hitInfo);
+            var hits = new List<RaycastHit>();
+            for (int i = 0; i <= 4; i++) hits.AddRange(Cast(Vector3.Lerp(point1, point2, i / 4f), direction, radius, Vector3.zero, maxDistance, layerMask, queryTriggerInteraction));
+            hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+            return First(hits, out hitInfo);
         }
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
             => Candidates(layerMask, queryTriggerInteraction).Where(c => SphereTouches(c, position, radius)).ToArray();
@@ -303,7 +304,10 @@ namespace UnityEngine
             var bounds = c.bounds;
             var grown = new Bounds(bounds.center, (bounds.extents + box + Vector3.one * radius) * 2f);
             if (!RayBox(origin, dir, grown, out t, out normal) || t < 0f || t > maxDistance) return false;
-            hit = new RaycastHit { point = bounds.ClosestPoint(origin + dir * t), normal = normal, distance = t, collider = c };
+            var touched = bounds.ClosestPoint(origin + dir * t);
+            // A sphere meets a box's edge with its round side: the normal points from the touched point to its centre.
+            if (radius > 0f && box == Vector3.zero && (origin + dir * t - touched).sqrMagnitude > 1e-12f) normal = (origin + dir * t - touched).normalized;
+            hit = new RaycastHit { point = touched, normal = normal, distance = t, collider = c };
             return true;
         }
 
