@@ -79,7 +79,7 @@ public static class PersistentScene
         p.ShockMeleeRadius = 0.3f; p.ShockablePropsLayers = (1 << InteractableLayer) | (1 << ConductiveLayer);
         p.AutoClimbLedgeLayer = 1 | (1 << ElectricWallLayer); p.ClimbingLayer = 1; p.FallDetectionLayers = 1;
         p.maxGrabHeight = 0.25f; p.minGrabHeight = 0.06f; p.AutoClimbWallMaxDistance = 0.1f; p.horizontalDistanceCheck = 0.1f;
-        p.WallClimbDetection = 0.08f; p.VineClimbStartOffset = 0.04f;
+        p.WallClimbDetection = 0.08f; p.VineClimbStartOffset = 0.04f; p.VineClimbOffsetY = 0.05f;
         p.finalClimbPosOffset = new Vector3(0, 0, -0.05f); p.AnimClimbOffset = new Vector3(0, 0.01f, -0.05f);
         p.FallCatchClimbOffset = new Vector3(0, 0.01f, -0.05f); p.FallCatchHeight = 0.3f;
         p.fallHeight = 1f; p.smallFallHeight = 0.2f; p.KibblinFollowingVar = "KibblinFollowing";

@@ -683,4 +683,40 @@ public class PlayerTests : EngineTest
         Assert.InRange(player.transform.position.z, 0.2f, 0.3f);
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void Traversal_ATrellisIsClimbedToItsTopAndLeftOverIt()
+    {
+        EnterTown(() =>
+        {
+            var wall = Box("TrellisWall", new Vector3(0, 0.2f, 0.5f), new Vector3(0.6f, 0.4f, 0.4f));
+            wall.tag = "Treillis";
+            var trellis = wall.AddComponent<Trellis>();
+            foreach (var (axis, local) in new[] { ("Normal", "backward"), ("Right", "right"), ("Up", "up") })
+            {
+                var f = typeof(Trellis).GetField("targetAxis" + axis, BindingFlags.Instance | BindingFlags.NonPublic);
+                f.SetValue(trellis, Enum.Parse(f.FieldType, local));
+            }
+            Zone("TrellisTop", new Vector3(0, 0.4f, 0.29f), new Vector3(0.6f, 0.04f, 0.04f)).tag = "TreillisExit";
+        });
+        Engine.SetKey(KeyCode.W, true);
+        Assert.True(Engine.RunUntil(() => player.WallClimbFound, 1f));
+        Engine.SetKey(KeyCode.W, false);
+        Assert.True(global.UIMANAGER.gameView.InteractButton.activeSelf);
+        Press(KeyCode.Space);
+        Assert.True(Playing(Rig(player), "ClimbVineStart"));
+        player.animControllerTEMP.OnClimbVineReached();
+        Assert.True(player.isClimbing);
+        Engine.SetKey(KeyCode.W, true);
+        Engine.RunFor(1f);
+        Assert.InRange(player.transform.position.y, 0.15f, 0.3f);
+        Assert.True(Engine.RunUntil(() => Playing(Rig(player), "AutoClimbEnd"), 2f));
+        Engine.SetKey(KeyCode.W, false);
+        player.animControllerTEMP.OnAutoClimbEnd();
+        Engine.RunFor(0.3f);
+        Assert.False(player.isClimbing);
+        Assert.Equal(0.4f, player.transform.position.y, 3);
+        Assert.InRange(player.transform.position.z, 0.3f, 0.4f);
+        Assert.Empty(Engine.Exceptions);
+    }
 }
