@@ -81,8 +81,10 @@ public static class PersistentScene
         p.maxGrabHeight = 0.25f; p.minGrabHeight = 0.06f; p.AutoClimbWallMaxDistance = 0.1f; p.horizontalDistanceCheck = 0.1f;
         p.WallClimbDetection = 0.08f; p.VineClimbStartOffset = 0.04f; p.VineClimbOffsetY = 0.05f;
         p.finalClimbPosOffset = new Vector3(0, 0, -0.05f); p.AnimClimbOffset = new Vector3(0, 0.01f, -0.05f);
-        p.FallCatchClimbOffset = new Vector3(0, 0.01f, -0.05f); p.FallCatchHeight = 0.3f;
+        p.FallCatchClimbOffset = new Vector3(0, 0.01f, -0.05f); p.FallCatchHeight = 0.3f; p.qj_animOffset = new Vector3(0, 0, 0.06f);
         p.fallHeight = 1f; p.smallFallHeight = 0.2f; p.KibblinFollowingVar = "KibblinFollowing";
+        foreach (var f in typeof(MousePlayerController).GetFields().Where(f => f.FieldType == typeof(AnimationCurve)))
+            f.SetValue(p, AnimationCurve.Linear(0, 0, 1, 1));
         p.modelRoot = Node("Model", player.transform);
         p._VelocityTurner = p.modelRoot.gameObject.AddComponent<TurnTowardControllerVelocity>();
         p.ForwardHelper = Node("ForwardHelper", player.transform).gameObject.AddComponent<TurnTowardControllerVelocity>();

@@ -131,7 +131,7 @@ public class PlayerTests : EngineTest
     }
 
     [Fact]
-    public void J10_Traversal_ClimbsALedgeUsesTheSewersAndRespawnsAfterAFall()
+    public void J10_Traversal_ClimbsALedgeUsesTheSewersHangsAndRespawnsAfterAFall()
     {
         FlipdoorGround hatch = null;
         GameObject sewerCam = null;
@@ -185,8 +185,11 @@ public class PlayerTests : EngineTest
         Assert.Equal(new Vector3(1.8f, 0, -0.9f), player.transform.position);
 
         Engine.SetKey(KeyCode.D, true);
-        Assert.True(Engine.RunUntil(() => player.transform.position.y < -2.9f, 3f));
+        Assert.True(Engine.RunUntil(() => player.currentPlayerState == MousePlayerController.PlayerState.hanging, 1f));
         Engine.SetKey(KeyCode.D, false);
+        Engine.RunFor(0.6f);
+        Press(KeyCode.LeftShift);
+        Assert.True(Engine.RunUntil(() => player.transform.position.y < -2.9f, 2f));
         Assert.True(Engine.RunUntil(() => !player.isInReplacingSequence, 4f));
         Assert.Equal(new Vector3(1, 0, 1), player.transform.position);
         Assert.Equal("Checkpoint_south", global.lastCheckpoint);
@@ -354,6 +357,9 @@ public class PlayerTests : EngineTest
         Assert.True(Engine.RunUntil(() => global.ENERGY > energy, 3f));
         Assert.True(Engine.RunUntil(() => !player.ElectrickMode, 3.5f));
         Assert.InRange(Time.time, 4.5f, 5.5f);
+        var before = player.transform.position;
+        Hold(KeyCode.S, 0.5f);
+        Assert.InRange((before - player.transform.position).magnitude, 0.45f, 0.55f);
 
         Press(KeyCode.LeftControl);
         Assert.False(player.ElectrickMode);
@@ -717,6 +723,30 @@ public class PlayerTests : EngineTest
         Assert.False(player.isClimbing);
         Assert.Equal(0.4f, player.transform.position.y, 3);
         Assert.InRange(player.transform.position.z, 0.3f, 0.4f);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void Traversal_ALowStepIsHoppedAfterAPushAndAutoClimbNeedsNoButton()
+    {
+        EnterTown(() =>
+        {
+            Box("Step", new Vector3(0, 0.02f, 0.55f), new Vector3(0.4f, 0.04f, 0.5f));
+            Box("Ledge", new Vector3(0, 0.075f, 0.9f), new Vector3(0.4f, 0.15f, 0.2f));
+        });
+        player.AutoClimbMode = true;
+        Engine.SetKey(KeyCode.W, true);
+        Engine.RunFor(0.5f);
+        Assert.Equal(0f, player.transform.position.y, 3);
+        Assert.True(Engine.RunUntil(() => player.isInQuickJumpAnim, 1f));
+        Assert.True(Engine.RunUntil(() => !player.isInQuickJumpAnim, 1f));
+        Engine.RunFor(0.1f);
+        Assert.Equal(0.04f, player.transform.position.y, 3);
+        Assert.True(Engine.RunUntil(() => Playing(Rig(player), "AutoClimbEnd"), 2f));
+        Engine.SetKey(KeyCode.W, false);
+        player.animControllerTEMP.OnAutoClimbEnd();
+        Engine.RunFor(0.3f);
+        Assert.Equal(0.15f, player.transform.position.y, 3);
         Assert.Empty(Engine.Exceptions);
     }
 }
