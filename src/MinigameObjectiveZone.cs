@@ -125,6 +125,9 @@ public class MinigameObjectiveZone : MonoBehaviour
 
             if (currentMiniGame._MinigameObjectiveZone.priority < priority)
             {
+                // As in OnTriggerStay, the replaced zone is marked as not showing, so its Stay shows
+                // its objective again once the player leaves this zone.
+                currentMiniGame._MinigameObjectiveZone.isShowing = false;
                 Show();
             }
         }

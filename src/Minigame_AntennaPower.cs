@@ -230,7 +230,10 @@ public class Minigame_AntennaPower : Minigame
         _SpiritFragment._kibblinAnimationController.Idle();
         this.transform.DOLookAt(this.centerPos.position, 1);
         yield return new WaitForSeconds(1.2f);
+        // PlayerLaunch sends the runner back to the centre and counts a hit; after a miss the count
+        // stays at zero.
         PlayerLaunch();
+        currentHits = 0;
         canRun = true;
     }
     public void OnAntennaReached()

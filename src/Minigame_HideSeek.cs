@@ -568,12 +568,12 @@ public class Minigame_HideSeek : Minigame
     public string RoundVar;
     bool inRoundTwo = false;
     /// <summary>
-    /// Turns the spark object on and zeroes the cooldown so the next tick that runs out shows
+    /// Turns the spark object off and zeroes the cooldown so the next tick that runs out shows
     /// sparks at a new spot.
     /// </summary>
     void HideSparks()
     {
-        VFX_sparks.SetActive(true);
+        VFX_sparks.SetActive(false);
         CurrentsparksCooldown = 0;
     }
     void TryshowSparks()

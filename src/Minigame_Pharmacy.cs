@@ -195,14 +195,14 @@ public class Minigame_Pharmacy : Minigame
         {
             Letters[i].DoOnce = true;
             Letters[i].SwitchON();
-            // Unsubscribes only while the subscriptions exist, and only on the first letter,
-            // because isInit is cleared inside the loop.
+            // Unsubscribes every letter while the subscriptions exist; isInit is cleared after the
+            // loop.
             if (isInit)
             {
                 Letters[i].onShocked -= OnLetterShocked;
-                isInit = false;
             }
         }
+        isInit = false;
     }
 
 }

@@ -226,8 +226,9 @@ public class Minigame_Runner : Minigame
         splineFollower.followSpeed = StartSpeed;
 
 
-        // Subscribed here and removed in both WinMinigame and CancelMinigame, so one run holds one
-        // subscription.
+        // Subscribed here and removed in both WinMinigame and CancelMinigame; a restart starts again
+        // without either, so any earlier subscription is removed first and one run holds one.
+        runnerTarget.onShocked -= OnRunnerShocked;
         runnerTarget.onShocked += OnRunnerShocked;
 
         KicourtTrail.Clear();

@@ -178,6 +178,7 @@ public class UI_NumberResponseMenu : MonoBehaviour
         awaitedResponse = awaited;
 
         index = 0;
+        hasmoved = false;
         selectedNumber = currentSelectors[index];
         selectedNumber.Select();
         // Loops over the length of currentSelectors but indexes defaultSelectors, so it relies on
@@ -223,8 +224,7 @@ public class UI_NumberResponseMenu : MonoBehaviour
     public void ValidateResponse()
     {
         if (canValidate == false) return;
-        // Submit is refused until the player has moved between digits at least once; hasmoved is
-        // never reset here.
+        // Submit is refused until the player has moved between digits at least once since Show.
         if (hasmoved == false) return;
 
         canValidate = false;

@@ -45,6 +45,7 @@ public static class PersistentScene
             player.AddComponent<CapsuleCollider>();
             player.AddComponent<Animator>();
             Add<MousePlayerController>(player);
+            Add<MouseAnimationController>(player);
             Add<PlayerGlobalData>(root);
             Add<GameSettingsSaver>(root);
             Add<DialogueSystemController>(new GameObject("Dialogue Manager"));
@@ -58,8 +59,25 @@ public static class PersistentScene
             global.upgrades = new[] { global.upg_mapEast, global.upg_mapNorth, global.upg_mapWest, global.upg_mapSouth, global.upg_photo, global.upg_stamps,
                 global.upg_radar, global.upg_teleport1, global.upg_teleport2, global.upg_sprint, global.upg_golden, global.upg_clue };
             saverKeys(global);
+            Get<MousePlayerController>().VIZ_Electrik.AddComponent<Dreamteck.Splines.SplineFollower>();   // the wire ride
+            var dial = Get<UI_NumberResponseMenu>();   // the number dial's digits, the player's zone detection trigger
+            dial.defaultSelectors = Digits(dial, 4);
+            dial.priceSelectors = Digits(dial, 3);
+            var zone = Get<MousePlayerController>().zoneDetectionObject;
+            zone.tag = "PlayerZoneCollider";
+            var zoneTrigger = zone.gameObject.AddComponent<SphereCollider>();
+            zoneTrigger.isTrigger = true;
+            zoneTrigger.radius = 0.05f;
         });
     }
+
+    static UI_NumberSelector[] Digits(UI_NumberResponseMenu dial, int n) => Enumerable.Range(0, n).Select(i =>
+    {
+        var s = Child(dial, "Digit" + i, true).AddComponent<UI_NumberSelector>();
+        s.index = i;
+        Wire(s, new Queue<(Component, int)>(), 4);
+        return s;
+    }).ToArray();
 
     static void saverKeys(PlayerGlobalData g)
     {
