@@ -207,9 +207,9 @@ public class Minigame_Fishing : Minigame
 
     public int getRandomIngredientIndex()
     {
-        // The history resets once it holds five indices; with five or fewer ingredient keys the
-        // loop below would never end once all are used.
-        if (usedValues.Count > 4)
+        // The history resets once it holds five indices, or every key when there are fewer, so the
+        // loop below always finds an unused index.
+        if (usedValues.Count > 4 || usedValues.Count >= ingredientVariableNamesKeys.Length)
         {
             usedValues = new List<int>();
         }

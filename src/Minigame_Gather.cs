@@ -37,6 +37,9 @@ public class Minigame_Gather : Minigame
             // subscribed again.
             if (!ElementsToGather[i].GatherObject.hasBeenFound)
             {
+                // A restart starts again without a cancel, so earlier handlers are removed first.
+                ElementsToGather[i].GatherObject.OnGathered -= OnElementGathered;
+                ElementsToGather[i].GatherObject.OnUsed -= OnElementUsed;
                 ElementsToGather[i].GatherObject.OnGathered += OnElementGathered;
                 ElementsToGather[i].GatherObject.OnUsed += OnElementUsed;
 

@@ -35,6 +35,9 @@ public class Minigame_GatherTrashBins : Minigame
         {
             if (!ElementsToGather[i].hasBeenFound)
             {
+                 // A restart starts again without a cancel, so earlier handlers are removed first.
+                 ElementsToGather[i].OnGathered -= OnElementGathered;
+                    ElementsToGather[i].OnUsed -= OnElementUsed;
                  ElementsToGather[i].OnGathered += OnElementGathered;
                     ElementsToGather[i].OnUsed += OnElementUsed;
                     ElementsToGather[i].Show();

@@ -182,6 +182,7 @@ public abstract class MinigameTest : EngineTest
     // ---- the player's part ----
     protected void Use(Usable u)
     {
+        Assert.True(Player.selector.isActiveAndEnabled);
         Player.selector.CurrentUsable = u;
         Player.selector.UseCurrentSelection();
         Engine.Step();
