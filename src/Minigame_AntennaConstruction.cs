@@ -442,6 +442,8 @@ public class Minigame_AntennaConstruction : Minigame
     /// </summary>
     public override void CancelMinigame()
     {
+        // The request and receive sequences stop with the game, so nothing more is asked or spawned.
+        StopAllCoroutines();
         PlayerGlobalData.Instance.PLAYER.ShockMeleeRadius = initPlayerShockRadius;
         _SpiritFragment.usable.enabled = true;
         Kiplanque.usable.enabled = true;
@@ -454,7 +456,8 @@ public class Minigame_AntennaConstruction : Minigame
         ReplaceKids();
         RequestTextBubble.SetActive(false);
         RequestTextBubbleGroup.alpha = 0;
-        DestroyMats();
+        // Between a pick and the next request there are no objects to destroy.
+        if (E_target1 != null) DestroyMats();
     }
 
     public override void Resume()

@@ -325,7 +325,7 @@ public class Minigame_AntennaMaterials : Minigame
 			spawnedDirts.Remove(val);
 			SimplePool.Despawn(val);
 		}
-		SimplePool.Spawn(dirtprefab.gameObject, base.transform.position, global::UnityEngine.Quaternion.identity);
+		spawnedDirts.Add(SimplePool.Spawn(dirtprefab.gameObject, base.transform.position, global::UnityEngine.Quaternion.identity));
 		if (isNearMaterial)
 		{
 			// Integer Random.Range excludes the upper bound, so this picks success line 1, 2 or 3.
@@ -559,6 +559,9 @@ public class Minigame_AntennaMaterials : Minigame
 		// The spirit is placed 0.15 in front of the player, ready for the closing dialogue.
 		vector += ((Component)PlayerGlobalData.Instance.PLAYER.ForwardHelper).transform.forward.normalized * 0.15f;
 		((Component)this).transform.position = vector;
+		// The base win runs once the spirit no longer follows, so it does not detach it again: it
+		// completes the spirit, closes the camera and ends the player's minigame control.
+		base.WinMinigame();
 		PlayerGlobalData.Instance.currentMinigame = null;
 	}
 
@@ -605,8 +608,8 @@ public class Minigame_AntennaMaterials : Minigame
 	{
 		foreach (GameObject spawnedDirt in spawnedDirts)
 		{
-			spawnedDirts.Remove(dirtprefab);
 			SimplePool.Despawn(spawnedDirt);
 		}
+		spawnedDirts.Clear();
 	}
 }

@@ -59,7 +59,7 @@ public class MinigameGatherTests : MinigameTest
         Assert.Equal(3, DialogueLua.GetVariable("FishParts").asInt);
         Assert.All(game.EletrickTargetIngredients, i => Assert.False(i.gameObject.activeSelf));
         Assert.Equal(0.15f, Player.ShockMeleeRadius);
-        Assert.Empty(GameExceptions);
+        NoErrors();
     }
 
     // A request left unanswered for 20 s fails, and so does one shock more than asked.
@@ -77,7 +77,7 @@ public class MinigameGatherTests : MinigameTest
         Assert.Equal("Not that!", game.TMP_RequestText.text);
         Engine.RunFor(2f);
         Assert.Equal(0, game.foundParts);
-        Assert.Empty(GameExceptions);
+        NoErrors();
     }
 
     // Something to find: the player uses it, a camera shows it, it counts as found.
@@ -146,7 +146,7 @@ public class MinigameGatherTests : MinigameTest
         Assert.Equal(SpiritFragment.SpiritState.Completed, game._SpiritFragment._spiritState);
         Assert.True(a.hasBeenFound && b.hasBeenFound);
         Assert.False(Objective.gameObject.activeSelf);
-        Assert.Empty(GameExceptions);
+        NoErrors();
     }
 
     // Restarting from the spirit's dialogue starts the search again; a letter still counts once.
@@ -160,7 +160,7 @@ public class MinigameGatherTests : MinigameTest
         Use(a.GetComponent<Usable>());
         Assert.Equal(1, game.foundObjects);
         Assert.Equal(SpiritFragment.SpiritState.Started, game._SpiritFragment._spiritState);
-        Assert.Empty(GameExceptions);
+        NoErrors();
     }
 
     Minigame_GatherTrashBins TrashBins(out GatherElement bin, out CollisionEventsListener warning)
@@ -219,7 +219,7 @@ public class MinigameGatherTests : MinigameTest
         Assert.True(Engine.RunUntil(() => game._SpiritFragment._spiritState == SpiritFragment.SpiritState.Completed, 5));
         Engine.RunFor(2.5f);
         Assert.All(trash, t => Assert.True(t == null));
-        Assert.Empty(GameExceptions);
+        NoErrors();
     }
 
     [Fact]
@@ -231,6 +231,6 @@ public class MinigameGatherTests : MinigameTest
         Use(bin.GetComponent<Usable>());
         Engine.RunFor(1.1f);
         Assert.Equal(1, DialogueLua.GetVariable("BinCount").asInt);
-        Assert.Empty(GameExceptions);
+        NoErrors();
     }
 }

@@ -39,7 +39,7 @@ public class MinigameShockTests : MinigameTest
         Assert.False(game.collisions.gameObject.activeSelf);
         Assert.True(game.Kicoach._usable.enabled);
         Assert.Equal(1, fails);
-        Assert.Empty(GameExceptions);
+        NoErrors();
     }
 
     [Fact]
@@ -72,7 +72,7 @@ public class MinigameShockTests : MinigameTest
         Assert.False(game.Ball.gameObject.activeSelf);
         Assert.False(game.UI_Electriball.activeSelf);
         Assert.False(game.OtherPlayers[0].gameObject.activeSelf);
-        Assert.Empty(GameExceptions);
+        NoErrors();
     }
 
     EletrickProjectileSwitch Letter(string name, float x)
@@ -111,7 +111,7 @@ public class MinigameShockTests : MinigameTest
         Assert.True(DialogueLua.GetVariable("Pharmacy.Fixed").asBool);
         Engine.RunFor(1f);
         Assert.All(new[] { p, h, a }, l => Assert.True(l.isON));
-        Assert.Empty(GameExceptions);
+        NoErrors();
     }
 
     // The story may light the sign while the game runs: no letter answers the puzzle any more.
@@ -123,7 +123,7 @@ public class MinigameShockTests : MinigameTest
         ShockAt(h); ShockAt(a);
         Assert.Equal(SpiritFragment.SpiritState.Started, game._SpiritFragment._spiritState);
         Assert.False(DialogueLua.GetVariable("Pharmacy.Fixed").asBool);
-        Assert.Empty(GameExceptions);
+        NoErrors();
     }
 
     Minigame_Runner Runner()
@@ -169,7 +169,7 @@ public class MinigameShockTests : MinigameTest
         Assert.Equal(SpiritFragment.SpiritState.Completed, game._SpiritFragment._spiritState);
         Assert.False(game.splineFollower.follow);
         Assert.False(game.KicourtTrail.enabled);
-        Assert.Empty(GameExceptions);
+        NoErrors();
     }
 
     // Restarting from the spirit's dialogue starts the run again; a shock still counts once.
@@ -183,7 +183,7 @@ public class MinigameShockTests : MinigameTest
         Assert.Same(game, G.currentMinigame);
         ShockAt(game.runnerTarget);
         Assert.Equal(25, game.speedPercentage);
-        Assert.Empty(GameExceptions);
+        NoErrors();
     }
 
     // The west-break run: a shock stops the runner until the story resumes it, and never once it leaves.
@@ -203,7 +203,7 @@ public class MinigameShockTests : MinigameTest
         game.PreLeaveForWest();
         game.ResumeWestBreakFollower();
         Assert.False(game.splineFollower.follow);
-        Assert.Empty(GameExceptions);
+        NoErrors();
     }
 
     // Five hiding places; round one hides the two friends and the spirit in the first three, round two in the
@@ -274,7 +274,7 @@ public class MinigameShockTests : MinigameTest
         Assert.Equal(1f, Time.timeScale);
         Assert.Equal((10, 0.15f), (Player.maxShockHits, Player.ShockMeleeRadius));
         Assert.False(game.transform.Find("VFX_sparks").gameObject.activeSelf);
-        Assert.Empty(GameExceptions);
+        NoErrors();
     }
 
     // The second miss over MaxMisses asks for a restart: the friends hide again and the crosses are new.
@@ -293,6 +293,6 @@ public class MinigameShockTests : MinigameTest
         Assert.Equal(2, game.UI_CrossesRoot.transform.childCount);
         ShockAt(props[0]);
         Assert.Equal(1, game.foundPlayers);
-        Assert.Empty(GameExceptions);
+        NoErrors();
     }
 }

@@ -220,7 +220,8 @@ public abstract class MinigameTest : EngineTest
     // What this area's code threw (the persistent scene's own views are other jobs' part).
     static readonly System.Text.RegularExpressions.Regex Mine = new System.Text.RegularExpressions.Regex(
         "Minigame|MInigame|SpiritFragment|GatherElement|UI_Number|EletrickTarget|EletrickProjectileSwitch|InteractableStaticProp|WestAntennaRotatingLevel|MouseHatLight|CustomLuaFunctions|MaterialAnimation|Kibblin");
-    protected IEnumerable<string> GameExceptions => Engine.Exceptions.Select(e => e.ToString()).Where(e => Mine.IsMatch(e))
+    protected void NoErrors() => Assert.True(!GameExceptions.Any(), string.Join("\n----\n", GameExceptions.Take(3)));
+    IEnumerable<string> GameExceptions => Engine.Exceptions.Select(e => e.ToString()).Where(e => Mine.IsMatch(e))
         .Concat(Engine.Logs.Where(l => l.Contains("Lua code") && l.Contains("threw")));
 
     // Scene references a component's serialized fields hold and the test leaves to the scene: a child object
@@ -303,7 +304,7 @@ public class MinigameTests : MinigameTest
         Assert.Equal(spirit.startPosition, spirit.transform.position);
         Assert.True(spirit.usable.enabled);
         Assert.Null(Song("kibblin puzzle"));
-        Assert.Empty(GameExceptions);
+        NoErrors();
     }
 
     // A bystander's line depends on the story, on the game's state and on which game runs; an interruptible
@@ -339,7 +340,7 @@ public class MinigameTests : MinigameTest
         Assert.Equal(SpiritFragment.SpiritState.Idle, other._SpiritFragment._spiritState);
         DialogueLua.SetVariable("StoryFlag", 6);
         Assert.Equal("after north", Line(friend));
-        Assert.Empty(GameExceptions);
+        NoErrors();
     }
 
     MinigameObjectiveZone ObjectiveZone(Minigame game, Vector3 pos, float size, int priority)
@@ -385,7 +386,7 @@ public class MinigameTests : MinigameTest
         Assert.True(Objective.gameObject.activeSelf);
         Assert.Equal("Game a", Objective.TMP_Title.text);
         Assert.False(zb.isShowing);
-        Assert.Empty(GameExceptions);
+        NoErrors();
     }
 
     [Fact]
@@ -401,7 +402,7 @@ public class MinigameTests : MinigameTest
         G.LOCALIZATION.currentLanguage = LocalizationManager.languages.fr;
         G.LOCALIZATION.OnLanguageChanged();
         Assert.Equal(("Kiattrape", "Kiattrape"), (Objective.TMP_Title.text, Objective.TMP_objective.text));
-        Assert.Empty(GameExceptions);
+        NoErrors();
     }
 
     [Fact]
@@ -427,7 +428,7 @@ public class MinigameTests : MinigameTest
         Assert.Equal(SpiritFragment.SpiritState.Completed, game._SpiritFragment._spiritState);
         Assert.True(DialogueLua.GetVariable("WinTalk").asBool);
         Assert.False(game.enabled);
-        Assert.Empty(GameExceptions);
+        NoErrors();
     }
 
     // The spirit's question: the dial asks for 42; a right answer wins, a wrong one asks again.
@@ -467,7 +468,7 @@ public class MinigameTests : MinigameTest
         Engine.RunFor(1.2f);
         Assert.False(menu.DefaultSelectorsContainer.activeSelf);
         Assert.Equal(SpiritFragment.SpiritState.Completed, game._SpiritFragment._spiritState);
-        Assert.Empty(GameExceptions);
+        NoErrors();
     }
 
     // Each question wants a move on the dial before it takes an answer; cancelling leaves the game.
@@ -488,6 +489,6 @@ public class MinigameTests : MinigameTest
         Assert.False(menu.DefaultSelectorsContainer.activeSelf);
         Assert.Null(G.currentMinigame);
         Assert.Equal(SpiritFragment.SpiritState.Idle, game._SpiritFragment._spiritState);
-        Assert.Empty(GameExceptions);
+        NoErrors();
     }
 }
