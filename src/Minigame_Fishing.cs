@@ -228,6 +228,8 @@ public class Minigame_Fishing : Minigame
     {
          currentRequestsDone++;
          currentIngredientsCount = 0;
+         // As after a failure, nothing counts until the next request is asked.
+         canReceiveIngredients = false;
 
         // Enough requests for this part: the part is counted and the dialogue entry takes over
         // instead of asking again.

@@ -151,7 +151,7 @@ public class MinigameAntennaTests : MinigameTest
         foreach (var i in new[] { 1, 2 }) Say(Texts, "alert.kiglean.fail." + i, "Nothing here");
         Say(Objective.objectiveTable, "mat", "Dig up materials");
         Say(G.UIMANAGER.gameView.textTable_Usable, "dig", "Dig");
-        Entry("Spirit", 1, "StartMinigame()", "SendMessage(PutOnHat)");
+        Entry("Spirit", 4, "StartMinigame()", "SendMessage(PutOnHat)");
         Entry("Spirit", 90, "WinMinigame()");
         GatherElement b = null;
         Engine.Build(() =>

@@ -62,6 +62,22 @@ public class MinigameGatherTests : MinigameTest
         NoErrors();
     }
 
+    // Once a request is done, shocking its ingredient again counts for nothing until the next one is asked.
+    [Fact]
+    public void Fishing_NothingCountsBetweenRequests()
+    {
+        var game = Fishing();
+        Request(game);
+        var done = game._requestedIngredient;
+        ShockAt(done);
+        Assert.True(Engine.RunUntil(() => game.foundParts == 1, 3));
+        ShockAt(done);
+        Engine.RunFor(2f);
+        Assert.Equal(1, game.foundParts);
+        Request(game);
+        NoErrors();
+    }
+
     // A request left unanswered for 20 s fails, and so does one shock more than asked.
     [Fact]
     public void Fishing_TimeoutAndOvershoot_FailTheRequest()

@@ -53,7 +53,13 @@ public class MinigameShockTests : MinigameTest
         });
         Engine.Step();
         Talk(game);
-        Assert.True(Engine.RunUntil(() => DialogueManager.lastAlert == "START !", 5));
+        var alerts = new System.Collections.Generic.List<string>();
+        Assert.True(Engine.RunUntil(() =>
+        {
+            if (DialogueManager.lastAlert != null && alerts.LastOrDefault() != DialogueManager.lastAlert) alerts.Add(DialogueManager.lastAlert);
+            return DialogueManager.lastAlert == "START !";
+        }, 5));
+        Assert.Equal(new[] { "3", "2", "1", "START !" }, alerts);
         Assert.True(game.UI_Electriball.activeSelf);
         void Window(bool shock)
         {
@@ -143,6 +149,7 @@ public class MinigameShockTests : MinigameTest
             g.runnerTarget = Target<EletrickTarget>("Kicourt", new Vector3(2, 0, 0), g.gameObject);
             g.Kicoach = Actor(g, "Kicoach", new Vector3(0, 0, 0));
             g.speedCurve = AnimationCurve.Linear(0, 0, 1, 1);
+            g.KicourtEnd = Point(new Vector3(3, 0, 3)); g.KicoachEnd = Point(new Vector3(3, 0, 4)); g.PlayerEnd = Point(new Vector3(2, 0, 3));
             g.showObjective = true; g.hideProgress = false; g.KeyTitle = g.KeyObjective = "run";
         });
         Say(Objective.objectiveTable, "run", "Boost Kicourt");
@@ -169,6 +176,9 @@ public class MinigameShockTests : MinigameTest
         Assert.Equal(SpiritFragment.SpiritState.Completed, game._SpiritFragment._spiritState);
         Assert.False(game.splineFollower.follow);
         Assert.False(game.KicourtTrail.enabled);
+        Lua.Run("RepositionDuringFade()");
+        Assert.Equal((game.KicourtEnd.position, game.KicoachEnd.position, game.PlayerEnd.position),
+            (game.transform.position, game.Kicoach.transform.position, Player.transform.position));
         NoErrors();
     }
 
@@ -219,11 +229,6 @@ public class MinigameShockTests : MinigameTest
                 "Variable['Quest.Kiplanque.FoundEveryone'] == true and Variable['Round2'] ~= true");
             Entry(conv, 51, "WinMinigame()", cond: "Variable['Quest.Kiplanque.FoundEveryone'] == true and Variable['Round2'] == true");
         }
-        // The rules and the crosses are shown before the spirit hides.
-        Entry("Spirit", 1, "", "SendMessage(ShowUniqueMinigameUI)", "", 4);
-        Entry("Spirit", 11, "", "SendMessage(ShowUniqueMinigameUI)", "", 13);
-        Entry("Spirit", 4, "StartMinigame()");
-        Entry("Spirit", 13, "RestartMinigame(); StartMinigame()");
         Say(Texts, "alert.hideseek", "Find them!");
         Say(Objective.objectiveTable, "hide", "Find your friends");
         var places = props = Enumerable.Range(0, 5).Select(i =>

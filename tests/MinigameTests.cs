@@ -31,21 +31,24 @@ public abstract class MinigameTest : EngineTest
         Player.ShockablePropsLayers = 1 << Interactable;
         Player.ShockMeleeRadius = 0.15f;
         Objective = G.UIMANAGER.gameView.minigameObjective;
-        Engine.SetLayerName(Interactable, "Interactable");
+        Engine.SetLayerName(Interactable, "Interactable");   // the project's layers
         Engine.SetLayerName(9, "Conductive");
+        // The town's neighborhood, of which the games read only the exit colliders.
         var hood = new GameObject("Neighborhood");
         hood.SetActive(false);
         G._neighborhoodManager = hood.AddComponent<NeighborhoodManager>();
         prefabs = new GameObject("Prefabs");
         prefabs.SetActive(false);
         UnityEngine.Random.InitState(7);
-        // The spirit's conversation: 1/2 start the game, 3 is talking while it runs, 10 the cancel request, 11 the
-        // restart request, 12 the win line.
-        Entry("Spirit", 1, "StartMinigame()", "SendMessage(ShowUniqueMinigameUI)");
-        Entry("Spirit", 2, "StartMinigame()", "SendMessage(ShowUniqueMinigameUI)");
+        // The spirit's conversation: 1/2 show the game's own UI and start it (4), 3 is talking while it runs, 10 the
+        // cancel request, 11 the restart request (13), 12 the win line.
+        Entry("Spirit", 1, "", "SendMessage(ShowUniqueMinigameUI)", "", 4);
+        Entry("Spirit", 2, "", "SendMessage(ShowUniqueMinigameUI)", "", 4);
+        Entry("Spirit", 4, "StartMinigame()");
         Entry("Spirit", 3);
         Entry("Spirit", 10, "CancelMinigame()");
-        Entry("Spirit", 11, "RestartMinigame(); StartMinigame()", "SendMessage(ShowUniqueMinigameUI)");
+        Entry("Spirit", 11, "", "SendMessage(ShowUniqueMinigameUI)", "", 13);
+        Entry("Spirit", 13, "RestartMinigame(); StartMinigame()");
         Entry("Spirit", 12, "Variable['WinTalk'] = true");
         Press(KeyCode.W); // the player plays on the keyboard: its first press only switches the prompts to it
         Engine.Step();
@@ -96,11 +99,10 @@ public abstract class MinigameTest : EngineTest
         return game;
     }
 
-    protected static GameObject Child(GameObject parent, string name, Vector3? pos = null)
+    protected static GameObject Child(GameObject parent, string name)
     {
         var go = new GameObject(name);
         go.transform.SetParent(parent.transform, false);
-        if (pos != null) go.transform.position = pos.Value;
         return go;
     }
 
@@ -171,7 +173,7 @@ public abstract class MinigameTest : EngineTest
             var box = go.AddComponent<BoxCollider>();
             box.size = Vector3.one * size;
             box.isTrigger = true;
-            var rb = go.GetComponent<Rigidbody>() ?? go.AddComponent<Rigidbody>();
+            var rb = go.AddComponent<Rigidbody>();
             rb.isKinematic = true;
             rb.useGravity = false;
             l = go.AddComponent<CollisionEventsListener>();
@@ -399,6 +401,7 @@ public class MinigameTests : MinigameTest
         Engine.Step();
         Talk(game);
         Assert.Equal("Kicatch", Objective.TMP_Title.text);
+        Engine.Step();
         G.LOCALIZATION.currentLanguage = LocalizationManager.languages.fr;
         G.LOCALIZATION.OnLanguageChanged();
         Assert.Equal(("Kiattrape", "Kiattrape"), (Objective.TMP_Title.text, Objective.TMP_objective.text));
