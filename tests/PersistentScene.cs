@@ -80,6 +80,9 @@ public static class PersistentScene
             transition.leaveSceneTransition.onTransitionEnd.AddListener(global.loadLeaveSceneEND);
             transition.enterSceneTransition.onTransitionStart.AddListener(global.loadEnterSceneSTART);
             transition.enterSceneTransition.onTransitionEnd.AddListener(global.loadEnterSceneEND);
+            var dial = Get<UI_NumberResponseMenu>();   // the number dial's digits
+            dial.defaultSelectors = Digits(dial, 4);
+            dial.priceSelectors = Digits(dial, 3);
             uiParts(Get<UI_Manager>(), global.cam);
             data?.Invoke();
             // PlayerGlobalData keeps its root across scene loads; the scene holds the rest under it.
@@ -87,6 +90,14 @@ public static class PersistentScene
                 g.transform.SetParent(root.transform, false);
         });
     }
+
+    static UI_NumberSelector[] Digits(UI_NumberResponseMenu dial, int n) => Enumerable.Range(0, n).Select(i =>
+    {
+        var s = Child(dial, "Digit" + i, true).AddComponent<UI_NumberSelector>();
+        s.index = i;
+        Wire(s, new Queue<(Component, int)>(), 4);
+        return s;
+    }).ToArray();
 
     // The UI's scene data that the generic wiring does not make: the mixer snapshots, fields whose names read as
     // runtime state, the objective marker on the HUD with the main camera, the journal's scrolled list, one object
