@@ -11,7 +11,7 @@ using Xunit;
 // conversation starts, cancels and restarts the game through the Lua functions, with the town objects it uses.
 public abstract class MinigameTest : EngineTest
 {
-    protected const int Interactable = 25;
+    protected const int Interactable = PersistentScene.InteractableLayer;
     protected readonly PlayerGlobalData G;
     protected readonly MousePlayerController Player;
     protected readonly UI_MinigameObjective Objective;
@@ -24,19 +24,9 @@ public abstract class MinigameTest : EngineTest
         Engine.Step();
         G = PersistentScene.Global;
         Player = G.PLAYER;
-        // The player stands where the test puts them; shocks and uses go through the player's own methods.
-        Player.enabled = false;
-        Player.animControllerTEMP.enabled = false;
-        Player.GetComponent<Rigidbody>().isKinematic = true;
-        Player.ShockablePropsLayers = 1 << Interactable;
-        Player.ShockMeleeRadius = 0.15f;
+        Player.ShockMeleeRadius = 0.15f; // the shock's reach as the scene sets it
         Objective = G.UIMANAGER.gameView.minigameObjective;
-        Engine.SetLayerName(Interactable, "Interactable");   // the project's layers
-        Engine.SetLayerName(9, "Conductive");
-        // The town's neighborhood, of which the games read only the exit colliders.
-        var hood = new GameObject("Neighborhood");
-        hood.SetActive(false);
-        G._neighborhoodManager = hood.AddComponent<NeighborhoodManager>();
+        EnterTown();
         prefabs = new GameObject("Prefabs");
         prefabs.SetActive(false);
         UnityEngine.Random.InitState(7);
@@ -52,7 +42,32 @@ public abstract class MinigameTest : EngineTest
         Entry("Spirit", 12, "Variable['WinTalk'] = true");
         Press(KeyCode.W); // the player plays on the keyboard: its first press only switches the prompts to it
         Engine.Step();
+        Player.transform.position = Vector3.zero; // back where that step walked from
+        Engine.Step();
         Engine.Exceptions.Clear();
+    }
+
+    // The town the games are played in, entered as the game enters a town: its floor and its neighborhood (of which
+    // the games read only the exit colliders), loaded additively, the transition's enter-scene event ending the load.
+    void EnterTown()
+    {
+        Engine.SetSceneBuilder("GYM_SOUTH", () =>
+        {
+            var floor = new GameObject("Floor");
+            floor.transform.position = new Vector3(0, -0.5f, 0);
+            floor.AddComponent<BoxCollider>().size = new Vector3(200, 1, 200);
+            var town = new GameObject("South").AddComponent<NeighborhoodManager>();
+            town.zone = TownZone.South;
+            town.Checkpoint_default = new GameObject("Checkpoint_south").transform;
+            town.fadeRoot = new GameObject("Fade");
+            town.fadeGroup = town.fadeRoot.AddComponent<CanvasGroup>();
+            town.zoneEnterCanvas = new GameObject("ZoneTitle").AddComponent<CanvasGroup>();
+            town.zoneEnterCanvas.gameObject.SetActive(false);
+        });
+        UnityEngine.SceneManagement.SceneManager.LoadScene("GYM_SOUTH", UnityEngine.SceneManagement.LoadSceneMode.Additive);
+        Engine.Step();
+        G.loadEnterSceneEND();
+        Engine.RunFor(0.2f);
     }
 
     // An entry of the named conversation: its script, its sequence, its condition and the entries it links to.
@@ -182,11 +197,23 @@ public abstract class MinigameTest : EngineTest
     }
 
     // ---- the player's part ----
+    // Walks up to the usable until the selector picks it (from the player's side, else from another), and presses Interact.
     protected void Use(Usable u)
     {
         Assert.True(Engine.RunUntil(() => Player.selector.isActiveAndEnabled, 2)); // off for 1 s after a conversation
-        Player.selector.CurrentUsable = u;
-        Player.selector.UseCurrentSelection();
+        var side = Player.transform.position - u.transform.position;
+        side.y = 0;
+        var first = side.sqrMagnitude > 0.0001f ? Mathf.Atan2(side.z, side.x) : 0;
+        for (int d = 0; d < 8 && Player.selector.CurrentUsable != u; d++)
+        {
+            var dir = new Vector3(Mathf.Cos(first + d * Mathf.PI / 4), 0, Mathf.Sin(first + d * Mathf.PI / 4));
+            for (float r = 1.2f; r >= 0.1f && Player.selector.CurrentUsable != u; r -= 0.05f)
+                WalkTo(new Vector3(u.transform.position.x, 0, u.transform.position.z) + dir * r, 0);
+        }
+        Assert.True(Player.selector.CurrentUsable == u, $"out of reach: {u.name} at {u.transform.position}; player {Player.transform.position} selects {Player.selector.CurrentUsable?.name}");
+        Engine.SetKey(KeyCode.Space, true);
+        Engine.Step();
+        Engine.SetKey(KeyCode.Space, false);
         Engine.Step();
     }
     protected void Talk(Minigame game) => Use(game._SpiritFragment.usable);
@@ -194,7 +221,7 @@ public abstract class MinigameTest : EngineTest
     protected void WalkTo(Vector3 pos, float seconds = 0.1f)
     {
         Player.transform.position = pos;
-        Engine.RunFor(seconds);
+        if (seconds > 0) Engine.RunFor(seconds); else Engine.Step();
     }
 
     protected void Press(KeyCode key)
@@ -209,11 +236,17 @@ public abstract class MinigameTest : EngineTest
     protected static DarkTonic.MasterAudio.PlaylistController Song(string name)
         => DarkTonic.MasterAudio.PlaylistController.Instances.FirstOrDefault(p => p.CurrentSong?.songName == name);
 
-    static readonly MethodInfo shockMelee = typeof(MousePlayerController).GetMethod("ShockMelee", BindingFlags.Instance | BindingFlags.NonPublic);
-    protected void Shock() => shockMelee.Invoke(Player, null);
+    // Presses the Shock input (the left mouse button) once the last shock's cooldown is over, until the player shocks.
+    protected void Shock()
+    {
+        Assert.True(Engine.RunUntil(() => Player.canShock, 1));
+        Engine.SetMouseButton(0, true);
+        Assert.True(Engine.RunUntil(() => !Player.canShock, 0.2f), "the player did not shock");
+        Engine.SetMouseButton(0, false);
+    }
     protected void ShockAt(Component target)
     {
-        WalkTo(target.transform.position + new Vector3(0, 0, 0.01f), 0.05f);
+        WalkTo(target.transform.position + new Vector3(0, 0, -0.05f), 0.05f);
         Shock();
         Engine.Step();
     }
