@@ -252,11 +252,9 @@ public abstract class MinigameTest : EngineTest
     }
 
     protected static string Progress(UI_MinigameObjective o) => o.TMP_Progress.text;
-    // What this area's code threw (the persistent scene's own views are other jobs' part).
-    static readonly System.Text.RegularExpressions.Regex Mine = new System.Text.RegularExpressions.Regex(
-        "Minigame|MInigame|SpiritFragment|GatherElement|UI_Number|EletrickTarget|EletrickProjectileSwitch|InteractableStaticProp|WestAntennaRotatingLevel|MouseHatLight|CustomLuaFunctions|MaterialAnimation|Kibblin");
+    // What the game threw, and Lua errors.
     protected void NoErrors() => Assert.True(!GameExceptions.Any(), string.Join("\n----\n", GameExceptions.Take(3)));
-    IEnumerable<string> GameExceptions => Engine.Exceptions.Select(e => e.ToString()).Where(e => Mine.IsMatch(e))
+    IEnumerable<string> GameExceptions => Engine.Exceptions.Select(e => e.ToString())
         .Concat(Engine.Logs.Where(l => l.Contains("Lua code") && l.Contains("threw")));
 
     // Scene references a component's serialized fields hold and the test leaves to the scene: a child object

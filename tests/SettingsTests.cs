@@ -155,7 +155,7 @@ public static class SettingsScreen
 public class SettingsTests : EngineTest
 {
     // The player object is not this issue's: its faults are left to its own tests.
-    internal static IEnumerable<Exception> Faults() => Engine.Exceptions.Where(e => !e.StackTrace.Contains("MouseAnimation") && !e.StackTrace.Contains("MousePlayerController"));
+    internal static IEnumerable<Exception> Faults() => Engine.Exceptions;
 
     [Fact]
     public void J5_Settings_RowsApplySaveOnLeaveAndRestoreAtStart()

@@ -100,7 +100,7 @@ public class StoryTests : EngineTest
         south = LoadTown("GYM_SOUTH", South);
         Assert.False(south.westDoor_closed.gameObject.activeSelf);
         Assert.True(south.westDoor_opened.gameObject.activeSelf);
-        Assert.DoesNotContain(Engine.Exceptions, e => e.StackTrace?.Contains("StoryFlow") == true);
+        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -316,7 +316,7 @@ public class StoryTests : EngineTest
         west = LoadTown("GYM_WEST", West);
         Assert.True(west.kidive_bags.activeSelf);
         Assert.False(west.antenna_model.activeSelf);
-        Assert.DoesNotContain(Engine.Exceptions, e => e.StackTrace?.Contains("StoryFlow") == true);
+        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
