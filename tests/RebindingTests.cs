@@ -163,7 +163,7 @@ public class RebindingTests : EngineTest
         Assert.False(Player.Interact.HasBinding(Space));
         Assert.Equal("G", PersistentScene.Global.PROMPTS.interact.kbdKeyName);
         Assert.Equal("<sprite=\"KeyBoard-Filled\" name=\"G\">", ControlsScreen.Prompt("game/interact"));
-        Assert.Empty(SettingsTests.Faults());
+        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -187,7 +187,7 @@ public class RebindingTests : EngineTest
         Assert.Equal("<sprite=\"KeyBoard-Filled\" name=\"Shift\">", rows[0].value.text);
         Assert.Equal("<sprite=\"KeyBoard-Filled\" name=\"Shift\">", ControlsScreen.Prompt("game/interact"));
         Assert.Null(view.popup.OnAccept);
-        Assert.Empty(SettingsTests.Faults());
+        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -211,7 +211,7 @@ public class RebindingTests : EngineTest
         Assert.Equal("Not allowed", alert.txt.text);
         Assert.True(view.MenuInputs.Submit.HasBinding(Space) && !view.MenuInputs.Submit.HasBinding(escape));
         Assert.False(view.rebindController.isWaitingForRebind);
-        Assert.Empty(SettingsTests.Faults());
+        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -234,7 +234,7 @@ public class RebindingTests : EngineTest
         Assert.Equal("<sprite=\"KeyBoard-Filled\" name=\"Space\">", ControlsScreen.Prompt("game/interact"));
         Assert.Null(view.popup.OnAccept);
         Assert.Null(view.popup.OnRefuse);
-        Assert.Empty(SettingsTests.Faults());
+        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -258,6 +258,6 @@ public class RebindingTests : EngineTest
         Assert.Equal("PlayStation", view.opt_controlStyle.value.text);
         Assert.Equal(ControlsType.ps, PersistentScene.Global.ActiveDevice);
         Assert.Equal("<sprite=\"PS-Filled\" name=\"Button-South\">", ControlsScreen.Prompt("game/interact"));
-        Assert.Empty(SettingsTests.Faults());
+        Assert.Empty(Engine.Exceptions);
     }
 }

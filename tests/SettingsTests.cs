@@ -154,9 +154,6 @@ public static class SettingsScreen
 
 public class SettingsTests : EngineTest
 {
-    // The player object is not this issue's: its faults are left to its own tests.
-    internal static IEnumerable<Exception> Faults() => Engine.Exceptions;
-
     [Fact]
     public void J5_Settings_RowsApplySaveOnLeaveAndRestoreAtStart()
     {
@@ -203,7 +200,7 @@ public class SettingsTests : EngineTest
         menu.Hide();
         Assert.Equal(1, view.opt_Colorblind.currentIndex);
         Assert.Contains("\"colorblind\":1", File.ReadAllText(Path.Combine(DataPath, "saves", "settings.dat")));
-        Assert.Empty(Faults());
+        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -227,7 +224,7 @@ public class SettingsTests : EngineTest
         Assert.Equal(-0.2f, gamma.gamma.value.w, 3);
         Assert.Null(view.popup.OnAccept);
         Assert.Null(view.popup.OnRefuse);
-        Assert.Empty(Faults());
+        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -285,7 +282,7 @@ public class SettingsTests : EngineTest
         Assert.Equal(3, menu.opt_language.currentIndex);
         Assert.Equal("German", menu.opt_language.value.text);
         Assert.True(menu.changedSettings);
-        Assert.Empty(Faults());
+        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -319,7 +316,7 @@ public class SettingsTests : EngineTest
         listener.DoSmallVibration();
         Engine.RunFor(0.2f);
         Assert.Equal(count, pad.VibrationCount);
-        Assert.Empty(Faults());
+        Assert.Empty(Engine.Exceptions);
     }
 
     // Each remaining row, pressed once: what it applies, now and again after a new start restores the file.
@@ -368,6 +365,6 @@ public class SettingsTests : EngineTest
         Assert.All(Rows(view), r => Assert.True(r.applied(), r.row.name));
         Assert.Equal(1, view.opt_FullScreen.currentIndex);
         Assert.Equal(1, view.screenResOptions.currentIndex);
-        Assert.Empty(Faults());
+        Assert.Empty(Engine.Exceptions);
     }
 }
