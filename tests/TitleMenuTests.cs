@@ -237,7 +237,7 @@ public class TitleMenuTests : EngineTest
 
     // The build indexes PlayerGlobalData routes by (2 menu, 3-6 towns, 7 loading) are the build list's.
     [Fact]
-    public void J2_DebugMenuTitle_LoadsATownAtItsDebugCheckpointThroughTheLoadingScene()
+    public void DebugMenuTitle_LoadsATownAtItsDebugCheckpointThroughTheLoadingScene()
     {
         Boot();
         TownScene.Register("GYM_EAST", TownZone.East, "debug_checkponts", new Vector3(40, 2, -7));
@@ -332,7 +332,7 @@ public class TitleMenuTests : EngineTest
     }
 
     [Fact]
-    public void J3_SaveSlots_NewGameOnAnEmptySlotStartsTheIntroInTheSouth()
+    public void SaveSlots_NewGameOnAnEmptySlotStartsTheIntroInTheSouth()
     {
         Boot();
         TownScene.Register("GYM_SOUTH", TownZone.South, "introSpawn", new Vector3(-5, 1, 8));
@@ -353,7 +353,7 @@ public class TitleMenuTests : EngineTest
     }
 
     [Fact]
-    public void J3_SaveSlots_EraseThroughThePopupAndARefusedEraseKeepsTheSlot()
+    public void SaveSlots_EraseThroughThePopupAndARefusedEraseKeepsTheSlot()
     {
         Boot();
         PersistentScene.Global.SETTINGS.tableSettings.SetFieldTextForLanguage("menu.deletefile", 0, "Erase?");
