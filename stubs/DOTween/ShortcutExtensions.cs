@@ -26,8 +26,6 @@ namespace DG.Tweening
             => On(target, Plug.Float(() => target.position.x, x => { var p = target.position; p.x = Plug.Snap(x, snapping); target.position = p; }, endValue, duration));
         public static Tweener DOMoveY(this Transform target, float endValue, float duration, bool snapping = false)
             => On(target, Plug.Float(() => target.position.y, y => { var p = target.position; p.y = Plug.Snap(y, snapping); target.position = p; }, endValue, duration));
-        public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
-            => On(target, Plug.V3(() => target.localPosition, v => target.localPosition = Plug.Snap(v, snapping), endValue, duration));
         public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration, bool snapping = false)
             => On(target, Plug.Float(() => target.localPosition.y, y => { var p = target.localPosition; p.y = Plug.Snap(y, snapping); target.localPosition = p; }, endValue, duration));
 

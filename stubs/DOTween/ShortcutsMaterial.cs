@@ -6,7 +6,6 @@ namespace DG.Tweening
     public static partial class ShortcutExtensions
     {
         public static int DOComplete(this Material target, bool withCallbacks = false) => DOTween.Complete(target, withCallbacks);
-        public static int DOKill(this Material target, bool complete = false) => DOTween.Kill(target, complete);
 
         public static Tweener DOColor(this Material target, Color endValue, string property, float duration)
             => On(target, Plug.Col(() => target.GetColor(property), c => target.SetColor(property, c), endValue, duration));

@@ -19,7 +19,6 @@ namespace DG.Tweening.Plugins.Options
 namespace DG.Tweening
 {
     public delegate void TweenCallback();
-    public delegate void TweenCallback<in T>(T value);
 
     public enum Ease
     {
@@ -43,14 +42,13 @@ namespace DG.Tweening
         internal Ease ease = Ease.Unset;
         internal Func<float, float> curve;
         internal UpdateType updateType;
-        internal bool independent, autoKill = true, speedBased, relative, isFrom;
+        internal bool independent, autoKill = true, speedBased, relative;
         internal bool active = true, playing = true, startedUp, playedOnce, complete;
-        internal Sequence parent;
         internal float delayElapsed, position;
         internal TweenCallback onStart, onPlay, onUpdate, onStepComplete, onComplete, onKill;
 
         internal float TotalDuration => loops < 0 ? float.PositiveInfinity : duration * loops;
-        internal virtual bool TargetDestroyed() => target is UnityEngine.Object o && o == null;
+        internal bool TargetDestroyed() => target is UnityEngine.Object o && o == null;
         protected virtual void Startup() { }
         internal abstract void ApplyLoop(float loopPos, int loopIdx, bool fireInternal);
 
@@ -109,14 +107,14 @@ namespace DG.Tweening
             if (complete && active)
             {
                 onComplete?.Invoke();
-                if (autoKill && parent == null) DoKill(false);
+                if (autoKill) DoKill(false);
             }
         }
 
         internal void DoComplete(bool withCallbacks)
         {
             if (!active || loops < 0) return;
-            if (complete) { if (autoKill && parent == null) DoKill(false); return; }
+            if (complete) { if (autoKill) DoKill(false); return; }
             GotoPosition(TotalDuration, withCallbacks);
         }
 
@@ -126,27 +124,9 @@ namespace DG.Tweening
             if (completeFirst) { DoComplete(true); if (!active) return; }
             active = false;
             onKill?.Invoke();
-            KillChildren();
         }
 
-        internal void KillSilently() { active = false; KillChildren(); }
-        internal virtual void KillChildren() { }
-
-        internal void DoGoto(float to, bool andPlay)
-        {
-            if (!active) return;
-            GotoPosition(to, false);
-            playing = andPlay;
-        }
-
-        internal void DoRewind(bool includeDelay, bool andPlay)
-        {
-            if (!active) return;
-            if (startedUp) GotoPosition(0, false);
-            position = 0; completedLoops = 0; complete = false;
-            if (includeDelay) delayElapsed = 0;
-            playing = andPlay;
-        }
+        internal void KillSilently() { active = false; }
 
         internal float Evaluate(float t)
         {
@@ -164,7 +144,6 @@ namespace DG.Tweening
             if (loopType == LoopType.Yoyo && (loopIdx & 1) == 1) t = 1f - t;
             Apply(t, loopIdx);
         }
-        internal virtual void ApplyFrom(bool isRelative) { }
     }
 
     internal sealed class ValueTweener<T> : Tweener
@@ -182,22 +161,9 @@ namespace DG.Tweening
 
         protected override void Startup()
         {
-            if (isFrom) return;
             start = getter();
             if (relative) end = add(start, end);
             if (speedBased) duration = duration > 0 ? distance(start, end) / duration : 0f;
-        }
-
-        internal override void ApplyFrom(bool isRelative)
-        {
-            isFrom = true;
-            T current = getter();
-            start = isRelative ? add(current, end) : end;
-            end = current;
-            if (speedBased) duration = duration > 0 ? distance(start, end) / duration : 0f;
-            startedUp = true;
-            setter(start);
-            onStart?.Invoke();
         }
 
         internal override void Apply(float t, int loopIdx)
@@ -214,104 +180,6 @@ namespace DG.Tweening
         internal FxTweener(float duration, Action init, Action<float, float> apply) { this.duration = duration; this.init = init; this.apply = apply; }
         protected override void Startup() => init?.Invoke();
         internal override void Apply(float t, int loopIdx) => apply(t, Evaluate(t));
-    }
-
-    public sealed class Sequence : Tween
-    {
-        sealed class Entry { public float time; public Tween tween; public TweenCallback callback; public bool fired; }
-        readonly List<Entry> entries = new List<Entry>();
-        float lastAppendTime, lastPos;
-        int seqLoop = -1;
-
-        internal Sequence() { }
-
-        internal override bool TargetDestroyed()
-        {
-            if (base.TargetDestroyed()) return true;
-            foreach (var e in entries) if (e.tween != null && e.tween.TargetDestroyed()) return true;
-            return false;
-        }
-
-        internal override void KillChildren()
-        {
-            foreach (var e in entries) if (e.tween != null) e.tween.KillSilently();
-        }
-
-        public Sequence Append(Tween t) { lastAppendTime = duration; return Insert(duration, t); }
-        public Sequence Join(Tween t) => Insert(lastAppendTime, t);
-        public Sequence Prepend(Tween t) { if (Adopt(t)) { Shift(t.delay + t.TotalDuration); entries.Insert(0, new Entry { time = t.delay, tween = t }); } return this; }
-        public Sequence Insert(float atPosition, Tween t)
-        {
-            if (!Adopt(t)) return this;
-            float at = atPosition + t.delay;
-            entries.Add(new Entry { time = at, tween = t });
-            duration = Math.Max(duration, at + t.TotalDuration);
-            return this;
-        }
-        public Sequence AppendInterval(float interval) { duration += interval; return this; }
-        public Sequence PrependInterval(float interval) { Shift(interval); return this; }
-        public Sequence AppendCallback(TweenCallback callback) => InsertCallback(duration, callback);
-        public Sequence InsertCallback(float atPosition, TweenCallback callback)
-        {
-            entries.Add(new Entry { time = atPosition, callback = callback });
-            duration = Math.Max(duration, atPosition);
-            return this;
-        }
-
-        bool Adopt(Tween t)
-        {
-            if (t == null || !t.active || t.parent != null || t.loops < 0) return false;
-            t.parent = this;
-            TweenManager.Remove(t);
-            return true;
-        }
-
-        void Shift(float by)
-        {
-            foreach (var e in entries) e.time += by;
-            duration += by; lastAppendTime += by;
-        }
-
-        internal override void ApplyLoop(float loopPos, int loopIdx, bool fireInternal)
-        {
-            float pos = loopPos;
-            bool yoyoBack = loopType == LoopType.Yoyo && (loopIdx & 1) == 1;
-            if (yoyoBack) pos = duration - loopPos;
-            if (loopIdx != seqLoop)
-            {
-                if (seqLoop >= 0 && loopType != LoopType.Yoyo)
-                {
-                    for (int i = entries.Count - 1; i >= 0; i--)
-                        if (entries[i].tween != null && entries[i].tween.startedUp) entries[i].tween.GotoPosition(0, false);
-                    lastPos = 0;
-                }
-                foreach (var e in entries) e.fired = false;
-                seqLoop = loopIdx;
-            }
-            bool backwards = pos < lastPos;
-            int n = entries.Count;
-            for (int k = 0; k < n && active; k++)
-            {
-                var e = entries[backwards ? n - 1 - k : k];
-                if (e.callback != null)
-                {
-                    if (!backwards && !e.fired && pos >= e.time) { e.fired = true; if (fireInternal && !yoyoBack) e.callback(); }
-                    continue;
-                }
-                var t = e.tween;
-                if (!t.active) continue;
-                if (pos < e.time) { if (t.startedUp && t.position > 0) t.GotoPosition(0, false); continue; }
-                t.GotoPosition(Math.Min(pos - e.time, t.TotalDuration), fireInternal);
-            }
-            lastPos = pos;
-        }
-    }
-
-    sealed class TweenWait : CustomYieldInstruction
-    {
-        readonly Tween t;
-        public TweenWait(Tween t) { this.t = t; }
-        public override bool keepWaiting => t != null && t.active && !t.complete;
     }
 
     internal static class TweenManager
@@ -334,8 +202,6 @@ namespace DG.Tweening
             return t;
         }
 
-        internal static void Remove(Tween t) => tweens.Remove(t);
-
         internal static List<Tween> Snapshot() { tweens.RemoveAll(x => !x.active); return new List<Tween>(tweens); }
 
         internal static IEnumerable<Tween> Matching(object targetOrId)
@@ -350,7 +216,7 @@ namespace DG.Tweening
             int frame = Time.frameCount;
             foreach (var t in tweens.ToArray())
             {
-                if (!t.active || t.updateType != type || t.parent != null) continue;
+                if (!t.active || t.updateType != type) continue;
                 if (t.TargetDestroyed()) { t.KillSilently(); continue; }
                 if (!t.playing || t.complete || t.createdFrame == frame) continue;
                 float dt = type == UpdateType.Fixed ? Time.fixedDeltaTime : t.independent ? Time.unscaledDeltaTime : Time.deltaTime;
@@ -372,7 +238,6 @@ namespace DG.Tweening
     internal static class Plug
     {
         internal static Tweener Float(DOGetter<float> g, DOSetter<float> s, float end, float d) => new ValueTweener<float>(g, s, end, d, (a, b, t) => a + (b - a) * t, (a, b) => a + b, (a, b) => Math.Abs(b - a));
-        internal static Tweener Int(DOGetter<int> g, DOSetter<int> s, int end, float d) => new ValueTweener<int>(g, s, end, d, (a, b, t) => (int)Math.Round(a + (b - a) * t), (a, b) => a + b, (a, b) => Math.Abs(b - a));
         internal static Tweener V2(DOGetter<Vector2> g, DOSetter<Vector2> s, Vector2 end, float d) => new ValueTweener<Vector2>(g, s, end, d, (a, b, t) => a + (b - a) * t, (a, b) => a + b, (a, b) => (b - a).magnitude);
         internal static Tweener V3(DOGetter<Vector3> g, DOSetter<Vector3> s, Vector3 end, float d) => new ValueTweener<Vector3>(g, s, end, d, (a, b, t) => a + (b - a) * t, (a, b) => a + b, (a, b) => (b - a).magnitude);
         internal static Tweener Quat(DOGetter<Quaternion> g, DOSetter<Quaternion> s, Quaternion end, float d) => new ValueTweener<Quaternion>(g, s, end, d, Quaternion.SlerpUnclamped, (a, b) => a * b, (a, b) => Quaternion.Angle(a, b));
@@ -456,26 +321,11 @@ namespace DG.Tweening
 
     public static class DOTween
     {
-        public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration) => TweenManager.Add(Plug.Float(getter, setter, endValue, duration));
-        public static Tweener To(DOGetter<int> getter, DOSetter<int> setter, int endValue, float duration) => TweenManager.Add(Plug.Int(getter, setter, endValue, duration));
-        public static Tweener To(DOGetter<Vector2> getter, DOSetter<Vector2> setter, Vector2 endValue, float duration) => TweenManager.Add(Plug.V2(getter, setter, endValue, duration));
-        public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration) => TweenManager.Add(Plug.V3(getter, setter, endValue, duration));
-        public static Tweener To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration) => TweenManager.Add(Plug.Col(getter, setter, endValue, duration));
-
-        public static Sequence Sequence() => TweenManager.Add(new Sequence());
-
         public static int Kill(object targetOrId, bool complete = false)
         {
             int n = 0;
             foreach (var t in TweenManager.Matching(targetOrId)) { t.DoKill(complete); n++; }
             return n;
-        }
-
-        public static int KillAll(bool complete = false)
-        {
-            var all = TweenManager.Snapshot();
-            foreach (var t in all) t.DoKill(complete);
-            return all.Count;
         }
 
         public static int Complete(object targetOrId, bool withCallbacks = false)
@@ -484,77 +334,18 @@ namespace DG.Tweening
             foreach (var t in TweenManager.Matching(targetOrId)) { t.DoComplete(withCallbacks); n++; }
             return n;
         }
-
-        public static bool IsTweening(object targetOrId, bool alsoCheckIfIsPlaying = false)
-        {
-            foreach (var t in TweenManager.Matching(targetOrId)) if (!t.complete && (!alsoCheckIfIsPlaying || t.playing)) return true;
-            return false;
-        }
-    }
-
-    public static class DOVirtual
-    {
-        public static Tweener Float(float from, float to, float duration, TweenCallback<float> onVirtualUpdate)
-        {
-            float v = from;
-            return DOTween.To(() => v, x => { v = x; onVirtualUpdate?.Invoke(x); }, to, duration);
-        }
-
-        public static Tween DelayedCall(float delay, TweenCallback callback, bool ignoreTimeScale = true)
-            => DOTween.Sequence().AppendInterval(delay).OnStepComplete(callback).SetUpdate(ignoreTimeScale);
     }
 
     public static partial class TweenSettingsExtensions
     {
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { if (t != null) { t.ease = ease; t.curve = null; } return t; }
-        public static T SetEase<T>(this T t, Ease ease, float overshoot) where T : Tween { if (t != null) { t.ease = ease; t.curve = null; t.overshoot = overshoot; } return t; }
-        public static T SetEase<T>(this T t, Ease ease, float amplitude, float period) where T : Tween { if (t != null) { t.ease = ease; t.curve = null; t.overshoot = amplitude; t.period = period; } return t; }
-        public static T SetDelay<T>(this T t, float delay) where T : Tween { if (t != null && !t.startedUp) t.delay = delay; return t; }
-        public static T SetLoops<T>(this T t, int loops) where T : Tween { if (t != null && !t.startedUp) t.loops = loops < 0 ? -1 : loops == 0 ? 1 : loops; return t; }
-        public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween { if (t != null && !t.startedUp) { t.SetLoops(loops); t.loopType = loopType; } return t; }
         public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { if (t != null) t.independent = isIndependentUpdate; return t; }
-        public static T SetUpdate<T>(this T t, UpdateType updateType, bool isIndependentUpdate = false) where T : Tween { if (t != null) { t.updateType = updateType; t.independent = isIndependentUpdate; } return t; }
-        public static T SetId<T>(this T t, object objectId) where T : Tween { if (t != null) t.id = objectId; return t; }
-        public static T SetTarget<T>(this T t, object target) where T : Tween { if (t != null) t.target = target; return t; }
-        public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween { if (t != null && !t.startedUp) t.relative = isRelative; return t; }
-        public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween { if (t != null) t.autoKill = autoKillOnCompletion; return t; }
         public static T SetSpeedBased<T>(this T t, bool isSpeedBased = true) where T : Tween { if (t != null && !t.startedUp) t.speedBased = isSpeedBased; return t; }
-        public static T From<T>(this T t, bool isRelative = false) where T : Tweener { if (t != null && t.active && !t.startedUp) t.ApplyFrom(isRelative); return t; }
-        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onStart = action; return t; }
-        public static T OnPlay<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onPlay = action; return t; }
-        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onUpdate = action; return t; }
-        public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onStepComplete = action; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onComplete = action; return t; }
-        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onKill = action; return t; }
     }
 
     public static class TweenExtensions
     {
-        public static void Kill(this Tween t, bool complete = false) { if (t != null) t.DoKill(complete); }
         public static void Complete(this Tween t) { if (t != null) t.DoComplete(false); }
-        public static void Complete(this Tween t, bool withCallbacks) { if (t != null) t.DoComplete(withCallbacks); }
-        public static T Pause<T>(this T t) where T : Tween { if (t != null && t.active) t.playing = false; return t; }
-        public static T Play<T>(this T t) where T : Tween
-        {
-            if (t == null || !t.active || t.playing) return t;
-            t.playing = true;
-            if (t.playedOnce) t.onPlay?.Invoke();
-            return t;
-        }
-        public static void Restart(this Tween t, bool includeDelay = true) { if (t != null) t.DoRewind(includeDelay, true); }
-        public static void Rewind(this Tween t, bool includeDelay = true) { if (t != null) t.DoRewind(includeDelay, false); }
-        public static void Goto(this Tween t, float to, bool andPlay = false) { if (t != null) t.DoGoto(to, andPlay); }
-        public static bool IsActive(this Tween t) => t != null && t.active;
-        public static bool IsPlaying(this Tween t) => t != null && t.active && t.playing && !t.complete;
-        public static bool IsComplete(this Tween t) => t != null && t.active && t.complete;
-        public static float Duration(this Tween t, bool includeLoops = true) => t == null ? 0f : includeLoops ? t.TotalDuration : t.duration;
-        public static float Elapsed(this Tween t, bool includeLoops = true)
-            => t == null ? 0f : includeLoops ? t.position : t.complete ? t.duration : t.position - t.completedLoops * t.duration;
-        public static float ElapsedPercentage(this Tween t, bool includeLoops = true)
-        {
-            float d = t.Duration(includeLoops);
-            return d > 0 && !float.IsInfinity(d) ? t.Elapsed(includeLoops) / d : t != null && t.complete ? 1f : 0f;
-        }
-        public static CustomYieldInstruction WaitForCompletion(this Tween t) => new TweenWait(t);
     }
 }

@@ -16,9 +16,8 @@ namespace Dreamteck.Splines
     {
         public Vector3 position;
         public Vector3 normal;
-        public float size;
 
-        public SplinePoint(Vector3 position, Vector3 normal) { this.position = position; this.normal = normal; size = 1f; }
+        public SplinePoint(Vector3 position, Vector3 normal) { this.position = position; this.normal = normal; }
     }
 
     public class SplineSample
@@ -27,8 +26,6 @@ namespace Dreamteck.Splines
         public Vector3 up = Vector3.up;
         public Vector3 forward = Vector3.forward;
         public double percent;
-        public Vector3 right => Vector3.Cross(up, forward).normalized;
-        public Quaternion rotation => forward.sqrMagnitude < 1e-10f ? Quaternion.identity : Quaternion.LookRotation(forward, up);
     }
 
     public class SplineComputer : MonoBehaviour
@@ -46,8 +43,6 @@ namespace Dreamteck.Splines
         bool dirty = true;
         Vector3 builtPos, builtScale;
         Quaternion builtRot;
-
-        public int pointCount => points.Count;
 
         public void SetPoints(SplinePoint[] newPoints, Space pointSpace = Space.World)
         {
