@@ -9,9 +9,9 @@ using UnityEngine.Events;
 namespace PixelCrushers.DialogueSystem
 {
     public class VariablePopupAttribute : PropertyAttribute { public VariablePopupAttribute(bool showFilter = false) { } }
-    public class ConversationPopupAttribute : PropertyAttribute { public ConversationPopupAttribute(bool showFilter = false, bool showRefreshButton = false) { } }
-    public class QuestPopupAttribute : PropertyAttribute { public QuestPopupAttribute(bool showFilter = false) { } }
-    public class ActorPopupAttribute : PropertyAttribute { public ActorPopupAttribute(bool showFilter = false) { } }
+    public class ConversationPopupAttribute : PropertyAttribute { public ConversationPopupAttribute(bool showFilter = false) { } }
+    public class QuestPopupAttribute : PropertyAttribute { }
+    public class ActorPopupAttribute : PropertyAttribute { }
 
     public class DialogueActor : MonoBehaviour
     {
@@ -94,14 +94,10 @@ namespace PixelCrushers.DialogueSystem
 
     public class Usable : MonoBehaviour
     {
-        public string overrideName = string.Empty;
-        public string overrideUseMessage = string.Empty;
-        public float maxUseDistance = 5f;
         public UnityEvent onSelect = new UnityEvent();
         public UnityEvent onDeselect = new UnityEvent();
         public UnityEvent onUse = new UnityEvent();
 
-        public virtual string GetName() => string.IsNullOrEmpty(overrideName) ? name : FormattedText.Parse(overrideName).text;
         public virtual void OnSelectUsable() => onSelect?.Invoke();
         public virtual void OnDeselectUsable() => onDeselect?.Invoke();
         public virtual void OnUseUsable() => onUse?.Invoke();
@@ -113,7 +109,6 @@ namespace PixelCrushers.DialogueSystem
     public class ProximitySelector : MonoBehaviour
     {
         public int _language = 1;
-        public string defaultUseMessage = "(spacebar to interact)";
         public event SelectedUsableObjectDelegate SelectedUsableObject;
         public event DeselectedUsableObjectDelegate DeselectedUsableObject;
 
@@ -193,7 +188,6 @@ namespace PixelCrushers.DialogueSystem
 
     public abstract class AbstractTypewriterEffect : MonoBehaviour
     {
-        public float charactersPerSecond = 50;
         public virtual bool isPlaying => false;
         public virtual void Stop() { }
     }
@@ -202,7 +196,6 @@ namespace PixelCrushers.DialogueSystem
     {
         public string alertMessage { get; protected set; }
         public virtual void ShowAlert(string message, float duration) => alertMessage = message;
-        public virtual void HideAlert() => alertMessage = null;
         public virtual void OnContinue() => OnContinueConversation();
         public virtual void OnContinueConversation() { if (DialogueManager.hasInstance) DialogueManager.instance.OnContinue(); }
     }

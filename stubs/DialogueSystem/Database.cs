@@ -2,7 +2,6 @@
 // Variable, Conversation, DialogueEntry, Link, Field): plain data that tests build as the asset would hold it.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -21,11 +20,8 @@ namespace PixelCrushers.DialogueSystem
         public Field(string title, string value, FieldType type = FieldType.Text) { this.title = title; this.value = value; this.type = type; }
 
         public static Field Lookup(List<Field> fields, string title) => fields?.FirstOrDefault(f => f.title == title);
-        public static bool FieldExists(List<Field> fields, string title) => Lookup(fields, title) != null;
         public static string LookupValue(List<Field> fields, string title) => Lookup(fields, title)?.value;
         public static int LookupInt(List<Field> fields, string title) => int.TryParse(LookupValue(fields, title), out var i) ? i : 0;
-        public static float LookupFloat(List<Field> fields, string title)
-            => float.TryParse(LookupValue(fields, title), NumberStyles.Float, CultureInfo.InvariantCulture, out var f) ? f : 0;
         public static bool LookupBool(List<Field> fields, string title) => string.Equals(LookupValue(fields, title), "true", StringComparison.OrdinalIgnoreCase);
         public static void SetValue(List<Field> fields, string title, string value, FieldType type = FieldType.Text)
         {
@@ -41,7 +37,6 @@ namespace PixelCrushers.DialogueSystem
         public List<Field> fields = new List<Field>();
         public string Name { get => Field.LookupValue(fields, "Name") ?? string.Empty; set => Field.SetValue(fields, "Name", value); }
         public string LookupValue(string title) => Field.LookupValue(fields, title);
-        public bool FieldExists(string title) => Field.FieldExists(fields, title);
         public int LookupInt(string title) => Field.LookupInt(fields, title);
         public bool LookupBool(string title) => Field.LookupBool(fields, title);
     }
@@ -52,11 +47,7 @@ namespace PixelCrushers.DialogueSystem
         public bool IsPlayer { get => LookupBool("IsPlayer"); set => Field.SetValue(fields, "IsPlayer", value ? "True" : "False", FieldType.Boolean); }
     }
 
-    [Serializable]
-    public class Item : Asset
-    {
-        public bool IsItem { get => LookupBool("Is Item"); set => Field.SetValue(fields, "Is Item", value ? "True" : "False", FieldType.Boolean); }
-    }
+    [Serializable] public class Item : Asset { }
 
     [Serializable] public class Location : Asset { }
 
@@ -71,7 +62,6 @@ namespace PixelCrushers.DialogueSystem
     public class Link
     {
         public int originConversationID, originDialogueID, destinationConversationID, destinationDialogueID;
-        public bool isConnector;
         public Link() { }
         public Link(int originConversationID, int originDialogueID, int destinationConversationID, int destinationDialogueID)
         {
@@ -85,7 +75,7 @@ namespace PixelCrushers.DialogueSystem
     {
         public int id;
         public int conversationID;
-        public bool isRoot, isGroup;
+        public bool isGroup;
         public List<Field> fields = new List<Field>();
         public List<Link> outgoingLinks = new List<Link>();
         public string conditionsString = string.Empty;
@@ -99,11 +89,9 @@ namespace PixelCrushers.DialogueSystem
             var v = Field.LookupValue(fields, t == "Dialogue Text" ? lang : t + " " + lang);
             return string.IsNullOrEmpty(v) ? Get(t) : v;
         }
-        public string Title { get => Get("Title"); set => Field.SetValue(fields, "Title", value); }
         public int ActorID { get => Field.LookupInt(fields, "Actor"); set => Field.SetValue(fields, "Actor", value.ToString(), FieldType.Actor); }
         public int ConversantID { get => Field.LookupInt(fields, "Conversant"); set => Field.SetValue(fields, "Conversant", value.ToString(), FieldType.Actor); }
         public string DialogueText { get => Get("Dialogue Text"); set => Field.SetValue(fields, "Dialogue Text", value); }
-        public string MenuText { get => Get("Menu Text"); set => Field.SetValue(fields, "Menu Text", value); }
         public string Sequence { get => Get("Sequence"); set => Field.SetValue(fields, "Sequence", value); }
         public string currentDialogueText => Localized("Dialogue Text");
         public string currentMenuText => Localized("Menu Text");
@@ -123,7 +111,6 @@ namespace PixelCrushers.DialogueSystem
 
     public class DialogueDatabase : ScriptableObject
     {
-        public string version = string.Empty;
         public List<Actor> actors = new List<Actor>();
         public List<Item> items = new List<Item>();
         public List<Location> locations = new List<Location>();
@@ -131,10 +118,7 @@ namespace PixelCrushers.DialogueSystem
         public List<Conversation> conversations = new List<Conversation>();
 
         public Actor GetActor(int id) => actors.FirstOrDefault(a => a.id == id);
-        public Actor GetActor(string actorName) => actors.FirstOrDefault(a => a.Name == actorName);
         public Item GetItem(int id) => items.FirstOrDefault(a => a.id == id);
-        public Item GetItem(string itemName) => items.FirstOrDefault(a => a.Name == itemName);
-        public Item GetQuest(string questName) => GetItem(questName);
         public Variable GetVariable(string variableName) => variables.FirstOrDefault(v => v.Name == variableName);
         public Conversation GetConversation(int conversationID) => conversations.FirstOrDefault(c => c.id == conversationID);
         public Conversation GetConversation(string conversationTitle) => conversations.FirstOrDefault(c => c.Title == conversationTitle);
@@ -150,7 +134,5 @@ namespace PixelCrushers.DialogueSystem
             variables.AddRange(db.variables.Where(v => GetVariable(v.Name) == null));
             conversations.AddRange(db.conversations.Where(c => GetConversation(c.id) == null));
         }
-
-        public void Clear() { actors.Clear(); items.Clear(); locations.Clear(); variables.Clear(); conversations.Clear(); }
     }
 }

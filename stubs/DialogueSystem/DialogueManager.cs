@@ -21,11 +21,9 @@ namespace PixelCrushers.DialogueSystem
             public float minSubtitleSeconds = 2;
         }
         [Serializable] public class CameraSettings { public string defaultSequence = "Delay({{end}})"; }
-        [Serializable] public class InputSettings { public bool alwaysForceResponseMenu = true; }
 
         public SubtitleSettings subtitleSettings = new SubtitleSettings();
         public CameraSettings cameraSettings = new CameraSettings();
-        public InputSettings inputSettings = new InputSettings();
     }
 
     public class CharacterInfo
@@ -35,7 +33,6 @@ namespace PixelCrushers.DialogueSystem
         public string Name;
         public Transform transform;
         public bool isPlayer;
-        public bool isNPC => !isPlayer;
         public CharacterInfo(int id, string nameInDatabase, Transform transform, bool isPlayer)
         {
             this.id = id; this.nameInDatabase = nameInDatabase; this.transform = transform; this.isPlayer = isPlayer;
@@ -78,7 +75,6 @@ namespace PixelCrushers.DialogueSystem
     {
         public FormattedText formattedText;
         public DialogueEntry destinationEntry;
-        public bool enabled = true;
         public Response(FormattedText formattedText, DialogueEntry destinationEntry) { this.formattedText = formattedText; this.destinationEntry = destinationEntry; }
     }
 
@@ -90,8 +86,6 @@ namespace PixelCrushers.DialogueSystem
         public bool hasNPCResponse => npcResponses.Length > 0;
         public bool hasPCResponses => pcResponses.Length > 0;
         public bool hasAnyResponses => hasNPCResponse || hasPCResponses;
-        public Response firstNPCResponse => hasNPCResponse ? npcResponses[0] : null;
-        public bool isGroup => subtitle?.dialogueEntry?.isGroup ?? false;
     }
 
     public static class DialogueManager
@@ -121,19 +115,15 @@ namespace PixelCrushers.DialogueSystem
         }
 
         public static DialogueDatabase masterDatabase => instance.masterDatabase;
-        public static DisplaySettings displaySettings => instance.displaySettings;
-        public static AbstractDialogueUI dialogueUI { get => instance.dialogueUI; set => instance.dialogueUI = value; }
         public static StandardDialogueUI standardDialogueUI => instance.dialogueUI as StandardDialogueUI;
         public static bool isConversationActive => hasInstance && s_instance.isConversationActive;
         public static ConversationState currentConversationState => hasInstance ? s_instance.currentConversationState : null;
         public static Transform currentActor => hasInstance ? s_instance.currentActor : null;
-        public static Transform currentConversant => hasInstance ? s_instance.currentConversant : null;
         public static string lastConversationStarted => hasInstance ? s_instance.lastConversationStarted : string.Empty;
 
         public static void AddDatabase(DialogueDatabase database) => instance.AddDatabase(database);
-        public static void ResetDatabase(DatabaseResetOptions databaseResetOptions = DatabaseResetOptions.RevertToDefault) => instance.ResetDatabase(databaseResetOptions);
+        public static void ResetDatabase(DatabaseResetOptions databaseResetOptions) => instance.ResetDatabase(databaseResetOptions);
         public static void StartConversation(string title) => instance.StartConversation(title, null, null, -1);
-        public static void StartConversation(string title, Transform actor) => instance.StartConversation(title, actor, null, -1);
         public static void StartConversation(string title, Transform actor, Transform conversant) => instance.StartConversation(title, actor, conversant, -1);
         public static void StartConversation(string title, Transform actor, Transform conversant, int initialDialogueEntryID)
             => instance.StartConversation(title, actor, conversant, initialDialogueEntryID);
@@ -143,7 +133,6 @@ namespace PixelCrushers.DialogueSystem
         public static void ShowAlert(string message, float duration) => instance.ShowAlert(message, duration);
         public static Sequencer PlaySequence(string sequence) => instance.PlaySequence(sequence, null, null);
         public static Sequencer PlaySequence(string sequence, Transform speaker, Transform listener) => instance.PlaySequence(sequence, speaker, listener);
-        public static void SetLanguage(string language) => instance.SetLanguage(language);
     }
 
     public class DialogueSystemController : MonoBehaviour
@@ -171,11 +160,9 @@ namespace PixelCrushers.DialogueSystem
         ContinueButtonMode? m_originalContinueMode;
 
         public string lastConversationStarted { get; private set; } = string.Empty;
-        public int lastConversationID { get; private set; } = -1;
         public bool isConversationActive => m_active != null;
         public ConversationState currentConversationState => m_active?.state;
         public Transform currentActor => m_active?.actor;
-        public Transform currentConversant => m_active?.conversant;
 
         public DialogueDatabase masterDatabase
         {
@@ -266,7 +253,7 @@ namespace PixelCrushers.DialogueSystem
 
         internal void OnContinue() { if (m_active != null) Advance(m_active); }
 
-        public void StartConversation(string title, Transform actor, Transform conversant, int initialDialogueEntryID = -1)
+        public void StartConversation(string title, Transform actor, Transform conversant, int initialDialogueEntryID)
         {
             if (m_active != null)
             {
@@ -288,7 +275,6 @@ namespace PixelCrushers.DialogueSystem
             if (conversant == null && conversantAsset != null) conversant = FindActorTransform(conversantAsset.Name);
             var conv = m_active = new ActiveConversation { conversation = conversation, actor = actor, conversant = conversant };
             lastConversationStarted = title;
-            lastConversationID = conversation.id;
             DialogueLua.SetVariable("Actor", actorAsset?.Name ?? string.Empty);
             DialogueLua.SetVariable("Conversant", conversantAsset?.Name ?? string.Empty);
             Notify(conv, "OnConversationStart");

@@ -39,17 +39,14 @@ namespace PixelCrushers.DialogueSystem
             public bool isString => value.Type == DataType.String;
             public bool isNumber => value.Type == DataType.Number;
             public bool isBool => value.Type == DataType.Boolean;
-            public bool isTable => value.Type == DataType.Table;
             public string asString => isNil ? string.Empty : isNumber ? value.Number.ToString(CultureInfo.InvariantCulture)
                 : isBool ? (value.Boolean ? "true" : "false") : value.Type == DataType.String ? value.String : value.ToPrintString();
             public bool asBool => isBool ? value.Boolean : isNumber ? value.Number != 0 : isString && string.Equals(value.String.Trim(), "true", StringComparison.OrdinalIgnoreCase);
-            public float asFloat => (float)asDouble;
             public int asInt => (int)asDouble;
             public double asDouble => isNumber ? value.Number : isBool ? (value.Boolean ? 1 : 0)
                 : isString && double.TryParse(value.String, NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d : 0;
             public string AsString => asString;
             public bool AsBool => asBool;
-            public float AsFloat => asFloat;
             public int AsInt => asInt;
             public override string ToString() => asString;
         }
@@ -84,7 +81,7 @@ namespace PixelCrushers.DialogueSystem
             }
         }
 
-        public static Result Run(string luaCode, bool debug = false, bool allowExceptions = false)
+        public static Result Run(string luaCode, bool debug = false)
         {
             if (string.IsNullOrWhiteSpace(luaCode)) return noResult;
             try
@@ -94,14 +91,13 @@ namespace PixelCrushers.DialogueSystem
             }
             catch (InterpreterException e)
             {
-                if (allowExceptions) throw;
                 Debug.LogError(DialogueDebug.Prefix + ": Lua code '" + luaCode + "' threw exception '" + e.DecoratedMessage + "'");
                 return noResult;
             }
         }
 
-        public static bool IsTrue(string luaCondition, bool debug = false, bool allowExceptions = false)
-            => string.IsNullOrWhiteSpace(luaCondition) || Run("return " + luaCondition, debug, allowExceptions).asBool;
+        public static bool IsTrue(string luaCondition)
+            => string.IsNullOrWhiteSpace(luaCondition) || Run("return " + luaCondition).asBool;
 
         public static void RegisterFunction(string functionName, object target, MethodInfo method)
         {
@@ -118,12 +114,6 @@ namespace PixelCrushers.DialogueSystem
             }, functionName);
             s_functions[functionName] = fn;
             if (s_script != null) s_script.Globals[functionName] = fn;
-        }
-
-        public static void UnregisterFunction(string functionName)
-        {
-            s_functions.Remove(functionName);
-            if (s_script != null) s_script.Globals[functionName] = DynValue.Nil;
         }
 
         static object ToClr(DynValue v, Type t, ParameterInfo p)
@@ -213,18 +203,9 @@ namespace PixelCrushers.DialogueSystem
             => GetRecord(tableName, element, true).Set(StringToTableIndex(field), Lua.ToLua(value));
 
         public static Lua.Result GetVariable(string variable) => new Lua.Result(GetTable("Variable").Get(StringToTableIndex(variable)));
-        public static Lua.Result GetVariable(string variable, object defaultValue)
-        {
-            var r = GetVariable(variable);
-            return r.isNil ? new Lua.Result(Lua.ToLua(defaultValue)) : r;
-        }
-        public static bool DoesVariableExist(string variable) => !GetVariable(variable).isNil;
         public static void SetVariable(string variable, object value) => GetTable("Variable").Set(StringToTableIndex(variable), Lua.ToLua(value));
 
         public static Lua.Result GetActorField(string actor, string field) => GetField("Actor", actor, field);
-        public static void SetActorField(string actor, string field, object value) => SetField("Actor", actor, field, value);
-        public static Lua.Result GetItemField(string item, string field) => GetField("Item", item, field);
-        public static void SetItemField(string item, string field, object value) => SetField("Item", item, field, value);
         public static Lua.Result GetQuestField(string quest, string field) => GetField("Item", quest, field);
         public static void SetQuestField(string quest, string field, object value) => SetField("Item", quest, field, value);
 
@@ -363,7 +344,6 @@ namespace PixelCrushers.DialogueSystem
 
         public static string CurrentQuestState(string questName) => DialogueLua.GetQuestField(questName, "State").asString;
         public static QuestState GetQuestState(string questName) => StringToState(CurrentQuestState(questName));
-        public static bool IsQuestInStateMask(string questName, QuestState mask) => (GetQuestState(questName) & mask) != 0;
         public static void SetQuestState(string questName, QuestState state) => SetQuestState(questName, StateToString(state));
         public static void SetQuestState(string questName, string state)
         {
@@ -405,10 +385,8 @@ namespace PixelCrushers.DialogueSystem
         }
 
         public static bool IsQuestTrackingAvailable(string questName) => DialogueLua.GetQuestField(questName, "Trackable").asBool;
-        public static bool IsQuestTrackingEnabled(string questName) => DialogueLua.GetQuestField(questName, "Track").asBool;
 
-        public static string[] GetAllQuests() => GetAllQuests(QuestState.Active);
-        public static string[] GetAllQuests(QuestState flags, bool sortByName = true)
+        public static string[] GetAllQuests(QuestState flags)
         {
             var list = new List<string>();
             foreach (var p in DialogueLua.GetTable("Item").Pairs)
@@ -421,7 +399,7 @@ namespace PixelCrushers.DialogueSystem
                 var questName = name.Type == DataType.String ? name.String : p.Key.CastToString();
                 if ((StringToState(rec.Get("State").CastToString()) & flags) != 0) list.Add(questName);
             }
-            if (sortByName) list.Sort(StringComparer.Ordinal);
+            list.Sort(StringComparer.Ordinal);
             return list.ToArray();
         }
     }

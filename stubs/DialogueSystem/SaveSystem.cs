@@ -22,7 +22,6 @@ namespace PixelCrushers
             public string data;
         }
 
-        public int version;
         public string sceneName = string.Empty;
         public List<SaveRecord> records = new List<SaveRecord>();
 
@@ -35,7 +34,6 @@ namespace PixelCrushers
             r.sceneIndex = sceneIndex;
             r.data = data;
         }
-        public void DeleteData(string key) => records.RemoveAll(r => r.key == key);
     }
 
     public class SavedGameDataStorer : MonoBehaviour
@@ -77,21 +75,18 @@ namespace PixelCrushers
     public abstract class Saver : MonoBehaviour
     {
         [SerializeField] private string m_key;
-        [SerializeField] private bool m_saveAcrossSceneChanges;
 
         public virtual string key
         {
             get => string.IsNullOrEmpty(m_key) ? name : m_key;
             set => m_key = value;
         }
-        public bool saveAcrossSceneChanges { get => m_saveAcrossSceneChanges; set => m_saveAcrossSceneChanges = value; }
 
         public virtual void OnEnable() => SaveSystem.RegisterSaver(this);
         public virtual void OnDisable() => SaveSystem.UnregisterSaver(this);
 
         public abstract string RecordData();
         public abstract void ApplyData(string s);
-        public virtual void ApplyDataImmediate() { }
         public virtual void OnBeforeSceneChange() { }
         public virtual void OnRestartGame() { }
     }
@@ -141,8 +136,6 @@ namespace PixelCrushers
             remove { s_sceneLoaded -= value; }
         }
 
-        public static bool hasInstance => s_instance != null;
-
         public static SaveSystem instance
         {
             get
@@ -180,8 +173,6 @@ namespace PixelCrushers
         }
 
         public static StandardSceneTransitionManager sceneTransitionManager => instance.GetComponentInChildren<StandardSceneTransitionManager>();
-        public static SavedGameData currentSavedGameData { get => s_savedGameData; set => s_savedGameData = value ?? new SavedGameData(); }
-        public static IReadOnlyList<Saver> savers => s_savers;
         public static bool isLoadingScene { get; private set; }
 
         void Awake()
@@ -222,7 +213,7 @@ namespace PixelCrushers
             return s_savedGameData;
         }
 
-        public static void ApplySavedGameData(SavedGameData savedGameData = null)
+        public static void ApplySavedGameData(SavedGameData savedGameData)
         {
             if (savedGameData != null) s_savedGameData = savedGameData;
             foreach (var saver in s_savers.ToList())
@@ -314,26 +305,15 @@ namespace PixelCrushers
 
     public class TextTable : ScriptableObject
     {
-        public Dictionary<string, int> languages = new Dictionary<string, int> { { "Default", 0 } };
         public Dictionary<string, TextTableField> fields = new Dictionary<string, TextTableField>();
 
-        public int AddLanguage(string language)
-        {
-            if (!languages.TryGetValue(language, out var id)) languages[language] = id = languages.Values.Max() + 1;
-            return id;
-        }
-        public int GetLanguageID(string language) => languages.TryGetValue(language ?? string.Empty, out var id) ? id : 0;
-        public bool HasField(string fieldName) => fieldName != null && fields.ContainsKey(fieldName);
         public TextTableField GetField(string fieldName) => fieldName != null && fields.TryGetValue(fieldName, out var f) ? f : null;
         public TextTableField AddField(string fieldName)
         {
             if (!fields.TryGetValue(fieldName, out var f)) fields[fieldName] = f = new TextTableField(fieldName);
             return f;
         }
-        public string GetFieldTextForLanguage(string fieldName, int languageID) => GetField(fieldName)?.GetTextForLanguage(languageID) ?? string.Empty;
-        public string GetFieldTextForLanguage(string fieldName, string language) => GetFieldTextForLanguage(fieldName, GetLanguageID(language));
         public void SetFieldTextForLanguage(string fieldName, int languageID, string text) => AddField(fieldName).SetTextForLanguage(languageID, text);
-        public void SetFieldTextForLanguage(string fieldName, string language, string text) => SetFieldTextForLanguage(fieldName, AddLanguage(language), text);
     }
 
     public class UIButtonKeyTrigger : MonoBehaviour

@@ -38,24 +38,19 @@ namespace PixelCrushers.DialogueSystem
         public Transform listener { get; set; }
         public float subtitleEndTime { get; set; }
         public bool isPlaying => m_playing;
-        public string lastSequence { get; private set; }
-        public event Action FinishedSequenceHandler;
 
         public static void Message(string message)
         {
             foreach (var s in s_active.ToList()) if (s != null) s.OnSequencerMessage(message);
         }
 
-        public void PlaySequence(string sequence) => PlaySequence(sequence, speaker, listener, null);
-
-        public void PlaySequence(string sequence, Transform speaker, Transform listener, Action onFinished = null)
+        public void PlaySequence(string sequence, Transform speaker, Transform listener, Action onFinished)
         {
             Stop();
             int gen = ++m_generation;
             this.speaker = speaker;
             this.listener = listener;
             m_onFinished = onFinished;
-            lastSequence = sequence;
             m_startTime = Time.unscaledTime;
             m_queued.AddRange(Parse(sequence, subtitleEndTime));
             m_playing = true;
@@ -113,7 +108,6 @@ namespace PixelCrushers.DialogueSystem
                 m_playing = false;
                 var cb = m_onFinished;
                 m_onFinished = null;
-                FinishedSequenceHandler?.Invoke();
                 cb?.Invoke();
             }
         }
@@ -285,8 +279,6 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
         protected Sequencer sequencer { get; private set; }
         protected Transform speaker { get; private set; }
         protected Transform listener { get; private set; }
-        protected Transform Speaker => speaker;
-        protected Transform Listener => listener;
         protected string[] parameters { get; private set; } = new string[0];
         public string endMessage { get; private set; }
         public bool isPlaying { get; private set; } = true;
@@ -306,26 +298,17 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
             if (gameObject.name.StartsWith("SequencerCommand")) Destroy(gameObject); else Destroy(this);
         }
 
-        protected string GetParameter(int i, string defaultValue = null)
-            => parameters != null && i >= 0 && i < parameters.Length && parameters[i] != null ? parameters[i] : defaultValue;
-
-        protected T GetParameterAs<T>(int i, T defaultValue = default)
-        {
-            var s = GetParameter(i);
-            if (string.IsNullOrEmpty(s)) return defaultValue;
-            try { return typeof(T).IsEnum ? (T)Enum.Parse(typeof(T), s, true) : (T)Convert.ChangeType(s, typeof(T), CultureInfo.InvariantCulture); }
-            catch (Exception) { return defaultValue; }
-        }
+        protected string GetParameter(int i)
+            => parameters != null && i >= 0 && i < parameters.Length ? parameters[i] : null;
 
         protected float GetParameterAsFloat(int i, float defaultValue = 0)
             => float.TryParse(GetParameter(i), NumberStyles.Float, CultureInfo.InvariantCulture, out var f) ? f : defaultValue;
-        protected int GetParameterAsInt(int i, int defaultValue = 0)
-            => int.TryParse(GetParameter(i), NumberStyles.Integer, CultureInfo.InvariantCulture, out var n) ? n : defaultValue;
-        protected bool GetParameterAsBool(int i, bool defaultValue = false)
-            => bool.TryParse(GetParameter(i), out var b) ? b : defaultValue;
+        protected int GetParameterAsInt(int i)
+            => int.TryParse(GetParameter(i), NumberStyles.Integer, CultureInfo.InvariantCulture, out var n) ? n : 0;
+        protected bool GetParameterAsBool(int i)
+            => bool.TryParse(GetParameter(i), out var b) && b;
 
-        protected Transform GetSubject(int i, Transform defaultSubject = null) => FindSubject(GetParameter(i), speaker, listener, defaultSubject);
-        protected Transform GetSubject(string specifier, Transform defaultSubject = null) => FindSubject(specifier, speaker, listener, defaultSubject);
+        protected Transform GetSubject(int i, Transform defaultSubject) => FindSubject(GetParameter(i), speaker, listener, defaultSubject);
 
         public static Transform FindSubject(string specifier, Transform speaker, Transform listener, Transform defaultSubject, bool includeInactive = false)
         {
