@@ -14,13 +14,10 @@ namespace TMPro
     public abstract class TMP_Text : MaskableGraphic
     {
         [SerializeField] protected string m_text = "";
-        [SerializeField] protected float m_fontSize = 36f;
         [SerializeField] protected FontStyles m_fontStyle = FontStyles.Normal;
 
         public virtual string text { get => m_text; set => m_text = value ?? ""; }
-        public void SetText(string sourceText) => text = sourceText;
         public float alpha { get => color.a; set { var c = color; c.a = value; color = c; } }
-        public float fontSize { get => m_fontSize; set => m_fontSize = value; }
         public FontStyles fontStyle { get => m_fontStyle; set => m_fontStyle = value; }
         // Nothing is laid out, so text never overflows its box.
         public bool isTextOverflowing => false;
@@ -37,8 +34,6 @@ namespace TMPro
         [SerializeField] int m_HashCode;
         [SerializeField] string m_OpeningDefinition;
         [SerializeField] string m_ClosingDefinition;
-        [SerializeField] int[] m_OpeningTagArray;
-        [SerializeField] int[] m_ClosingTagArray;
 
         internal TMP_Style(string styleName, string styleOpeningDefinition, string styleClosingDefinition)
         {
@@ -52,22 +47,11 @@ namespace TMPro
         public int hashCode { get => m_HashCode; set => m_HashCode = value; }
         public string styleOpeningDefinition => m_OpeningDefinition;
         public string styleClosingDefinition => m_ClosingDefinition;
-        public int[] styleOpeningTagArray => m_OpeningTagArray;
-        public int[] styleClosingTagArray => m_ClosingTagArray;
 
-        // Recomputes the hash and the tag arrays from the definitions.
+        // Recomputes the hash from the name.
         public void RefreshStyle()
         {
             m_HashCode = TMP_Settings.GetHashCodeCaseInSensitive(m_Name);
-            m_OpeningTagArray = ToArray(m_OpeningDefinition);
-            m_ClosingTagArray = ToArray(m_ClosingDefinition);
-        }
-        static int[] ToArray(string s)
-        {
-            s = s ?? "";
-            var a = new int[s.Length];
-            for (int i = 0; i < s.Length; i++) a[i] = s[i];
-            return a;
         }
     }
 

@@ -8,8 +8,6 @@ namespace UnityEngine
 {
     public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
 
-    public class RuntimeAnimatorController : Object { }
-
     public struct AnimatorStateInfo
     {
         public int fullPathHash { get; internal set; }
@@ -108,8 +106,6 @@ namespace UnityEngine
             float t = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, t), new Keyframe(timeEnd, valueEnd, t, 0f));
         }
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) =>
-            new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
 
         // Cubic Hermite between the surrounding keys with their tangents, clamped outside the keys; an infinite tangent holds the value (a step).
         public float Evaluate(float time)

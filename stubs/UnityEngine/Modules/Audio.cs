@@ -15,10 +15,9 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool isPlaying { get; private set; }
-        public AudioClip lastOneShot { get; private set; }
         bool paused;
         public void Play() { isPlaying = true; paused = false; }
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f) => lastOneShot = clip;
+        public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { }
         public void Stop() { isPlaying = false; paused = false; }
         public void Pause() { paused = isPlaying; isPlaying = false; }
         public void UnPause() { if (paused) isPlaying = true; paused = false; }

@@ -135,7 +135,6 @@ namespace UnityEngine
             var d = position - c;
             return d.magnitude <= r ? position : c + d.normalized * r;
         }
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Physics.CastAgainst(this, ray.origin, ray.direction, 0f, Vector3.zero, maxDistance, out hitInfo);
 
         internal bool Live => IsAlive && enabledValue && gameObject.activeInHierarchy && HasShape;
         internal virtual bool HasShape => false;
@@ -232,12 +231,8 @@ namespace UnityEngine
             => First(Cast(origin, direction, 0f, Vector3.zero, maxDistance, layerMask, queryTriggerInteraction), out hitInfo);
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
             => Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
-        public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Raycast(ray.origin, ray.direction, out _, maxDistance, layerMask, queryTriggerInteraction);
         public static int RaycastNonAlloc(Vector3 origin, Vector3 direction, RaycastHit[] results, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
             => Fill(Cast(origin, direction, 0f, Vector3.zero, maxDistance, layerMask, queryTriggerInteraction), results);
-        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => First(Cast(origin, direction, radius, Vector3.zero, maxDistance, layerMask, queryTriggerInteraction), out hitInfo);
         public static int SphereCastNonAlloc(Vector3 origin, float radius, Vector3 direction, RaycastHit[] results, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
             => Fill(Cast(origin, direction, radius, Vector3.zero, maxDistance, layerMask, queryTriggerInteraction), results);
         // A capsule is swept as spheres along its segment; the first hit of any of them is the capsule's.

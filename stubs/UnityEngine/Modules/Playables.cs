@@ -76,12 +76,5 @@ namespace UnityEngine.Timeline
         public double fixedDuration { get; set; }
         public override double duration => fixedDuration;
         public IEnumerable<TrackAsset> GetOutputTracks() => tracks;
-        public T CreateTrack<T>(string name) where T : TrackAsset
-        {
-            var t = ScriptableObject.CreateInstance<T>();
-            t.name = name;
-            tracks.Add(t);
-            return t;
-        }
     }
 }

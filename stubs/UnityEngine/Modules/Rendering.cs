@@ -28,11 +28,9 @@ namespace UnityEngine
             }
         }
         public static void SetGlobalFloat(string name, float value) => globals[PropertyToID(name)] = value;
-        public static void SetGlobalFloat(int nameID, float value) => globals[nameID] = value;
         public static void SetGlobalVector(string name, Vector4 value) => globals[PropertyToID(name)] = value;
         public static void SetGlobalVector(int nameID, Vector4 value) => globals[nameID] = value;
         public static float GetGlobalFloat(string name) => globals.TryGetValue(PropertyToID(name), out var v) && v is float f ? f : 0f;
-        public static Vector4 GetGlobalVector(string name) => globals.TryGetValue(PropertyToID(name), out var v) && v is Vector4 f ? f : default;
     }
 
     public class Material : Object
@@ -63,14 +61,10 @@ namespace UnityEngine
         public Color GetColor(int nameID) => Get(nameID, Color.white);
         public void SetVector(string name, Vector4 value) => props[Shader.PropertyToID(name)] = value;
         public void SetVector(int nameID, Vector4 value) => props[nameID] = value;
-        public Vector4 GetVector(string name) => Get(Shader.PropertyToID(name), default(Vector4));
-        public void SetTexture(string name, Texture value) => props[Shader.PropertyToID(name)] = value;
         public void SetTexture(int nameID, Texture value) => props[nameID] = value;
         public Texture GetTexture(string name) => Get<Texture>(Shader.PropertyToID(name), null);
         internal readonly Dictionary<int, Vector2> offsets = new Dictionary<int, Vector2>();
-        public void SetTextureOffset(string name, Vector2 value) => offsets[Shader.PropertyToID(name)] = value;
         public void SetTextureOffset(int nameID, Vector2 value) => offsets[nameID] = value;
-        public Vector2 GetTextureOffset(string name) => offsets.TryGetValue(Shader.PropertyToID(name), out var v) ? v : Vector2.zero;
 
         // Floats and colours are interpolated between the two materials; other properties are taken from end.
         public void Lerp(Material start, Material end, float t)
@@ -121,7 +115,6 @@ namespace UnityEngine
     {
         readonly Dictionary<int, float> blendShapes = new Dictionary<int, float>();
         public void SetBlendShapeWeight(int index, float value) => blendShapes[index] = value;
-        public float GetBlendShapeWeight(int index) => blendShapes.TryGetValue(index, out var v) ? v : 0f;
     }
 
     public class SpriteRenderer : Renderer

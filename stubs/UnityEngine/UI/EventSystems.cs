@@ -40,7 +40,6 @@ namespace UnityEngine.EventSystems
 
     public class AxisEventData : BaseEventData
     {
-        public Vector2 moveVector { get; set; }
         public MoveDirection moveDir { get; set; }
         public AxisEventData(EventSystem eventSystem) : base(eventSystem) { moveDir = MoveDirection.None; }
     }
@@ -51,17 +50,9 @@ namespace UnityEngine.EventSystems
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public GameObject pointerEnter { get; set; }
         public GameObject pointerPress { get; set; }
-        public GameObject rawPointerPress { get; set; }
-        public GameObject pointerClick { get; set; }
-        public RaycastResult pointerCurrentRaycast { get; set; }
-        public int pointerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public Vector2 scrollDelta { get; set; }
         public int clickCount { get; set; }
-        public float clickTime { get; set; }
-        public bool eligibleForClick { get; set; }
         public bool dragging { get; set; }
         public InputButton button { get; set; }
         public List<GameObject> hovered = new List<GameObject>();
@@ -94,13 +85,6 @@ namespace UnityEngine.EventSystems
     {
         public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
     }
-
-    public abstract class BaseInputModule : UIBehaviour
-    {
-        protected EventSystem eventSystem => GetComponent<EventSystem>();
-    }
-
-    public class StandaloneInputModule : BaseInputModule { }
 
     public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Select = 9, Deselect, Submit = 15, Cancel }
 
@@ -149,9 +133,6 @@ namespace UnityEngine.EventSystems
         GameObject m_CurrentSelected;
         bool m_SelectionGuard;
 
-        public bool sendNavigationEvents = true;
-        public int pixelDragThreshold = 10;
-        public GameObject firstSelectedGameObject { get => m_FirstSelected; set => m_FirstSelected = value; }
         public GameObject currentSelectedGameObject => m_CurrentSelected;
         public bool alreadySelecting => m_SelectionGuard;
 
@@ -179,19 +160,6 @@ namespace UnityEngine.EventSystems
                 ExecuteEvents.Execute(m_CurrentSelected, pointer, ExecuteEvents.selectHandler);
             }
             finally { m_SelectionGuard = false; }
-        }
-
-        // Pointer-over test for the host's mouse position against every raycaster in the scene.
-        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
-        {
-            raycastResults.Clear();
-            foreach (var r in FindObjectsOfType<BaseRaycaster>()) r.Raycast(eventData, raycastResults);
-        }
-        public bool IsPointerOverGameObject()
-        {
-            var results = new List<RaycastResult>();
-            RaycastAll(new PointerEventData(this) { position = Input.mousePosition }, results);
-            return results.Count > 0;
         }
     }
 

@@ -6,9 +6,6 @@ namespace UnityEngine
 {
     public partial class RectTransform : Transform
     {
-        public enum Axis { Horizontal = 0, Vertical = 1 }
-        public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
-
         Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f), m_AnchorMax = new Vector2(0.5f, 0.5f);
         Vector2 m_Pivot = new Vector2(0.5f, 0.5f), m_SizeDelta = new Vector2(100f, 100f);
 
@@ -27,14 +24,6 @@ namespace UnityEngine
             get { var lp = localPosition; var a = AnchorReference(); return new Vector2(lp.x - a.x, lp.y - a.y); }
             set { var a = AnchorReference(); localPosition = new Vector3(value.x + a.x, value.y + a.y, localPosition.z); }
         }
-        public Vector3 anchoredPosition3D
-        {
-            get { var p = anchoredPosition; return new Vector3(p.x, p.y, localPosition.z); }
-            set { var a = AnchorReference(); localPosition = new Vector3(value.x + a.x, value.y + a.y, value.z); }
-        }
-        public Vector2 anchorMin { get => m_AnchorMin; set { var ap = anchoredPosition; m_AnchorMin = value; anchoredPosition = ap; } }
-        public Vector2 anchorMax { get => m_AnchorMax; set { var ap = anchoredPosition; m_AnchorMax = value; anchoredPosition = ap; } }
-        public Vector2 pivot { get => m_Pivot; set { var ap = anchoredPosition; m_Pivot = value; anchoredPosition = ap; } }
         public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
 
         public Rect rect
@@ -50,36 +39,6 @@ namespace UnityEngine
                 }
                 return new Rect(-m_Pivot.x * size.x, -m_Pivot.y * size.y, size.x, size.y);
             }
-        }
-
-        public Vector2 offsetMin
-        {
-            get => anchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot);
-            set
-            {
-                var off = value - (anchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot));
-                m_SizeDelta -= off;
-                anchoredPosition += Vector2.Scale(off, Vector2.one - m_Pivot);
-            }
-        }
-        public Vector2 offsetMax
-        {
-            get => anchoredPosition + Vector2.Scale(m_SizeDelta, Vector2.one - m_Pivot);
-            set
-            {
-                var off = value - (anchoredPosition + Vector2.Scale(m_SizeDelta, Vector2.one - m_Pivot));
-                m_SizeDelta += off;
-                anchoredPosition += Vector2.Scale(off, m_Pivot);
-            }
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            int i = (int)axis;
-            float parentSize = 0f;
-            var p = ParentRect;
-            if (p != null) parentSize = p.rect.size[i] * (m_AnchorMax[i] - m_AnchorMin[i]);
-            var sd = m_SizeDelta; sd[i] = size - parentSize; m_SizeDelta = sd;
         }
 
         public void GetLocalCorners(Vector3[] fourCornersArray)

@@ -7,8 +7,6 @@ namespace UnityEngine.UI.ProceduralImage
 {
     public class ProceduralImage : Image
     {
-        public float BorderWidth { get; set; }
-        public float FalloffDistance { get; set; } = 1f;
     }
 }
 
@@ -16,7 +14,6 @@ namespace UnityEngine.UI.Extensions
 {
     public class UIScrollToSelection : UIBehaviour
     {
-        public ScrollRect TargetScrollRect;
         public GameObject CurrentSelectedGameObject { get; set; }
     }
 }
