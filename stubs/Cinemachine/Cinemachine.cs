@@ -1,5 +1,5 @@
 // Stand-in for Cinemachine (namespaces Cinemachine, Cinemachine.Utility): plain stand-in; cameras hold what the
-// game sets and move nothing. The brain reports the live camera and fires CinemachineCore.CameraUpdatedEvent each LateUpdate.
+// game sets and move nothing. The brain fires CinemachineCore.CameraUpdatedEvent each LateUpdate.
 using System;
 using UnityEngine;
 using UnityEngine.Events;
@@ -15,15 +15,12 @@ namespace Cinemachine
 
     public abstract class CinemachineVirtualCameraBase : MonoBehaviour
     {
-        static int activationCount;
-        internal int activationOrder;
         public int m_Priority = 10;
         public Transform m_LookAt;
         public Transform m_Follow;
         public int Priority { get => m_Priority; set => m_Priority = value; }
         public Transform LookAt { get => m_LookAt; set => m_LookAt = value; }
         public Transform Follow { get => m_Follow; set => m_Follow = value; }
-        protected virtual void OnEnable() => activationOrder = ++activationCount;
     }
 
     public class CinemachineVirtualCamera : CinemachineVirtualCameraBase
@@ -51,27 +48,13 @@ namespace Cinemachine
         public struct Recentering
         {
             public bool m_enabled;
-            public int recenterNowCount;
-            public void RecenterNow() => recenterNowCount++;
+            public void RecenterNow() { }
         }
     }
 
     public class CinemachineBrain : MonoBehaviour
     {
         [Serializable] public class BrainEvent : UnityEvent<CinemachineBrain> { }
-
-        // The live camera: the enabled virtual camera of highest priority, the latest activated on a tie.
-        public CinemachineVirtualCameraBase ActiveVirtualCamera
-        {
-            get
-            {
-                CinemachineVirtualCameraBase best = null;
-                foreach (var c in FindObjectsOfType<CinemachineVirtualCameraBase>())
-                    if (c.enabled && (best == null || c.m_Priority > best.m_Priority || (c.m_Priority == best.m_Priority && c.activationOrder > best.activationOrder)))
-                        best = c;
-                return best;
-            }
-        }
 
         void LateUpdate() => CinemachineCore.CameraUpdatedEvent?.Invoke(this);
     }
@@ -96,8 +79,7 @@ namespace Cinemachine
 
     public class CinemachineImpulseSource : MonoBehaviour
     {
-        public int impulseCount;
-        public void GenerateImpulse() => impulseCount++;
+        public void GenerateImpulse() { }
     }
 
     public class CinemachineTrack : TrackAsset { }

@@ -20,18 +20,16 @@ namespace Galaxy.Api
         public readonly HashSet<string> Achievements = new HashSet<string>();
         public readonly Dictionary<string, int> StoredStatsInt = new Dictionary<string, int>();
         public readonly HashSet<string> StoredAchievements = new HashSet<string>();
-        public int StoreCount;
 
         public void StoreStatsAndAchievements()
         {
-            StoreCount++;
             foreach (var kv in StatsInt) StoredStatsInt[kv.Key] = kv.Value;
             StoredAchievements.UnionWith(Achievements);
         }
 
         internal void Clear()
         {
-            StatsInt.Clear(); Achievements.Clear(); StoredStatsInt.Clear(); StoredAchievements.Clear(); StoreCount = 0;
+            StatsInt.Clear(); Achievements.Clear(); StoredStatsInt.Clear(); StoredAchievements.Clear();
         }
     }
 }

@@ -24,7 +24,6 @@ namespace InControl
         public InputDeviceStyle LastDeviceStyle { get; private set; } = InputDeviceStyle.Unknown;
         public event Action<BindingSourceType> OnLastInputTypeChanged;
         public BindingListenOptions ListenOptions = new BindingListenOptions();
-        public bool IsListeningForBinding => listening != null;
 
         protected PlayerActionSet() { InputManager.Register(this); }
 
@@ -213,8 +212,6 @@ namespace InControl
             if (Owner.listening == this) Owner.listening = null;
         }
 
-        public bool IsListeningForBinding => Owner.listening == this;
-
         internal void OnBindingDetected(BindingSource binding, BindingListenOptions options)
         {
             if (options.OnBindingFound != null && !options.OnBindingFound(this, binding)) return;
@@ -237,10 +234,7 @@ namespace InControl
                 }
             }
             StopListeningForBinding();
-            if (options.MaxAllowedBindings > 0)
-                while (bindings.Count >= options.MaxAllowedBindings) RemoveBinding(bindings[0]);
             AddBinding(binding);
-            options.OnBindingAdded?.Invoke(this, binding);
         }
 
         // Binding changes are reported once, at the engine frame update after they happened.

@@ -10,7 +10,6 @@ namespace InControl
     public abstract class BindingSource : IEquatable<BindingSource>
     {
         public abstract string Name { get; }
-        public abstract string DeviceName { get; }
         public abstract BindingSourceType BindingSourceType { get; }
         internal abstract float GetValue();
         internal abstract string Serialize();
@@ -45,7 +44,6 @@ namespace InControl
         private readonly Key[] keys;
         public KeyCombo(params Key[] keys) { this.keys = keys.Where(k => k != Key.None).Distinct().ToArray(); }
         public int IncludeCount => keys == null ? 0 : keys.Length;
-        public Key GetInclude(int index) => keys[index];
         public bool IsPressed => IncludeCount > 0 && keys.All(RawInput.KeyHeld);
         public override string ToString() => IncludeCount == 0 ? "None" : string.Join(" + ", keys);
         internal string Serialize() => IncludeCount == 0 ? "None" : string.Join("+", keys);
@@ -56,7 +54,6 @@ namespace InControl
         public KeyCombo Control { get; private set; }
         public KeyBindingSource(params Key[] keys) { Control = new KeyCombo(keys); }
         public override string Name => Control.ToString();
-        public override string DeviceName => "Keyboard";
         public override BindingSourceType BindingSourceType => BindingSourceType.KeyBindingSource;
         internal override float GetValue() => Control.IsPressed ? 1f : 0f;
         internal override string Serialize() => "K:" + Control.Serialize();
@@ -67,7 +64,6 @@ namespace InControl
         public Mouse Control { get; private set; }
         public MouseBindingSource(Mouse mouseControl) { Control = mouseControl; }
         public override string Name => Control.ToString();
-        public override string DeviceName => "Mouse";
         public override BindingSourceType BindingSourceType => BindingSourceType.MouseBindingSource;
         internal override float GetValue() => RawInput.MouseValue(Control);
         internal override string Serialize() => "M:" + Control;
@@ -78,7 +74,6 @@ namespace InControl
         public InputControlType Control { get; private set; }
         public DeviceBindingSource(InputControlType control) { Control = control; }
         public override string Name => Control.ToString();
-        public override string DeviceName => InputManager.ActiveDevice.Name;
         public override BindingSourceType BindingSourceType => BindingSourceType.DeviceBindingSource;
         internal override float GetValue() => RawInput.PadValue(Control);
         internal override string Serialize() => "D:" + Control;
@@ -95,9 +90,7 @@ namespace InControl
         public bool IncludeMouseScrollWheel;
         public bool AllowDuplicateBindingsPerSet;
         public bool UnsetDuplicateBindingsOnSet;
-        public uint MaxAllowedBindings;
         public Func<PlayerAction, BindingSource, bool> OnBindingFound;
-        public Action<PlayerAction, BindingSource> OnBindingAdded;
         public Action<PlayerAction, BindingSource, BindingSourceRejectionType> OnBindingRejected;
     }
 

@@ -48,6 +48,4 @@ namespace InControl
         Unknown, Xbox360, XboxOne, XboxSeriesX, PlayStation2, PlayStation3, PlayStation4, PlayStation5,
         NintendoSwitchJoyCon, NintendoSwitchPro
     }
-
-    public enum InputDeviceClass { Unknown, Controller, Keyboard, Mouse }
 }

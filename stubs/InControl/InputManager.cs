@@ -1,9 +1,7 @@
 // Stand-in for InControl's InputManager, InputDevice and InControlInputModule: working replacement.
 // The active device is a stand-in pad whose controls the host sets (Engine.SetPadControl); its style is
 // settable and rumble is recorded. Action sets are ticked on the engine's frame update.
-using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using UnityEngine;
 
 namespace InControl
@@ -12,7 +10,6 @@ namespace InControl
     {
         public string Name;
         public InputDeviceStyle DeviceStyle;
-        public InputDeviceClass DeviceClass = InputDeviceClass.Controller;
         public float LastVibrationLeft, LastVibrationRight;
         public int VibrationCount;
 
@@ -27,7 +24,6 @@ namespace InControl
             VibrationCount++;
         }
 
-        public void Vibrate(float intensity) => Vibrate(intensity, intensity);
         public void StopVibration() { LastVibrationLeft = 0f; LastVibrationRight = 0f; }
     }
 
@@ -38,8 +34,6 @@ namespace InControl
         private static InputDevice activeDevice;
         private static bool hooked;
 
-        public static event Action<InputDevice> OnDeviceAttached, OnDeviceDetached, OnActiveDeviceChanged;
-
         public static InputDevice ActiveDevice
         {
             get { Hook(); return activeDevice; }
@@ -49,25 +43,14 @@ namespace InControl
                 if (value == null || value == activeDevice) return;
                 if (!devices.Contains(value)) AttachDevice(value);
                 activeDevice = value;
-                OnActiveDeviceChanged?.Invoke(value);
             }
         }
-
-        public static ReadOnlyCollection<InputDevice> Devices { get { Hook(); return devices.AsReadOnly(); } }
 
         public static void AttachDevice(InputDevice device)
         {
             Hook();
             if (devices.Contains(device)) return;
             devices.Add(device);
-            OnDeviceAttached?.Invoke(device);
-        }
-
-        public static void DetachDevice(InputDevice device)
-        {
-            if (!devices.Remove(device)) return;
-            OnDeviceDetached?.Invoke(device);
-            if (device == activeDevice) ActiveDevice = devices.Count > 0 ? devices[0] : NewPad();
         }
 
         // Actions read nothing pressed for the rest of this frame; a control still held reads as newly pressed next frame.
@@ -111,7 +94,6 @@ namespace InControl
             Generation++;
             devices.Clear();
             activeDevice = null;
-            OnDeviceAttached = OnDeviceDetached = OnActiveDeviceChanged = null;
             RawInput.Reset();
             hooked = false;
         }

@@ -16,9 +16,7 @@ namespace DarkTonic.MasterAudio
     public class MusicSetting
     {
         public string songName;
-        public AudioClip clip;
         public bool isLoop;
-        public float volume = 1f;
     }
 
     public class MasterAudio : MonoBehaviour
@@ -36,17 +34,15 @@ namespace DarkTonic.MasterAudio
         // What the game asked for, in order (host-visible; cleared on Engine.Reset).
         public static readonly List<string> PlayedSounds = new List<string>();
         public static readonly List<string> StoppedSounds = new List<string>();
-        public static readonly List<string> FiredCustomEvents = new List<string>();
         // Playlists the host registers, as the MasterAudio prefab would hold them.
         public static readonly List<Playlist> MusicPlaylists = new List<Playlist>();
         public static float PlaylistMasterVolume = 1f;
-        public static float MasterVolumeLevel = 1f;
 
         static MasterAudio() { Engine.OnReset += ResetState; }
         static void ResetState()
         {
-            PlayedSounds.Clear(); StoppedSounds.Clear(); FiredCustomEvents.Clear(); MusicPlaylists.Clear();
-            PlaylistMasterVolume = 1f; MasterVolumeLevel = 1f;
+            PlayedSounds.Clear(); StoppedSounds.Clear(); MusicPlaylists.Clear();
+            PlaylistMasterVolume = 1f;
             PlaylistController.instances.Clear();
         }
 
@@ -63,7 +59,7 @@ namespace DarkTonic.MasterAudio
         public static bool PlaySound3DAtTransformAndForget(string sType, Transform sourceTrans, float volumePercentage = 1f, float? pitch = null, float delaySoundTime = 0f, string variationName = null) => Record(sType);
         public static void StopAllOfSound(string sType) => StoppedSounds.Add(sType);
         public static void FadeOutAllOfSound(string sType, float fadeTime) => StoppedSounds.Add(sType);
-        public static void FireCustomEvent(string customEventName, Transform originObject, bool logDupe = true) => FiredCustomEvents.Add(customEventName);
+        public static void FireCustomEvent(string customEventName, Transform originObject, bool logDupe = true) { }
 
         public static Playlist GrabPlaylist(string playlistName, bool logErrorIfNotFound = true)
         {
@@ -100,7 +96,6 @@ namespace DarkTonic.MasterAudio
         public string PlaylistName { get; private set; }
         public MusicSetting CurrentSong { get; private set; }
         public bool IsPaused { get; private set; }
-        public bool IsPlaying => CurrentSong != null && !IsPaused;
         public float PlaylistVolume { get => _playlistVolume; set => _playlistVolume = value; }
 
         float fadeFrom, fadeTo, fadeTime, fadeElapsed;

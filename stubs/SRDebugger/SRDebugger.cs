@@ -8,22 +8,19 @@ namespace SRDebugger
     [AttributeUsage(AttributeTargets.Property)]
     public class IncrementAttribute : Attribute
     {
-        public readonly double Increment;
-        public IncrementAttribute(double increment) { Increment = increment; }
+        public IncrementAttribute(double increment) { }
     }
 
     [AttributeUsage(AttributeTargets.Property)]
     public class NumberRangeAttribute : Attribute
     {
-        public readonly double Min, Max;
-        public NumberRangeAttribute(double min, double max) { Min = min; Max = max; }
+        public NumberRangeAttribute(double min, double max) { }
     }
 
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Method)]
     public class SortAttribute : Attribute
     {
-        public readonly int SortPriority;
-        public SortAttribute(int priority) { SortPriority = priority; }
+        public SortAttribute(int priority) { }
     }
 }
 

@@ -21,8 +21,6 @@ namespace UnityEngine
         public static float timeSinceLevelLoad => time - Engine.levelLoadTime;
         public static float fixedTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
         public static bool inFixedTimeStep { get; internal set; }
@@ -30,8 +28,6 @@ namespace UnityEngine
 
     public static partial class Debug
     {
-        public static bool isDebugBuild => true;
-        public static bool developerConsoleVisible { get; set; }
         static void Write(string kind, object message)
         {
             var line = kind + message;
@@ -39,31 +35,20 @@ namespace UnityEngine
             if (Engine.EchoLogs) Console.Out.WriteLine(line);
         }
         public static void Log(object message) => Write("", message);
-        public static void Log(object message, Object context) => Write("", message);
-        public static void LogFormat(string format, params object[] args) => Write("", string.Format(format, args));
         public static void LogWarning(object message) => Write("Warning: ", message);
         public static void LogWarning(object message, Object context) => Write("Warning: ", message);
-        public static void LogWarningFormat(string format, params object[] args) => Write("Warning: ", string.Format(format, args));
         public static void LogError(object message) => Write("Error: ", message);
         public static void LogError(object message, Object context) => Write("Error: ", message);
-        public static void LogErrorFormat(string format, params object[] args) => Write("Error: ", string.Format(format, args));
         public static void LogException(Exception e)
         {
             Engine.Exceptions.Add(e);
             Engine.Logs.Add("Exception: " + e);
             if (Engine.EchoLogs) Console.Error.WriteLine("Exception: " + e);
         }
-        public static void LogException(Exception e, Object context) => LogException(e);
-        public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) LogError("Assertion failed: " + message); }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0, bool depthTest = true) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0, bool depthTest = true) { }
-        public static void Break() { }
     }
 
-    public enum RuntimePlatform { WindowsPlayer = 2, OSXPlayer = 1, LinuxPlayer = 13, WindowsEditor = 7, OSXEditor = 0, LinuxEditor = 16, Switch = 32, PS4 = 25, XboxOne = 27 }
     public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown }
 
     public static partial class Application
@@ -78,17 +63,10 @@ namespace UnityEngine
                 return p.Replace('\\', '/');
             }
         }
-        public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
-        public static string streamingAssetsPath => dataPath + "/StreamingAssets";
         public static bool isPlaying => true;
         public static bool isEditor => false;
         public static bool isFocused => true;
-        public static bool isMobilePlatform => false;
-        public static bool runInBackground { get; set; }
         public static int targetFrameRate { get; set; } = -1;
-        public static string version => "1.0";
-        public static string productName => "Game";
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static event Action quitting;
         public static void Quit() => Quit(0);
@@ -98,7 +76,6 @@ namespace UnityEngine
             quitting?.Invoke();
             foreach (var mb in Engine.Behaviours.ToList()) Engine.CallIfPresent(mb, "OnApplicationQuit");
         }
-        public static void OpenURL(string url) { }
         internal static void ClearEvents() { quitting = null; }
     }
 
@@ -113,24 +90,13 @@ namespace UnityEngine
     {
         public static bool GetKey(KeyCode key) => Engine.KeyHeld(key);
         public static bool GetKeyDown(KeyCode key) => Engine.KeyHeld(key) && !Engine.KeyHeldLastFrame(key);
-        public static bool GetKeyUp(KeyCode key) => !Engine.KeyHeld(key) && Engine.KeyHeldLastFrame(key);
-        public static bool GetKey(string name) => Enum.TryParse<KeyCode>(name, true, out var k) && GetKey(k);
-        public static bool GetKeyDown(string name) => Enum.TryParse<KeyCode>(name, true, out var k) && GetKeyDown(k);
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-        public static bool GetButton(string name) => Engine.ButtonHeld(name, false);
         public static bool GetButtonDown(string name) => Engine.ButtonHeld(name, false) && !Engine.ButtonHeld(name, true);
-        public static bool GetButtonUp(string name) => !Engine.ButtonHeld(name, false) && Engine.ButtonHeld(name, true);
-        public static float GetAxis(string name) => Engine.AxisValue(name);
         public static float GetAxisRaw(string name) => Engine.AxisValue(name);
         public static Vector3 mousePosition => Engine.mousePosition;
         public static Vector2 mouseScrollDelta => Engine.mouseScroll;
-        public static bool anyKey => Engine.AnyKeyHeld(false);
         public static bool anyKeyDown => Engine.AnyKeyDown();
-        public static bool mousePresent => true;
-        public static string inputString => "";
-        public static void ResetInputAxes() { }
     }
 
     public enum KeyCode
@@ -178,14 +144,10 @@ namespace UnityEngine
         public static void Save() => File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values));
         static void Set(string key, object v) { Values[key] = v; Save(); }
         public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value);
         public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0) => Values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
     }
 
     public static partial class JsonUtility
@@ -225,7 +187,6 @@ namespace UnityEngine
         public static string ToJson(object obj) => ToJson(obj, false);
         public static string ToJson(object obj, bool prettyPrint) => obj == null ? "" : JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, settings);
         public static T FromJson<T>(string json) => string.IsNullOrEmpty(json) ? default : JsonConvert.DeserializeObject<T>(json, settings);
-        public static object FromJson(string json, Type type) => string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject(json, type, settings);
         public static void FromJsonOverwrite(string json, object objectToOverwrite) { if (!string.IsNullOrEmpty(json)) JsonConvert.PopulateObject(json, objectToOverwrite, settings); }
     }
 }

@@ -19,10 +19,7 @@ namespace UnityEngine.SceneManagement
         public string path => Data == null ? null : "Assets/Scenes/" + Data.name + ".unity";
         public int buildIndex => Data?.buildIndex ?? -1;
         public bool isLoaded => Data?.loaded ?? false;
-        public bool IsValid() => Data != null;
-        public int rootCount => GetRootGameObjects().Length;
         public GameObject[] GetRootGameObjects() { var hh = h; return Engine.AllGameObjects.Where(g => g.tr.parentTr == null && g.sceneHandle == hh).ToArray(); }
-        public void GetRootGameObjects(List<GameObject> roots) { roots.Clear(); roots.AddRange(GetRootGameObjects()); }
         public static bool operator ==(Scene a, Scene b) => a.h == b.h;
         public static bool operator !=(Scene a, Scene b) => a.h != b.h;
         public bool Equals(Scene o) => h == o.h;
@@ -47,11 +44,8 @@ namespace UnityEngine.SceneManagement
         }
         internal static void ClearEvents() { sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null; }
 
-        public static int sceneCount => Engine.LoadedScenes.Count;
-        public static int sceneCountInBuildSettings => Engine.BuildList.Count;
         public static Scene GetActiveScene() => new Scene(Engine.ActiveSceneHandle);
         public static bool SetActiveScene(Scene scene) => Engine.SetActiveScene(scene.handle);
-        public static Scene GetSceneAt(int index) => new Scene(Engine.LoadedScenes[index].handle);
         public static Scene GetSceneByName(string name) => new Scene(Engine.LoadedScenes.FirstOrDefault(s => s.name == name)?.handle ?? 0);
         public static Scene GetSceneByBuildIndex(int index) => new Scene(Engine.LoadedScenes.FirstOrDefault(s => s.buildIndex == index)?.handle ?? 0);
         public static void LoadScene(int index) => LoadScene(index, LoadSceneMode.Single);
@@ -65,6 +59,5 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation UnloadSceneAsync(int index) => Engine.QueueUnload(GetSceneByBuildIndex(index).handle);
         public static AsyncOperation UnloadSceneAsync(string name) => Engine.QueueUnload(GetSceneByName(name).handle);
         public static AsyncOperation UnloadSceneAsync(Scene scene) => Engine.QueueUnload(scene.handle);
-        public static void MoveGameObjectToScene(GameObject go, Scene scene) { if (go.tr.parentTr == null) go.MoveToScene(scene.handle); }
     }
 }
