@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.SceneManagement: working replacement over the build list the host registers
 // (Engine.RegisterScene); a scene is built by its registered builder, or loads empty.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Events;
 
