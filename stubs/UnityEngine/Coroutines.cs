@@ -73,7 +73,6 @@ namespace UnityEngine
         public bool isDone => done;
         public float progress => progressValue;
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
         internal void Finish() { done = true; progressValue = 1f; completed?.Invoke(this); }
     }

@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -84,7 +83,6 @@ namespace UnityEngine
 
         public Transform transform => tr;
         public GameObject gameObject => this;
-        public Scene scene => new Scene(sceneHandle);
         public bool activeSelf => activeSelfValue;
         public bool activeInHierarchy => !destroyed && activeSelfValue && (tr.parent == null || tr.parent.gameObject.activeInHierarchy);
         public bool CompareTag(string t) => tag == t;
