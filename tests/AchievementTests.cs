@@ -19,7 +19,6 @@ public class AchievementTests : EngineTest
         });
         var g = PersistentScene.Global;
         var ach = g.ACHIEVEMENTS;
-        ach.galaxyManagerActive = true; // as the scene sets it: nothing calls InitGOG
         var galaxy = GalaxyInstance.Stats();
 
         // Stats: the local count rises, Galaxy takes it, the thresholds passed unlock, stored the next frame.
@@ -66,7 +65,6 @@ public class AchievementTests : EngineTest
     {
         CollectingScene.LoadSouth();
         var ach = PersistentScene.Global.ACHIEVEMENTS;
-        ach.galaxyManagerActive = true; // as the scene sets it: nothing calls InitGOG
         var galaxy = GalaxyInstance.Stats();
         galaxy.StatsInt["squeak"] = 150; // reached on another machine
 

@@ -53,7 +53,6 @@ public class DialogueCommandsTests : EngineTest
         ui.gameView.minigameObjective.objectiveTable.SetFieldTextForLanguage("obj.kib", 0, "Bring KibA home");
         g.MUSIC.kibblinBoxMusic = "KibblinBox";
         player.LumionHelp_dialogue = "Lumion";
-        g.ACHIEVEMENTS.InitGOG();
         Engine.RunFor(0.5f);
         string Saved(string key) => SaveSystem.storer.RetrieveSavedGameData(0).GetData(key) ?? "";
         var cutsceneMusic = PlaylistController.Instances.First(c => c.name == "_CutscenePlaylistController");

@@ -51,7 +51,6 @@ public class LightbulbTests : EngineTest
         var bulbs = LoadSouth();
         var g = PersistentScene.Global;
         var lb = g.LIGHTBULBS;
-        g.ACHIEVEMENTS.galaxyManagerActive = true;
         lb.DisplayNextClue();
         Assert.Equal(PinData.State.On, bulbs[0].Pin.PinData.CurrentState);
 

@@ -22,8 +22,7 @@ public class MinigameAntennaTests : MinigameTest
     [Fact]
     public void J41_AntennaCalibration_AlignTheRingsThenShockTheTop()
     {
-        var gog = new GameObject("GOG").AddComponent<GalaxyManager>();
-        G.ACHIEVEMENTS.InitGOG();
+        var gog = GalaxyManager.Instance;
         Entry("Spirit", 70, "", "SendMessage(OpenPassageDelayed)");
         Entry("Spirit", 71, "WinMinigame()");
         var (top, middle, bottom) = (Ring("Top", 1, 2), Ring("Middle", 0, 1), Ring("Bottom", 3, 0));

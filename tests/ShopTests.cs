@@ -245,7 +245,6 @@ public class ShopTests : EngineTest
 
         // Every bulb on the statue: the golden skin is offered first and the clue no more.
         g.PLAYER.TEX_mouseNoPowers = new Texture2D { name = "golden" };
-        g.ACHIEVEMENTS.galaxyManagerActive = true;
         DialogueLua.SetVariable("Golden", true);
         Visit();
         Assert.Equal("upg_golden", Selected);

@@ -160,7 +160,6 @@ public class StoryTests : EngineTest
     {
         DialogueLua.SetVariable("South.IntroFlag", 2);
         var south = LoadTown("GYM_SOUTH", South);
-        PersistentScene.Get<AchievementsManager>().InitGOG();
 
         south.StartLightningStrike();
         Assert.True(south.cutscene_lightning.activeSelf);

@@ -54,4 +54,6 @@ public class GalaxyManager : MonoBehaviour
     void OnDestroy() { if (Instance == this) Instance = null; }
 
     public bool IsSignedIn(bool silent = false) => signedIn;
+    // The sign-in callback: once the client reports a signed-in user, the scripts beside it start using Galaxy.
+    void Start() { if (signedIn) SendMessage("InitGOG", SendMessageOptions.DontRequireReceiver); }
 }
