@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using static SceneData;
 
 // Town content for the collecting jobs (J16-J20), built as the South scene would hold it: a component's
 // unset references to engine objects and assets become objects of their own, references to the persistent
@@ -54,31 +55,16 @@ static class CollectingScene
         return c;
     }
 
-    static void Fill(Component c)
+    static void Fill(Component c) => SceneData.Fill(c, AboveEngine, f =>
     {
-        for (var t = c.GetType(); t != null && t.Assembly != typeof(Component).Assembly; t = t.BaseType)
-            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (!Engine.IsSerializedField(f) || (f.GetValue(c) is UnityEngine.Object o && o)) continue;
-                var ft = f.FieldType;
-                bool ui = c.transform is RectTransform;
-                object v = null;
-                if (ft == typeof(GameObject)) v = Child(c, f.Name, ui);
-                else if (ft == typeof(Transform) || ft == typeof(RectTransform)) v = Child(c, f.Name, ui || ft == typeof(RectTransform)).transform;
-                else if (typeof(ScriptableObject).IsAssignableFrom(ft) && !ft.IsAbstract) v = ScriptableObject.CreateInstance(ft);
-                else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !ft.IsInterface)
-                {
-                    v = PersistentScene.Singletons.Values.FirstOrDefault(s => ft.IsInstanceOfType(s));
-                    if (v == null && ft.Assembly != typeof(PlayerGlobalData).Assembly) v = Child(c, f.Name, ui).AddComponent(ft);
-                }
-                if (v != null) f.SetValue(c, v);
-            }
-    }
-
-    static GameObject Child(Component owner, string name, bool ui)
-    {
-        var go = ui ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
-        go.transform.SetParent(owner.transform, false);
-        return go;
-    }
+        var ft = f.FieldType;
+        bool ui = c.transform is RectTransform;
+        if (ft == typeof(GameObject)) return Child(c, f.Name, ui);
+        if (ft == typeof(Transform) || ft == typeof(RectTransform)) return Child(c, f.Name, ui || ft == typeof(RectTransform)).transform;
+        if (typeof(ScriptableObject).IsAssignableFrom(ft) && !ft.IsAbstract) return ScriptableObject.CreateInstance(ft);
+        if (!typeof(Component).IsAssignableFrom(ft) || ft.IsAbstract || ft.IsInterface) return null;
+        var v = PersistentScene.Singletons.Values.FirstOrDefault(s => ft.IsInstanceOfType(s));
+        if (v == null && ft.Assembly != typeof(PlayerGlobalData).Assembly) v = Child(c, f.Name, ui).AddComponent(ft);
+        return v;
+    });
 }

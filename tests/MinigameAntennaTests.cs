@@ -2,6 +2,7 @@ using System.Linq;
 using PixelCrushers.DialogueSystem;
 using UnityEngine;
 using Xunit;
+using static SceneData;
 
 // The west antenna's games: its rings to align, its parts to build, its materials to dig up.
 public class MinigameAntennaTests : MinigameTest

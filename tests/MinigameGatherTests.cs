@@ -3,6 +3,7 @@ using PixelCrushers;
 using PixelCrushers.DialogueSystem;
 using UnityEngine;
 using Xunit;
+using static SceneData;
 
 // The games of fetching and gathering: ingredients asked for by the spirit, objects found around the town.
 public class MinigameGatherTests : MinigameTest

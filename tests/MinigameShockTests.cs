@@ -3,6 +3,7 @@ using Dreamteck.Splines;
 using PixelCrushers.DialogueSystem;
 using UnityEngine;
 using Xunit;
+using static SceneData;
 
 // The games the player plays by shocking: a runner to boost, a ball to pass, letters to light.
 public class MinigameShockTests : MinigameTest

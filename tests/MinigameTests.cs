@@ -6,6 +6,7 @@ using PixelCrushers;
 using PixelCrushers.DialogueSystem;
 using UnityEngine;
 using Xunit;
+using static SceneData;
 
 // The towns' minigame content as their scenes hold it: a spirit (SpiritFragment + its Minigame + Usable) whose
 // conversation starts, cancels and restarts the game through the Lua functions, with the town objects it uses.
@@ -112,13 +113,6 @@ public abstract class MinigameTest : EngineTest
             Fill(game);
         });
         return game;
-    }
-
-    protected static GameObject Child(GameObject parent, string name)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        return go;
     }
 
     // A bystander of the game (a friend, a coach) whose conversation is dialogue.
@@ -259,17 +253,8 @@ public abstract class MinigameTest : EngineTest
 
     // Scene references a component's serialized fields hold and the test leaves to the scene: a child object
     // with that component (game components filled in turn), the shared text table, the player.
-    protected void Fill(Component c, int depth = 0)
-    {
-        for (var t = c.GetType(); t != null && t.Assembly != typeof(Component).Assembly; t = t.BaseType)
-            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (!Engine.IsSerializedField(f) || f.GetCustomAttributes(true).Any(a => a is HideInInspector)) continue;
-                if (f.GetValue(c) is UnityEngine.Object o && o) continue;
-                var v = Make(f.FieldType, c, f.Name, depth);
-                if (v != null) f.SetValue(c, v);
-            }
-    }
+    protected void Fill(Component c, int depth = 0) =>
+        SceneData.Fill(c, AboveEngine, f => f.GetCustomAttributes(true).Any(a => a is HideInInspector) ? null : Make(f.FieldType, c, f.Name, depth));
 
     object Make(Type type, Component owner, string name, int depth)
     {

@@ -6,6 +6,7 @@ using PixelCrushers;
 using PixelCrushers.DialogueSystem;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using static SceneData;
 
 // The shared fixture: the persistent scene (build index 1) as its data would hold it. PlayerGlobalData, the
 // player and every manager and view they reach are one object each; the scene references between them are
@@ -255,17 +256,8 @@ public static class PersistentScene
             || f.GetCustomAttributes(true).Any(a => a is HideInInspector || a.GetType().Name == "ReadOnlyAttribute");
     }
 
-    static void Wire(Component c, Queue<(Component, int)> pending, int depth)
-    {
-        for (var t = c.GetType(); t != null && t.Assembly != typeof(Component).Assembly; t = t.BaseType)
-            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (!Engine.IsSerializedField(f) || LooksLikeRuntimeState(f)) continue;
-                if (f.GetValue(c) is UnityEngine.Object o && o) continue;
-                var v = Make(f.FieldType, c, f.Name, pending, depth);
-                if (v != null) f.SetValue(c, v);
-            }
-    }
+    static void Wire(Component c, Queue<(Component, int)> pending, int depth) =>
+        Fill(c, AboveEngine, f => LooksLikeRuntimeState(f) ? null : Make(f.FieldType, c, f.Name, pending, depth));
 
     static object Make(Type type, Component owner, string name, Queue<(Component, int)> pending, int depth)
     {
@@ -280,7 +272,6 @@ public static class PersistentScene
             return so;
         }
         if (type == typeof(UnityEngine.Audio.AudioMixer)) return mixer ?? (mixer = new UnityEngine.Audio.AudioMixer { name = name });
-        if (type == typeof(UnityEngine.Audio.AudioMixerSnapshot)) return new UnityEngine.Audio.AudioMixerSnapshot { name = name };
         if (!typeof(Component).IsAssignableFrom(type)) return null;
         if (typeof(SettingMenuOption).IsAssignableFrom(type)) // each settings row is its own object
         {
@@ -301,11 +292,4 @@ public static class PersistentScene
     }
 
     static bool IsUI(Component c) => c.transform is RectTransform || c.GetType().Name.StartsWith("UI_");
-
-    static GameObject Child(Component owner, string name, bool ui)
-    {
-        var go = ui ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
-        go.transform.SetParent(owner.transform, false);
-        return go;
-    }
 }

@@ -51,7 +51,7 @@ public class StoryTests : EngineTest
         s.firstIntroAnchor.LinkedAnchor = StoryTown.Add<WireAnchor>(root, "HubAnchor");
         s.EastGatePlank = StoryTown.Add<InteractableElement>(root, "EastGatePlank");
         s.endCutsceneModelController = StoryTown.Add<LilaNoPowers_CutsceneModel>(root, "EndModel");
-        var ground = StoryTown.Child(root, "Ground").AddComponent<MeshRenderer>();
+        var ground = SceneData.Child(root, "Ground").AddComponent<MeshRenderer>();
         ground.sharedMaterial = new Material((Shader)null);
         s.rainMats = new[] { ground };
         StoryTown.Fill(s);
@@ -395,7 +395,7 @@ public class StoryTests : EngineTest
     static WestAntennaRotatingLevel Level(GameObject root, string name, WestAntennaRotatingLevel below)
     {
         var level = StoryTown.Add<WestAntennaRotatingLevel>(root, name);
-        level.LightsOnOff = new[] { StoryTown.Child(level.gameObject, "Bulb").AddComponent<MeshRenderer>() };
+        level.LightsOnOff = new[] { SceneData.Child(level.gameObject, "Bulb").AddComponent<MeshRenderer>() };
         level.Color_On = Color.green;
         level.Color_Off = Color.red;
         level.levelBelow = below;
@@ -551,7 +551,7 @@ public class StoryTests : EngineTest
         Assert.True(east.KibblinBoxTrigger.enabled);
         Assert.Equal(3, DialogueLua.GetVariable("East.StoryFlag").AsInt);
 
-        var exit = StoryTown.Child(east.gameObject, "ExitTrigger");
+        var exit = SceneData.Child(east.gameObject, "ExitTrigger");
         east.TryExit_AfterIntro(exit.transform);
         Assert.False(exit.activeSelf);
         Assert.True(PersistentScene.Get<MousePlayerController>().VIZ_LumionCallFx.activeSelf);
@@ -606,8 +606,8 @@ public class StoryTests : EngineTest
             var root = new GameObject("ControlPages");
             pages = StoryTown.Add<DEMO_UI_ControlPageSwap>(root);
             pages.root = root.AddComponent<CanvasGroup>();
-            pages.Pages = Enumerable.Range(0, 3).Select(i => StoryTown.Child(root, "Page" + i).AddComponent<CanvasGroup>()).ToArray();
-            pages.nav = Enumerable.Range(0, 3).Select(i => StoryTown.Child(root, "Nav" + i).AddComponent<UnityEngine.UI.ProceduralImage.ProceduralImage>()).ToArray();
+            pages.Pages = Enumerable.Range(0, 3).Select(i => SceneData.Child(root, "Page" + i).AddComponent<CanvasGroup>()).ToArray();
+            pages.nav = Enumerable.Range(0, 3).Select(i => SceneData.Child(root, "Nav" + i).AddComponent<UnityEngine.UI.ProceduralImage.ProceduralImage>()).ToArray();
             pages.navDisabledColor = Color.gray;
             root.SetActive(false);
         });

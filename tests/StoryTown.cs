@@ -2,26 +2,19 @@ using System;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using static SceneData;
 
 // Town content for the story tests, built as its scene holds it: each unset GameObject, Transform, engine component
 // or asset field of a town component gets an object of its own, a field of a persistent type gets the fixture's
 // object, and the town's own parts are added by the tests (Add) and filled the same way.
 public static class StoryTown
 {
-    static readonly Assembly Game = typeof(PlayerGlobalData).Assembly;
-
     public static T Add<T>(GameObject go) where T : Component => (T)Fill(go.AddComponent(typeof(T)));
     public static T Add<T>(GameObject parent, string name) where T : Component => Add<T>(Child(parent, name));
 
     public static Component Fill(Component c)
     {
-        for (var t = c.GetType(); t != null && t.Assembly == Game; t = t.BaseType)
-            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (!Engine.IsSerializedField(f) || (f.GetValue(c) is UnityEngine.Object o && o)) continue;
-                var v = Make(f.FieldType, c.gameObject, f.Name);
-                if (v != null) f.SetValue(c, v);
-            }
+        SceneData.Fill(c, GameType, f => Make(f.FieldType, c.gameObject, f.Name));
         return c;
     }
 
@@ -39,12 +32,5 @@ public static class StoryTown
     public static void Off(params GameObject[] objects)
     {
         foreach (var o in objects) o.SetActive(false);
-    }
-
-    public static GameObject Child(GameObject parent, string name)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        return go;
     }
 }

@@ -22,12 +22,7 @@ public class SceneContent
         .Select(f => f.FieldType).Where(t => t.Assembly == typeof(PlayerGlobalData).Assembly && typeof(MonoBehaviour).IsAssignableFrom(t))
         .Append(typeof(PlayerGlobalData)));
 
-    public static GameObject Child(Component owner, string name)
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(owner.transform, false);
-        return go;
-    }
+    public static GameObject Child(Component owner, string name) => SceneData.Child(owner, name, true);
 
     public T Add<T>(GameObject go, bool part = true) where T : Component
     {
@@ -42,18 +37,12 @@ public class SceneContent
         while (pending.Count > 0) { var (c, d) = pending.Dequeue(); Wire(c, pending, d); }
     }
 
-    void Wire(Component c, Queue<(Component, int)> pending, int depth)
+    void Wire(Component c, Queue<(Component, int)> pending, int depth) => SceneData.Fill(c, SceneData.AboveEngine, f =>
     {
-        for (var t = c.GetType(); t != null && t.Assembly != typeof(Component).Assembly; t = t.BaseType)
-            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (!Engine.IsSerializedField(f) || f.GetValue(c) is UnityEngine.Object o && o) continue;
-                var n = f.Name.TrimStart('_').ToLowerInvariant();
-                if (n == "manager" && c is SettingMenuOption || n.StartsWith("current") || n.StartsWith("selected")) continue;
-                var v = Make(f.FieldType, c, f.Name, pending, depth);
-                if (v != null) f.SetValue(c, v);
-            }
-    }
+        var n = f.Name.TrimStart('_').ToLowerInvariant();
+        if (n == "manager" && c is SettingMenuOption || n.StartsWith("current") || n.StartsWith("selected")) return null;
+        return Make(f.FieldType, c, f.Name, pending, depth);
+    });
 
     object Make(Type type, Component owner, string name, Queue<(Component, int)> pending, int depth)
     {
