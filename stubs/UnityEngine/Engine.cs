@@ -317,13 +317,13 @@ namespace UnityEngine
             return any;
         }
 
-        static void Safe(Action a)
+        static void Safe(Action a) => EachHandler(a, h => h());
+        // As in Unity, a handler that throws is logged and the other handlers still run.
+        internal static void EachHandler<T>(T handlers, Action<T> call) where T : Delegate
         {
-            if (a == null) return;
-            foreach (Action h in a.GetInvocationList())
-            {
-                try { h(); } catch (Exception e) { Debug.LogException(e); }
-            }
+            if (handlers == null) return;
+            foreach (T h in handlers.GetInvocationList())
+                try { call(h); } catch (Exception e) { Debug.LogException(e); }
         }
 
         internal static IEnumerable<Object> FindObjects(Type type, bool includeInactive)

@@ -31,16 +31,9 @@ namespace UnityEngine.SceneManagement
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityAction<Scene> sceneUnloaded;
         public static event UnityAction<Scene, Scene> activeSceneChanged;
-        internal static void FireLoaded(Scene s, LoadSceneMode m) => Each(sceneLoaded, h => h(s, m));
-        internal static void FireUnloaded(Scene s) => Each(sceneUnloaded, h => h(s));
-        internal static void FireActiveChanged(Scene a, Scene b) => Each(activeSceneChanged, h => h(a, b));
-        // As in Unity, a handler that throws is logged and the other handlers still run.
-        static void Each<T>(T handlers, Action<T> call) where T : Delegate
-        {
-            if (handlers == null) return;
-            foreach (T h in handlers.GetInvocationList())
-                try { call(h); } catch (Exception e) { Debug.LogException(e); }
-        }
+        internal static void FireLoaded(Scene s, LoadSceneMode m) => Engine.EachHandler(sceneLoaded, h => h(s, m));
+        internal static void FireUnloaded(Scene s) => Engine.EachHandler(sceneUnloaded, h => h(s));
+        internal static void FireActiveChanged(Scene a, Scene b) => Engine.EachHandler(activeSceneChanged, h => h(a, b));
         internal static void ClearEvents() { sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null; }
 
         public static Scene GetActiveScene() => new Scene(Engine.ActiveSceneHandle);
