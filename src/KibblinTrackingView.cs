@@ -72,6 +72,7 @@ public class KibblinTrackingView : MonoBehaviour
         currentDelay = -0.5f;
         _menuInputs = PlayerGlobalData.Instance.UIMANAGER.MenuInputs;
         PlayerGlobalData.Instance.isInTrackingView = true;
+        index = 0;
         Select(0);
         gameViewManager.ShowKibblinTrackScreen();
         isFocused = true;

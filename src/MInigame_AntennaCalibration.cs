@@ -186,8 +186,9 @@ public class MInigame_AntennaCalibration : Minigame
         // path.
         PlayerGlobalData.Instance.PLAYER.ShockMeleeRadius = 0.075f;
         PlayerGlobalData.Instance.PLAYER.ClearSelector();
-        // Subscriptions added here are removed only on a solve, so starting again without solving
-        // adds a second handler to each ring.
+        top.OnRotationComplete -= OnRotationCompleteCheck;
+        middle.OnRotationComplete -= OnRotationCompleteCheck;
+        bottom.OnRotationComplete -= OnRotationCompleteCheck;
         top.OnRotationComplete += OnRotationCompleteCheck;
         middle.OnRotationComplete += OnRotationCompleteCheck;
         bottom.OnRotationComplete += OnRotationCompleteCheck;

@@ -182,6 +182,7 @@ public class Minigame_Pharmacy : Minigame
         for (int i = 0; i < Letters.Length; i++)
         {
             Letters[i].DoOnce = true;
+            Letters[i].CanSwitch = false;
             Letters[i].SwitchON();
             Letters[i].onShocked -= OnLetterShocked;
             isInit = false;
@@ -194,6 +195,7 @@ public class Minigame_Pharmacy : Minigame
         for (int i = 0; i < Letters.Length; i++)
         {
             Letters[i].DoOnce = true;
+            Letters[i].CanSwitch = false;
             Letters[i].SwitchON();
             // Unsubscribes every letter while the subscriptions exist; isInit is cleared after the
             // loop.

@@ -486,6 +486,7 @@ public class PlayerGlobalData : MonoBehaviour
         // those values are not overwritten by the reset.
         PixelCrushers.SaveSystem.ResetGameState();
 
+        playTime = 0;
         HAPPINESS = 0;
         ENERGY = 0;
 

@@ -68,6 +68,8 @@ public class MinigameAntennaTests : MinigameTest
         Assert.False(game.FogAntenna.activeSelf);
         Assert.Equal(SpiritFragment.SpiritState.Completed, game._SpiritFragment._spiritState);
         Assert.Equal(0.15f, Player.ShockMeleeRadius);
+        Engine.RunFor(1f);
+        Assert.Single(Engine.Logs, l => l.Contains("Mini Game WON"));
         NoErrors();
     }
 

@@ -117,6 +117,7 @@ public class MinigameShockTests : MinigameTest
         Assert.Equal(SpiritFragment.SpiritState.Completed, game._SpiritFragment._spiritState);
         Assert.True(DialogueLua.GetVariable("Pharmacy.Fixed").asBool);
         Engine.RunFor(1f);
+        ShockAt(h);
         Assert.All(new[] { p, h, a }, l => Assert.True(l.isON));
         NoErrors();
     }
@@ -130,6 +131,7 @@ public class MinigameShockTests : MinigameTest
         ShockAt(h); ShockAt(a);
         Assert.Equal(SpiritFragment.SpiritState.Started, game._SpiritFragment._spiritState);
         Assert.False(DialogueLua.GetVariable("Pharmacy.Fixed").asBool);
+        Assert.True(h.isON && a.isON);
         NoErrors();
     }
 

@@ -305,9 +305,18 @@ public class MinigameTests : MinigameTest
         Assert.True(exit.gameObject.activeSelf);
 
         Engine.RunFor(3f);
+        float Walked()
+        {
+            var from = Player.transform.position;
+            Engine.SetKey(KeyCode.W, true);
+            Engine.RunFor(0.5f);
+            Engine.SetKey(KeyCode.W, false);
+            return Vector3.Distance(from, Player.transform.position);
+        }
         Assert.True(game.isFollowingPlayer);
         Assert.True(Vector3.Distance(spirit.transform.position, Player.transform.position) < 0.3f);
         Assert.Equal(1f, Song("kibblin puzzle").PlaylistVolume, 2);
+        var slow = Walked();
 
         Lua.Run("RefreshObjective('1/3')");
         Assert.Equal("1/3", Progress(Objective));
@@ -319,6 +328,7 @@ public class MinigameTests : MinigameTest
         Assert.Equal(SpiritFragment.SpiritState.Idle, spirit._spiritState);
         Assert.False(exit.gameObject.activeSelf);
         Engine.RunFor(1.5f);
+        Assert.Equal(2 * slow, Walked(), 3);
         Assert.Equal(spirit.startPosition, spirit.transform.position);
         Assert.True(spirit.usable.enabled);
         Assert.Null(Song("kibblin puzzle"));

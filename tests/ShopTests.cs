@@ -243,7 +243,10 @@ public class ShopTests : EngineTest
         Assert.Equal(70, g.ENERGY);
         Leave();
 
-        // Every bulb on the statue: the golden skin is offered first and the clue no more.
+        // Every bulb on the statue: the golden skin is offered first and the clue no more; it shows after an electric mode.
+        Press(KeyCode.LeftControl);
+        Assert.True(Engine.RunUntil(() => !g.PLAYER.ElectrickMode, 5f));
+        Engine.RunFor(3f);
         g.PLAYER.TEX_mouseNoPowers = new Texture2D { name = "golden" };
         DialogueLua.SetVariable("Golden", true);
         Visit();
@@ -251,7 +254,7 @@ public class ShopTests : EngineTest
         Assert.DoesNotContain(shop.ShopItemsListRoot.GetComponentsInChildren<UI_ShopItem>(), i => i.data == g.upg_clue);
         Press(KeyCode.Space);
         Assert.True(g.upg_golden.equipped);
-        Assert.Equal("golden", g.PLAYER.MouseSkinnedMesh.material.GetTexture("_MainTexture").name);
+        Assert.Equal("golden", g.PLAYER.MouseSkinnedMesh.material.GetTexture("_MainTexture")?.name);
         Assert.Contains("shopgolden", Galaxy.Api.GalaxyInstance.Stats().Achievements);
     }
 

@@ -328,6 +328,7 @@ public class TitleMenuTests : EngineTest
         var global = PersistentScene.Global;
         global.upg_radar.purchased = true;
         DialogueLua.SetVariable("Energy", global.ENERGY = 30);
+        global.playTime = 600; // an earlier game's, as the credits leave it
 
         OpenSaveSelect();
         Press(KeyCode.Space);
@@ -337,6 +338,7 @@ public class TitleMenuTests : EngineTest
         Assert.True(global.isNewGame);
         Assert.Equal((0, 0, 0), (global.currentSaveSlot, global.ENERGY, DialogueLua.GetVariable("Energy").AsInt));
         Assert.False(global.upg_radar.purchased);
+        Assert.InRange(global.playTime, 0f, 1f);
         Assert.Equal(TownZone.South, global.CurrentZone);
         Assert.Empty(Engine.Exceptions);
     }

@@ -83,29 +83,30 @@ namespace UnityEngine
     {
         bool enabledValue = true;
         Material[] shared = new Material[0];
-        Material[] instances;
+        HashSet<Material> instances = new HashSet<Material>();
         int instancedFor;
         public bool enabled { get => enabledValue; set => enabledValue = value; }
         public bool isVisible => IsAlive && enabledValue && gameObject.activeInHierarchy;
-        public Material sharedMaterial { get => shared.Length > 0 ? shared[0] : null; set { shared = new[] { value }; instances = null; } }
-        public Material[] sharedMaterials { get => (Material[])shared.Clone(); set { shared = value ?? new Material[0]; instances = null; } }
+        public Material sharedMaterial { get => shared.Length > 0 ? shared[0] : null; set => shared = new[] { value }; }
+        public Material[] sharedMaterials { get => (Material[])shared.Clone(); set => shared = value ?? new Material[0]; }
         public Material material { get => materials[0]; set => sharedMaterial = value; }
         // As in Unity, reading material(s) gives this renderer its own copies, which become its shared materials;
-        // a renderer without materials gets a blank one.
+        // its own copies assigned back stay its own. A renderer without materials gets a blank one.
         public Material[] materials
         {
             get
             {
-                if (instances == null || instancedFor != GetInstanceID())
-                {
-                    var src = shared.Length > 0 ? shared : new Material[] { null };
-                    instances = src.Select(m => m != null ? new Material(m) { name = m.name + " (Instance)" } : new Material((Shader)null)).ToArray();
-                    instancedFor = GetInstanceID();
-                    shared = instances;
-                }
-                return instances;
+                if (instancedFor != GetInstanceID()) { instances = new HashSet<Material>(); instancedFor = GetInstanceID(); }
+                shared = (shared.Length > 0 ? shared : new Material[] { null }).Select(m => instances.Contains(m) ? m : Instance(m)).ToArray();
+                return (Material[])shared.Clone();
             }
-            set { shared = value ?? new Material[0]; instances = null; }
+            set => shared = value ?? new Material[0];
+        }
+        Material Instance(Material m)
+        {
+            var copy = m != null ? new Material(m) { name = m.name + " (Instance)" } : new Material((Shader)null);
+            instances.Add(copy);
+            return copy;
         }
     }
 
