@@ -127,6 +127,9 @@ public static class PersistentScene
         ui.photoModeManager.gameObject.SetActive(false);
         ui.CanvasAutoSave.SetActive(false);
         ui.pauseView.settingsView.popup.gameObject.SetActive(false);
+        ui.pauseView.settingsView.rebindController.gameObject.SetActive(false);
+        ui.pauseView.settingsView.gameObject.SetActive(false);
+        ui.pauseView.gameObject.SetActive(false);
         Get<TutorialPopUpManager>().popupRoot.gameObject.SetActive(false);
     }
 

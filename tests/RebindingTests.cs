@@ -56,6 +56,7 @@ public static class ControlsScreen
         page.ViewTitle = "settings";
         page.gameObject.SetActive(false);
         rc.transform.SetParent(page.transform, false);
+        rc.gameObject.SetActive(true);
         var table = (TextTable)Get(rc, "remapTable");
         foreach (var (key, text) in Texts) table.SetFieldTextForLanguage(key, 0, text);
 

@@ -254,6 +254,7 @@ public class SettingsTests : EngineTest
             listener.OnLanguageChanged.AddListener(view.opt_Vibration.RefreshLocalization);
             listener.OnLanguageChanged.AddListener(view.topLevelSubView.RefreshTitle);
         });
+        global.UIMANAGER.pauseView.gameObject.SetActive(true); // the settings page is open in the pause view
         SettingsScreen.Open(view);
         Assert.Equal("Rumble", view.opt_Vibration.value.text);
 
