@@ -74,6 +74,7 @@ public static class PersistentScene
             events.onConversationStart.AddListener(_ => Get<MousePlayerController>().StartConversation());
             events.onConversationEnd.AddListener(_ => Get<MousePlayerController>().EndConversation());
             Get<GameSummarySaver>().key = "GameSummary";
+            Get<DialogueSystemController>().initialDatabase = mainQuest();
             // The Save System's scene transition goes through the loading scene and calls the loading hooks.
             var transition = new GameObject("Save System", typeof(SaveSystem)).AddComponent<StandardSceneTransitionManager>();
             transition.loadingSceneName = "LoadingScreen";
@@ -92,6 +93,20 @@ public static class PersistentScene
         });
     }
 
+    // The database always holds the game's quests: the main one (an id apart from the tests' own databases), trackable,
+    // with the title, description and step the journal reads.
+    static DialogueDatabase mainQuest()
+    {
+        var db = ScriptableObject.CreateInstance<DialogueDatabase>();
+        var q = new Item { id = 100, Name = "001.The Spirit" };
+        foreach (var (f, v) in new[] { ("Display Name", "The Spirit"), ("Description", "Find the spirit"), ("State", "unassigned"), ("Entry 1", "Follow the spirit") })
+            q.fields.Add(new Field(f, v));
+        q.fields.Add(new Field("Trackable", "True", FieldType.Boolean));
+        q.fields.Add(new Field("Entry Count", "1", FieldType.Number));
+        db.items.Add(q);
+        return db;
+    }
+
     static UI_NumberSelector[] Digits(UI_NumberResponseMenu dial, int n) => Enumerable.Range(0, n).Select(i =>
     {
         var s = Child(dial, "Digit" + i, true).AddComponent<UI_NumberSelector>();
@@ -101,15 +116,18 @@ public static class PersistentScene
     }).ToArray();
 
     // The UI's scene data that the generic wiring does not make: the mixer snapshots, fields whose names read as
-    // runtime state, the objective marker on the HUD with the main camera, the journal's scrolled list, one object
-    // per HUD notice, the map's parts and interaction handler, and the screens that start hidden.
+    // runtime state, the journal's texts, the objective marker on the HUD with the main camera, the journal's scrolled
+    // list, one object per HUD notice, the map's parts and interaction handler, and the screens that start hidden.
     static void uiParts(UI_Manager ui, Camera cam)
     {
         mapParts(ui.mapController);
         var mixer = new UnityEngine.Audio.AudioMixer();
         foreach (var n in new[] { "Snap_PauseMenu", "Snap_Dialogue", "Snap_Game", "Snap_Telepathy" })
             typeof(UI_Manager).GetField(n, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(ui, new UnityEngine.Audio.AudioMixerSnapshot { name = n, audioMixer = mixer });
-        var marker = ui.pauseView.questView.ObjectiveMarker;
+        var journal = ui.pauseView.questView;
+        journal.GenericTextQuest.SetFieldTextForLanguage("Locked", 0, "Locked");
+        foreach (var k in new[] { "track", "untrack" }) journal.tableSettings.SetFieldTextForLanguage(k, 0, k);
+        var marker = journal.ObjectiveMarker;
         marker.transform.SetParent(ui.transform, false);
         marker.targetCanvas = Child(marker, "targetCanvas", true).AddComponent<CanvasGroup>();
         marker.MainCam = cam;

@@ -243,10 +243,10 @@ public class PlayerTests : EngineTest
         player.FootStepController.step();
         Assert.Equal("footstepSound_gravel", MasterAudio.PlayedSounds.Last());
 
-        Assert.Empty(Engine.Exceptions);
         Hold(KeyCode.Escape, 0.05f);
         Assert.Equal(PlayerGlobalData.GameState.Pause, global.GAMESTATE);
         Assert.Equal(0f, Time.timeScale);
+        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
