@@ -44,6 +44,13 @@ public class ShopTests : EngineTest
         statue.Lightbulbs = "Lightbulbs";
         statue.StoryFlag = "StoryFlag";
         statue.GoldenVar = "Golden";
+        Shop(statue);
+        return statue;
+    }
+
+    // The statue's shop screen, hidden, with its item list, item prefab and texts.
+    public static void Shop(LightbulbsStatueManager statue)
+    {
         var shop = statue.shopManager = CollectingScene.Add<UI_ShopViewManager>("UI_Shop", null, true);
         shop.statueManager = statue;
         shop.ScrollSelect = CollectingScene.Add<ScrollRectFocusSelection>("Scroll", shop.transform, true);
@@ -62,7 +69,6 @@ public class ShopTests : EngineTest
             t.SetFieldTextForLanguage(u.name + ".desc", 0, u.name + " {0}");
         }
         shop.gameObject.SetActive(false);
-        return statue;
     }
 
     // The upgrade assets: each priced in lightbulbs and energy; the radar and the golden skin can be

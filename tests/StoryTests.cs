@@ -47,6 +47,7 @@ public class StoryTests : EngineTest
         s.manager.zone = TownZone.South;
         s.statueManager = s.lightbulbState = StoryTown.Add<LightbulbsStatueManager>(root, "Statue");
         s.statueManager.pin = StoryTown.Add<Map.Pins.PinRef>(root, "StatuePin");
+        ShopTests.Shop(s.statueManager);
         s.firstIntroAnchor = StoryTown.Add<WireAnchor>(root, "FirstAnchor");
         s.firstIntroAnchor.LinkedAnchor = StoryTown.Add<WireAnchor>(root, "HubAnchor");
         s.EastGatePlank = StoryTown.Add<InteractableElement>(root, "EastGatePlank");
@@ -71,6 +72,7 @@ public class StoryTests : EngineTest
         QuestLog.SetQuestEntryState(Spirit, 6, QuestState.Active);
 
         var south = LoadTown("GYM_SOUTH", South);
+        Engine.RunFor(0.5f); // past the statue's start
 
         Assert.False(south.fx_rain.activeSelf);
         Assert.False(south.RainSound.gameObject.activeSelf);
