@@ -45,11 +45,10 @@ public abstract class MinigameTest : EngineTest
         Engine.Step();
         Player.transform.position = Vector3.zero; // back where that step walked from
         Engine.Step();
-        Engine.Exceptions.Clear();
     }
 
-    // The town the games are played in, entered as the game enters a town: its floor and its neighborhood (of which
-    // the games read only the exit colliders), loaded additively, the transition's enter-scene event ending the load.
+    // The town the games are played in, entered as the game enters a town: its floor and its neighborhood (the games
+    // read its exit colliders; its start hides the tracking visual), loaded additively, the enter-scene event ending the load.
     void EnterTown()
     {
         Engine.SetSceneBuilder("GYM_SOUTH", () =>
@@ -64,6 +63,9 @@ public abstract class MinigameTest : EngineTest
             town.fadeGroup = town.fadeRoot.AddComponent<CanvasGroup>();
             town.zoneEnterCanvas = new GameObject("ZoneTitle").AddComponent<CanvasGroup>();
             town.zoneEnterCanvas.gameObject.SetActive(false);
+            town.TrackVisualPrefab = Child(town, "TrackVisual", false);
+            town.lineAnim = town.TrackVisualPrefab.AddComponent<Animator>();
+            town.particles = town.TrackVisualPrefab.AddComponent<ParticleSystem>();
         });
         UnityEngine.SceneManagement.SceneManager.LoadScene("GYM_SOUTH", UnityEngine.SceneManagement.LoadSceneMode.Additive);
         Engine.Step();
