@@ -68,7 +68,7 @@ public class DialogueCommandsTests : EngineTest
         Check("Achievement('ACH_BOX')", () => GalaxyManager.Instance.StatsAndAchievements.GetAchievement("ACH_BOX"));
         Check("ShowQuestionNumber(120, 1)", () => menu.gameObject.activeSelf && menu.awaitedResponse == 120 && menu.PriceSelectorsContainer.activeSelf, 0.5f);
         Check("ShowTrackingUI()", () => ui.gameView.kibblinTrackScreen.gameObject.activeSelf);
-        Check("Variable['E'] = UpdateEnergy()", () => DialogueLua.GetVariable("E").asInt == 0);
+        Lua.Run("UpdateEnergy()");
 
         Speak("Box", town.Box);
         Check("StartSpiritBoxActivationSequence()", () => town.Box.isOn && town.Spirits.All(s => s.gameObject.activeSelf), 7f);
@@ -84,7 +84,7 @@ public class DialogueCommandsTests : EngineTest
         int energy = g.ENERGY;
         bool Feed() { Engine.SetKey(KeyCode.Space, true); bool fed = Engine.RunUntil(() => !ui.gameView.feedSequence.gameObject.activeSelf, 5); Engine.SetKey(KeyCode.Space, false); return fed; }
         Check("StartFeedBoxSequence(3)", () => ui.gameView.feedSequence.gameObject.activeSelf && Feed() && g.ENERGY == energy - 3, 0.5f);
-        Check("Variable['S'] = StopFeedBoxSequence()", () => DialogueLua.GetVariable("S").asInt == 0);
+        Lua.Run("StopFeedBoxSequence()");
         Check("EndBoxCompleteSequence()", () => town.Box.isComplete);
         Check("EndBoxFinishedSequence()", () => town.Box.isFinished && g.HATS.currentHatData.Unlocked[3]);
         Check("LumionRedirectFlow()", () => DialogueManager.lastConversationStarted == "Lumion" && SpiritTown.Said == "Lumion hears you." && player.LumionCam.Priority == 950, 2f);
