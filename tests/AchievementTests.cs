@@ -51,8 +51,7 @@ public class AchievementTests : EngineTest
 
         // The next session continues the slot with the counters as saved.
         g.SaveData();
-        Engine.Reset();
-        BuildList.Register();
+        NewSession();
         CollectingScene.LoadSouth();
         PersistentScene.Global.LoadData();
         ach = PersistentScene.Global.ACHIEVEMENTS;

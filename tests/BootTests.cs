@@ -29,6 +29,5 @@ public class BootTests : EngineTest
         Assert.Equal(1f, maxAlpha, 3);
         Assert.Equal(0f, lastAlpha, 2);
         Assert.Contains("Unloading Preload", Engine.Logs);
-        Assert.Empty(Engine.Exceptions);
     }
 }

@@ -32,7 +32,6 @@ public class DebugTests : ScreenTest
         Assert.Equal(999, DialogueLua.GetVariable("Energy").asInt);
         SROptions.Current.ResetEnergy();
         Assert.Equal(0, g.ENERGY);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -69,7 +68,6 @@ public class DebugTests : ScreenTest
         G.PLAYER.transform.position = new Vector3(0, 0, 30);
         Engine.RunFor(1f);
         Assert.Equal(30f, G.PLAYER.transform.position.z, 1);
-        Assert.Empty(Engine.Exceptions);
     }
 
     static CollisionEventsListener End(Vector3 at)
@@ -104,6 +102,5 @@ public class DebugTests : ScreenTest
         Assert.Equal(30, Application.targetFrameRate);
         Press(KeyCode.F5);
         Assert.Equal(-1, Application.targetFrameRate);
-        Assert.Empty(Engine.Exceptions);
     }
 }

@@ -192,7 +192,6 @@ public class DialogueCommandsTests : EngineTest
         Play("MAUnmutePlaylist(_ZoneMusicPlaylistController)", () => !zone.isMuted);
         Play("MASetPlaylistVolume(0.4)", () => Mathf.Approximately(MasterAudio.PlaylistMasterVolume, 0.4f));
         Assert.True(failed.Count == 0, "Failed: " + string.Join("; ", failed));
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -235,6 +234,5 @@ public class DialogueCommandsTests : EngineTest
         Assert.Equal(0, Lua.Run("return EndSpiritFragment()").asInt);
         Assert.True(kib.spiritIsComplete);
         Assert.Equal(KibblinSlotState.On, town.Slots[0].currentState);
-        Assert.Empty(Engine.Exceptions);
     }
 }

@@ -62,8 +62,7 @@ public class HatTests : EngineTest
         Assert.True(g.HATS.IsNewHatAvailable());
 
         // The next session continues the slot with the cap on and the bow unlocked.
-        Engine.Reset();
-        BuildList.Register();
+        NewSession();
         CollectingScene.LoadSouth(_ => booth = Booth());
         g = PersistentScene.Global;
         Prefabs();

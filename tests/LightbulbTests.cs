@@ -79,8 +79,7 @@ public class LightbulbTests : EngineTest
         Assert.DoesNotContain("lightbulbsall", galaxy.Achievements);
 
         // The next session continues the slot: the saved flags come back and the found bulbs stay gone.
-        Engine.Reset();
-        BuildList.Register();
+        NewSession();
         bulbs = LoadSouth();
         Assert.True(bulbs[0].gameObject.activeSelf);
         PersistentScene.Global.LoadData();

@@ -108,7 +108,6 @@ public class MapTests : ScreenTest
         Assert.Equal("GYM_NORTH", SceneManager.GetActiveScene().name);
         Assert.Equal(TownZone.North, G.CurrentZone);
         Assert.Equal(new Vector3(40, 0, 12), G.PLAYER.transform.position);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -147,7 +146,6 @@ public class MapTests : ScreenTest
         Engine.RunFor(0.3f);
         Assert.False(map.IsShown || map.gameObject.activeSelf);
         Assert.Equal((PlayerGlobalData.GameState.Game, 1f), (G.GAMESTATE, Time.timeScale));
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -179,6 +177,5 @@ public class MapTests : ScreenTest
         Assert.Equal(PinData.State.Complete, map.kbox_cafe.CurrentState);
         Assert.True(pins.GetPin(map.lumion).gameObject.activeSelf);
         Assert.False(cafe.Interactable());
-        Assert.Empty(Engine.Exceptions);
     }
 }

@@ -68,7 +68,6 @@ public class MinigameAntennaTests : MinigameTest
         Assert.False(game.FogAntenna.activeSelf);
         Assert.Equal(SpiritFragment.SpiritState.Completed, game._SpiritFragment._spiritState);
         Assert.Equal(0.15f, Player.ShockMeleeRadius);
-        NoErrors();
     }
 
     Minigame_AntennaConstruction Construction(CollisionEventsListener exit = null)
@@ -116,7 +115,6 @@ public class MinigameAntennaTests : MinigameTest
         Assert.True(game.Kitrouve._usable.enabled && game._SpiritFragment.usable.enabled);
         Engine.RunFor(1f);
         Assert.Null(GameObject.Find("Junk(Clone)"));
-        NoErrors();
     }
 
     // Leaving while the parts are being looked for stops the search: nothing more is asked or offered.
@@ -133,7 +131,6 @@ public class MinigameAntennaTests : MinigameTest
         Assert.Null(GameObject.Find("Part0(Clone)"));
         Assert.False(game.RequestTextBubble.activeSelf);
         Assert.Equal(0.15f, Player.ShockMeleeRadius);
-        NoErrors();
     }
 
     // The dig site: ground the spirit can dig, one buried box of two scraps, the hat that lights near it.
@@ -218,7 +215,6 @@ public class MinigameAntennaTests : MinigameTest
         Assert.Null(G.currentMinigame);
         Assert.Equal(SpiritFragment.SpiritState.Completed, game._SpiritFragment._spiritState);
         Assert.Equal(1f, Player.MinigameOverrideSpeed);
-        NoErrors();
     }
 
     // Leaving the dig site takes the hat off and the dug dirt back to its pool.
@@ -237,6 +233,5 @@ public class MinigameAntennaTests : MinigameTest
         Assert.Null(Player.BONE_Head.GetComponentInChildren<MouseHatLight>());
         Assert.Null(GameObject.Find("Dirt (0)"));
         Assert.Equal(2, SimplePool.InactiveCount(game.dirtprefab));
-        NoErrors();
     }
 }

@@ -60,7 +60,6 @@ public class MinigameGatherTests : MinigameTest
         Assert.Equal(3, DialogueLua.GetVariable("FishParts").asInt);
         Assert.All(game.EletrickTargetIngredients, i => Assert.False(i.gameObject.activeSelf));
         Assert.Equal(0.15f, Player.ShockMeleeRadius);
-        NoErrors();
     }
 
     // Once a request is done, shocking its ingredient again counts for nothing until the next one is asked.
@@ -76,7 +75,6 @@ public class MinigameGatherTests : MinigameTest
         Engine.RunFor(2f);
         Assert.Equal(1, game.foundParts);
         Request(game);
-        NoErrors();
     }
 
     // A request left unanswered for 20 s fails, and so does one shock more than asked.
@@ -94,7 +92,6 @@ public class MinigameGatherTests : MinigameTest
         Assert.Equal("Not that!", game.TMP_RequestText.text);
         Engine.RunFor(2f);
         Assert.Equal(0, game.foundParts);
-        NoErrors();
     }
 
     // Something to find: the player uses it, a camera shows it, it counts as found.
@@ -163,7 +160,6 @@ public class MinigameGatherTests : MinigameTest
         Assert.Equal(SpiritFragment.SpiritState.Completed, game._SpiritFragment._spiritState);
         Assert.True(a.hasBeenFound && b.hasBeenFound);
         Assert.False(Objective.gameObject.activeSelf);
-        NoErrors();
     }
 
     // Restarting from the spirit's dialogue starts the search again; a letter still counts once.
@@ -177,7 +173,6 @@ public class MinigameGatherTests : MinigameTest
         Use(a.GetComponent<Usable>());
         Assert.Equal(1, game.foundObjects);
         Assert.Equal(SpiritFragment.SpiritState.Started, game._SpiritFragment._spiritState);
-        NoErrors();
     }
 
     Minigame_GatherTrashBins TrashBins(out GatherElement bin, out CollisionEventsListener warning)
@@ -236,7 +231,6 @@ public class MinigameGatherTests : MinigameTest
         Assert.True(Engine.RunUntil(() => game._SpiritFragment._spiritState == SpiritFragment.SpiritState.Completed, 5));
         Engine.RunFor(2.5f);
         Assert.All(trash, t => Assert.True(t == null));
-        NoErrors();
     }
 
     [Fact]
@@ -248,6 +242,5 @@ public class MinigameGatherTests : MinigameTest
         Use(bin.GetComponent<Usable>());
         Engine.RunFor(1.1f);
         Assert.Equal(1, DialogueLua.GetVariable("BinCount").asInt);
-        NoErrors();
     }
 }

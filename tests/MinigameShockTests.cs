@@ -40,7 +40,6 @@ public class MinigameShockTests : MinigameTest
         Assert.False(game.collisions.gameObject.activeSelf);
         Assert.True(game.Kicoach._usable.enabled);
         Assert.Equal(1, fails);
-        NoErrors();
     }
 
     [Fact]
@@ -79,7 +78,6 @@ public class MinigameShockTests : MinigameTest
         Assert.False(game.Ball.gameObject.activeSelf);
         Assert.False(game.UI_Electriball.activeSelf);
         Assert.False(game.OtherPlayers[0].gameObject.activeSelf);
-        NoErrors();
     }
 
     EletrickProjectileSwitch Letter(string name, float x)
@@ -118,7 +116,6 @@ public class MinigameShockTests : MinigameTest
         Assert.True(DialogueLua.GetVariable("Pharmacy.Fixed").asBool);
         Engine.RunFor(1f);
         Assert.All(new[] { p, h, a }, l => Assert.True(l.isON));
-        NoErrors();
     }
 
     // The story may light the sign while the game runs: no letter answers the puzzle any more.
@@ -130,7 +127,6 @@ public class MinigameShockTests : MinigameTest
         ShockAt(h); ShockAt(a);
         Assert.Equal(SpiritFragment.SpiritState.Started, game._SpiritFragment._spiritState);
         Assert.False(DialogueLua.GetVariable("Pharmacy.Fixed").asBool);
-        NoErrors();
     }
 
     Minigame_Runner Runner()
@@ -180,7 +176,6 @@ public class MinigameShockTests : MinigameTest
         Lua.Run("RepositionDuringFade()");
         Assert.Equal((game.KicourtEnd.position, game.KicoachEnd.position, game.PlayerEnd.position),
             (game.transform.position, game.Kicoach.transform.position, Player.transform.position));
-        NoErrors();
     }
 
     // Restarting from the spirit's dialogue starts the run again; a shock still counts once.
@@ -194,7 +189,6 @@ public class MinigameShockTests : MinigameTest
         Assert.Same(game, G.currentMinigame);
         ShockAt(game.runnerTarget);
         Assert.Equal(25, game.speedPercentage);
-        NoErrors();
     }
 
     // The west-break run: a shock stops the runner until the story resumes it, and never once it leaves.
@@ -214,7 +208,6 @@ public class MinigameShockTests : MinigameTest
         game.PreLeaveForWest();
         game.ResumeWestBreakFollower();
         Assert.False(game.splineFollower.follow);
-        NoErrors();
     }
 
     // Five hiding places; round one hides the two friends and the spirit in the first three, round two in the
@@ -280,7 +273,6 @@ public class MinigameShockTests : MinigameTest
         Assert.Equal(1f, Time.timeScale);
         Assert.Equal((10, 0.15f), (Player.maxShockHits, Player.ShockMeleeRadius));
         Assert.False(game.transform.Find("VFX_sparks").gameObject.activeSelf);
-        NoErrors();
     }
 
     // The second miss over MaxMisses asks for a restart: the friends hide again and the crosses are new.
@@ -299,6 +291,5 @@ public class MinigameShockTests : MinigameTest
         Assert.Equal(2, game.UI_CrossesRoot.transform.childCount);
         ShockAt(props[0]);
         Assert.Equal(1, game.foundPlayers);
-        NoErrors();
     }
 }

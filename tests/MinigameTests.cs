@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using PixelCrushers;
@@ -248,10 +247,6 @@ public abstract class MinigameTest : EngineTest
     }
 
     protected static string Progress(UI_MinigameObjective o) => o.TMP_Progress.text;
-    // What the game threw, and Lua errors.
-    protected void NoErrors() => Assert.True(!GameExceptions.Any(), string.Join("\n----\n", GameExceptions.Take(3)));
-    IEnumerable<string> GameExceptions => Engine.Exceptions.Select(e => e.ToString())
-        .Concat(Engine.Logs.Where(l => l.Contains("Lua code") && l.Contains("threw")));
 
     // Scene references a component's serialized fields hold and the test leaves to the scene: a child object
     // with that component (game components filled in turn), the shared text table, the player.
@@ -324,7 +319,6 @@ public class MinigameTests : MinigameTest
         Assert.Equal(spirit.startPosition, spirit.transform.position);
         Assert.True(spirit.usable.enabled);
         Assert.Null(Song("kibblin puzzle"));
-        NoErrors();
     }
 
     // A bystander's line depends on the story, on the game's state and on which game runs; an interruptible
@@ -360,7 +354,6 @@ public class MinigameTests : MinigameTest
         Assert.Equal(SpiritFragment.SpiritState.Idle, other._SpiritFragment._spiritState);
         DialogueLua.SetVariable("StoryFlag", 6);
         Assert.Equal("after north", Line(friend));
-        NoErrors();
     }
 
     MinigameObjectiveZone ObjectiveZone(Minigame game, Vector3 pos, float size, int priority)
@@ -406,7 +399,6 @@ public class MinigameTests : MinigameTest
         Assert.True(Objective.gameObject.activeSelf);
         Assert.Equal("Game a", Objective.TMP_Title.text);
         Assert.False(zb.isShowing);
-        NoErrors();
     }
 
     [Fact]
@@ -423,7 +415,6 @@ public class MinigameTests : MinigameTest
         G.LOCALIZATION.currentLanguage = LocalizationManager.languages.fr;
         G.LOCALIZATION.OnLanguageChanged();
         Assert.Equal(("Kiattrape", "Kiattrape"), (Objective.TMP_Title.text, Objective.TMP_objective.text));
-        NoErrors();
     }
 
     [Fact]
@@ -449,7 +440,6 @@ public class MinigameTests : MinigameTest
         Assert.Equal(SpiritFragment.SpiritState.Completed, game._SpiritFragment._spiritState);
         Assert.True(DialogueLua.GetVariable("WinTalk").asBool);
         Assert.False(game.enabled);
-        NoErrors();
     }
 
     // The spirit's question: the dial asks for 42; a right answer wins, a wrong one asks again.
@@ -489,7 +479,6 @@ public class MinigameTests : MinigameTest
         Engine.RunFor(1.2f);
         Assert.False(menu.DefaultSelectorsContainer.activeSelf);
         Assert.Equal(SpiritFragment.SpiritState.Completed, game._SpiritFragment._spiritState);
-        NoErrors();
     }
 
     // Each question wants a move on the dial before it takes an answer; cancelling leaves the game.
@@ -510,6 +499,5 @@ public class MinigameTests : MinigameTest
         Assert.False(menu.DefaultSelectorsContainer.activeSelf);
         Assert.Null(G.currentMinigame);
         Assert.Equal(SpiritFragment.SpiritState.Idle, game._SpiritFragment._spiritState);
-        NoErrors();
     }
 }

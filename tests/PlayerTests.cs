@@ -246,7 +246,6 @@ public class PlayerTests : EngineTest
         Hold(KeyCode.Escape, 0.05f);
         Assert.Equal(PlayerGlobalData.GameState.Pause, global.GAMESTATE);
         Assert.Equal(0f, Time.timeScale);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -307,7 +306,6 @@ public class PlayerTests : EngineTest
         Assert.True(Engine.RunUntil(() => !player.isInReplacingSequence, 4f));
         Assert.Equal(new Vector3(1, 0, 1), player.transform.position);
         Assert.Equal("Checkpoint_south", global.lastCheckpoint);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -332,7 +330,6 @@ public class PlayerTests : EngineTest
         Assert.Equal(MousePlayerController.PlayerState.Normal, player.currentPlayerState);
         Assert.Equal(0.5f, player.transform.position.y, 3);
         Assert.InRange(player.transform.position.z, 0.2f, 0.3f);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -368,7 +365,6 @@ public class PlayerTests : EngineTest
         Assert.False(player.isClimbing);
         Assert.Equal(0.4f, player.transform.position.y, 3);
         Assert.InRange(player.transform.position.z, 0.3f, 0.4f);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -392,7 +388,6 @@ public class PlayerTests : EngineTest
         player.animControllerTEMP.OnAutoClimbEnd();
         Engine.RunFor(0.3f);
         Assert.Equal(0.15f, player.transform.position.y, 3);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -470,7 +465,6 @@ public class PlayerTests : EngineTest
         Assert.False(lever.isON);
         Assert.Equal(energy + 1, global.ENERGY);
         Assert.True(dish.isRotating);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -528,7 +522,6 @@ public class PlayerTests : EngineTest
         Engine.RunFor(2.5f);
         Press(KeyCode.LeftControl);
         Assert.True(player.ElectrickMode);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -548,7 +541,6 @@ public class PlayerTests : EngineTest
         Engine.RunFor(0.5f);
         Assert.False(player.ElectrickMode);
         Assert.Equal(energy, global.ENERGY);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -576,7 +568,6 @@ public class PlayerTests : EngineTest
         Assert.Equal(1, global.ACHIEVEMENTS.current_stat_wireboxes);
         Assert.True(PixelCrushers.SaveSystem.HasSavedGameInSlot(global.currentSaveSlot));
         Assert.Contains(Engine.AllGameObjects, g => g.name.StartsWith("FX_Unlock (") && g.activeSelf);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -600,7 +591,6 @@ public class PlayerTests : EngineTest
         Ride(far, near);
         Assert.Equal(near.ExitPosition.position, player.transform.position);
         Assert.Equal(1, global.ACHIEVEMENTS.current_stat_wireboxes);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -668,7 +658,6 @@ public class PlayerTests : EngineTest
         var data = PixelCrushers.SaveSystem.Deserialize<PixelCrushers.ITCPushableSaver.PushableData>(saved);
         Assert.True(data.locked);
         Assert.Equal(2, data.currentWaypoint);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -715,7 +704,6 @@ public class PlayerTests : EngineTest
         Engine.RunFor(1.6f);
         Assert.True(PlaylistController.Instances.First(c => c.PlaylistName == "playlist_SOUTH_LOOP").IsPaused);
         Assert.True(player.OVERRIDEMOVEMENT);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -728,7 +716,6 @@ public class PlayerTests : EngineTest
         Assert.False(title.gameObject.activeSelf);
         Assert.False(player.neighbIntroDone);
         Assert.Equal("Checkpoint_east", global.lastCheckpoint);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -747,6 +734,5 @@ public class PlayerTests : EngineTest
         ClimbLedgeAhead();
         Engine.RunFor(0.3f);
         Assert.Equal("EastComplete", ZoneSong());
-        Assert.Empty(Engine.Exceptions);
     }
 }

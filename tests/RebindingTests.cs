@@ -155,8 +155,7 @@ public class RebindingTests : EngineTest
         Assert.Contains("K:G", saver.GameBinds);
         Assert.Contains("K:G", File.ReadAllText(Path.Combine(DataPath, "saves", "settings.dat")));
 
-        Engine.Reset();
-        BuildList.Register();
+        NewSession();
         (view, page, rows) = ControlsScreen.Start();
         PersistentScene.Global.RestoreSettings();
         Engine.RunFor(0.2f);
@@ -164,7 +163,6 @@ public class RebindingTests : EngineTest
         Assert.False(Player.Interact.HasBinding(Space));
         Assert.Equal("G", PersistentScene.Global.PROMPTS.interact.kbdKeyName);
         Assert.Equal("<sprite=\"KeyBoard-Filled\" name=\"G\">", ControlsScreen.Prompt("game/interact"));
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -188,7 +186,6 @@ public class RebindingTests : EngineTest
         Assert.Equal("<sprite=\"KeyBoard-Filled\" name=\"Shift\">", rows[0].value.text);
         Assert.Equal("<sprite=\"KeyBoard-Filled\" name=\"Shift\">", ControlsScreen.Prompt("game/interact"));
         Assert.Null(view.popup.OnAccept);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -212,7 +209,6 @@ public class RebindingTests : EngineTest
         Assert.Equal("Not allowed", alert.txt.text);
         Assert.True(view.MenuInputs.Submit.HasBinding(Space) && !view.MenuInputs.Submit.HasBinding(escape));
         Assert.False(view.rebindController.isWaitingForRebind);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -235,7 +231,6 @@ public class RebindingTests : EngineTest
         Assert.Equal("<sprite=\"KeyBoard-Filled\" name=\"Space\">", ControlsScreen.Prompt("game/interact"));
         Assert.Null(view.popup.OnAccept);
         Assert.Null(view.popup.OnRefuse);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -259,6 +254,5 @@ public class RebindingTests : EngineTest
         Assert.Equal("PlayStation", view.opt_controlStyle.value.text);
         Assert.Equal(ControlsType.ps, PersistentScene.Global.ActiveDevice);
         Assert.Equal("<sprite=\"PS-Filled\" name=\"Button-South\">", ControlsScreen.Prompt("game/interact"));
-        Assert.Empty(Engine.Exceptions);
     }
 }

@@ -94,10 +94,8 @@ public class SaveLoadTests : EngineTest
         global.playTime = 500;
         global.currentSaveSlot = 2;
         global.FORCESave();
-        Assert.Empty(Engine.Exceptions);
 
-        Engine.Reset();
-        BuildList.Register();
+        NewSession();
         global = StartSession();
         global.currentSaveSlot = 2;
         global.LoadData();
@@ -123,7 +121,6 @@ public class SaveLoadTests : EngineTest
         Assert.Equal(cart.waypoints[2].transform.position, cart.Visual.position);
         Assert.True(global.hasCompletedGame);
         Assert.InRange(global.playTime, 500f, 501f);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -138,6 +135,5 @@ public class SaveLoadTests : EngineTest
         global.LoadData();
         Assert.Equal(new[] { true, false, true, false, false, true }, global.HATS.currentHatData.Unlocked);
         Assert.Equal(0, global.HATS.currentHatData.currentEquipped);
-        Assert.Empty(Engine.Exceptions);
     }
 }

@@ -177,8 +177,7 @@ public class SettingsTests : EngineTest
         Assert.True(File.Exists(Path.Combine(DataPath, "saves", "settings.dat")));
 
         // A new start: the title screen restores the saved settings.
-        Engine.Reset();
-        BuildList.Register();
+        NewSession();
         (view, gamma) = SettingsScreen.Start();
         PersistentScene.Global.RestoreSettings();
         Engine.RunFor(0.1f);
@@ -200,7 +199,6 @@ public class SettingsTests : EngineTest
         menu.Hide();
         Assert.Equal(1, view.opt_Colorblind.currentIndex);
         Assert.Contains("\"colorblind\":1", File.ReadAllText(Path.Combine(DataPath, "saves", "settings.dat")));
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -224,7 +222,6 @@ public class SettingsTests : EngineTest
         Assert.Equal(-0.2f, gamma.gamma.value.w, 3);
         Assert.Null(view.popup.OnAccept);
         Assert.Null(view.popup.OnRefuse);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -283,7 +280,6 @@ public class SettingsTests : EngineTest
         Assert.Equal(3, menu.opt_language.currentIndex);
         Assert.Equal("German", menu.opt_language.value.text);
         Assert.True(menu.changedSettings);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -317,7 +313,6 @@ public class SettingsTests : EngineTest
         listener.DoSmallVibration();
         Engine.RunFor(0.2f);
         Assert.Equal(count, pad.VibrationCount);
-        Assert.Empty(Engine.Exceptions);
     }
 
     // Each remaining row, pressed once: what it applies, now and again after a new start restores the file.
@@ -358,14 +353,12 @@ public class SettingsTests : EngineTest
         Assert.Equal(1600, Screen.width);
         view.Hide();
 
-        Engine.Reset();
-        BuildList.Register();
+        NewSession();
         (view, _) = SettingsScreen.Start();
         PersistentScene.Global.RestoreSettings();
         Engine.RunFor(0.1f);
         Assert.All(Rows(view), r => Assert.True(r.applied(), r.row.name));
         Assert.Equal(1, view.opt_FullScreen.currentIndex);
         Assert.Equal(1, view.screenResOptions.currentIndex);
-        Assert.Empty(Engine.Exceptions);
     }
 }

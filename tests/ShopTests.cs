@@ -49,7 +49,7 @@ public class ShopTests : EngineTest
     }
 
     // The statue's shop screen, hidden, with its item list, item prefab and texts.
-    public static void Shop(LightbulbsStatueManager statue)
+    internal static void Shop(LightbulbsStatueManager statue)
     {
         var shop = statue.shopManager = CollectingScene.Add<UI_ShopViewManager>("UI_Shop", null, true);
         shop.statueManager = statue;

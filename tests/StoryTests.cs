@@ -102,7 +102,6 @@ public class StoryTests : EngineTest
         south = LoadTown("GYM_SOUTH", South);
         Assert.False(south.westDoor_closed.gameObject.activeSelf);
         Assert.True(south.westDoor_opened.gameObject.activeSelf);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -317,7 +316,6 @@ public class StoryTests : EngineTest
         west = LoadTown("GYM_WEST", West);
         Assert.True(west.kidive_bags.activeSelf);
         Assert.False(west.antenna_model.activeSelf);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]

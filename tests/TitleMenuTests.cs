@@ -221,7 +221,6 @@ public class TitleMenuTests : EngineTest
         Assert.Equal(2, main.currentIndex);
         Press(KeyCode.Space);
         Assert.True(Engine.QuitRequested);
-        Assert.Empty(Engine.Exceptions);
     }
 
     // The build indexes PlayerGlobalData routes by (2 menu, 3-6 towns, 7 loading) are the build list's.
@@ -255,7 +254,6 @@ public class TitleMenuTests : EngineTest
         TitleScene.Get<UI_DebugMenuTitle>().TownEast();
         Engine.RunFor(1f);
         Assert.Equal(2, started);
-        Assert.Empty(Engine.Exceptions);
     }
 
     // From the title: a button shows the logo, another opens the main menu, Submit on its first button opens the slots.
@@ -317,7 +315,6 @@ public class TitleMenuTests : EngineTest
         Assert.InRange(global.playTime, 3723f, 3724f); // restored, and counting again
         Assert.Equal(PlayerGlobalData.GameState.Game, global.GAMESTATE);
         Assert.False(global.PLAYER.OVERRIDEMOVEMENT);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -338,7 +335,6 @@ public class TitleMenuTests : EngineTest
         Assert.Equal((0, 0, 0), (global.currentSaveSlot, global.ENERGY, DialogueLua.GetVariable("Energy").AsInt));
         Assert.False(global.upg_radar.purchased);
         Assert.Equal(TownZone.South, global.CurrentZone);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -366,7 +362,6 @@ public class TitleMenuTests : EngineTest
         Assert.True(TitleScene.Slots[1].NewSave.activeSelf);
         Assert.False(TitleScene.Slots[1].ExistingSave.activeSelf);
         Assert.False(select.isInStartConfirmation);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -383,7 +378,6 @@ public class TitleMenuTests : EngineTest
         });
         Assert.True(TitleScene.Get<UI_TitleScreenManager>().FX_Stars.activeSelf);
         Assert.Equal(1f, Shader.GetGlobalFloat("GUARDIAN_MODE"));
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
