@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using PixelCrushers;
@@ -45,11 +44,10 @@ public abstract class MinigameTest : EngineTest
         Engine.Step();
         Player.transform.position = Vector3.zero; // back where that step walked from
         Engine.Step();
-        Engine.Exceptions.Clear();
     }
 
-    // The town the games are played in, entered as the game enters a town: its floor and its neighborhood (of which
-    // the games read only the exit colliders), loaded additively, the transition's enter-scene event ending the load.
+    // The town the games are played in, entered as the game enters a town: its floor and its neighborhood (the games
+    // read its exit colliders; its start hides the tracking visual), loaded additively, the enter-scene event ending the load.
     void EnterTown()
     {
         Engine.SetSceneBuilder("GYM_SOUTH", () =>
@@ -64,6 +62,9 @@ public abstract class MinigameTest : EngineTest
             town.fadeGroup = town.fadeRoot.AddComponent<CanvasGroup>();
             town.zoneEnterCanvas = new GameObject("ZoneTitle").AddComponent<CanvasGroup>();
             town.zoneEnterCanvas.gameObject.SetActive(false);
+            town.TrackVisualPrefab = Child(town, "TrackVisual", false);
+            town.lineAnim = town.TrackVisualPrefab.AddComponent<Animator>();
+            town.particles = town.TrackVisualPrefab.AddComponent<ParticleSystem>();
         });
         UnityEngine.SceneManagement.SceneManager.LoadScene("GYM_SOUTH", UnityEngine.SceneManagement.LoadSceneMode.Additive);
         Engine.Step();
@@ -246,10 +247,6 @@ public abstract class MinigameTest : EngineTest
     }
 
     protected static string Progress(UI_MinigameObjective o) => o.TMP_Progress.text;
-    // What the game threw, and Lua errors.
-    protected void NoErrors() => Assert.True(!GameExceptions.Any(), string.Join("\n----\n", GameExceptions.Take(3)));
-    IEnumerable<string> GameExceptions => Engine.Exceptions.Select(e => e.ToString())
-        .Concat(Engine.Logs.Where(l => l.Contains("Lua code") && l.Contains("threw")));
 
     // Scene references a component's serialized fields hold and the test leaves to the scene: a child object
     // with that component (game components filled in turn), the shared text table, the player.
@@ -332,7 +329,6 @@ public class MinigameTests : MinigameTest
         Assert.Equal(spirit.startPosition, spirit.transform.position);
         Assert.True(spirit.usable.enabled);
         Assert.Null(Song("kibblin puzzle"));
-        NoErrors();
     }
 
     // A bystander's line depends on the story, on the game's state and on which game runs; an interruptible
@@ -368,7 +364,6 @@ public class MinigameTests : MinigameTest
         Assert.Equal(SpiritFragment.SpiritState.Idle, other._SpiritFragment._spiritState);
         DialogueLua.SetVariable("StoryFlag", 6);
         Assert.Equal("after north", Line(friend));
-        NoErrors();
     }
 
     MinigameObjectiveZone ObjectiveZone(Minigame game, Vector3 pos, float size, int priority)
@@ -414,7 +409,6 @@ public class MinigameTests : MinigameTest
         Assert.True(Objective.gameObject.activeSelf);
         Assert.Equal("Game a", Objective.TMP_Title.text);
         Assert.False(zb.isShowing);
-        NoErrors();
     }
 
     [Fact]
@@ -431,7 +425,6 @@ public class MinigameTests : MinigameTest
         G.LOCALIZATION.currentLanguage = LocalizationManager.languages.fr;
         G.LOCALIZATION.OnLanguageChanged();
         Assert.Equal(("Kiattrape", "Kiattrape"), (Objective.TMP_Title.text, Objective.TMP_objective.text));
-        NoErrors();
     }
 
     [Fact]
@@ -457,7 +450,6 @@ public class MinigameTests : MinigameTest
         Assert.Equal(SpiritFragment.SpiritState.Completed, game._SpiritFragment._spiritState);
         Assert.True(DialogueLua.GetVariable("WinTalk").asBool);
         Assert.False(game.enabled);
-        NoErrors();
     }
 
     // The spirit's question: the dial asks for 42; a right answer wins, a wrong one asks again.
@@ -497,7 +489,6 @@ public class MinigameTests : MinigameTest
         Engine.RunFor(1.2f);
         Assert.False(menu.DefaultSelectorsContainer.activeSelf);
         Assert.Equal(SpiritFragment.SpiritState.Completed, game._SpiritFragment._spiritState);
-        NoErrors();
     }
 
     // Each question wants a move on the dial before it takes an answer; cancelling leaves the game.
@@ -518,6 +509,5 @@ public class MinigameTests : MinigameTest
         Assert.False(menu.DefaultSelectorsContainer.activeSelf);
         Assert.Null(G.currentMinigame);
         Assert.Equal(SpiritFragment.SpiritState.Idle, game._SpiritFragment._spiritState);
-        NoErrors();
     }
 }
