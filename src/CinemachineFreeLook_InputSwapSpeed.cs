@@ -109,7 +109,7 @@ public class CinemachineFreeLook_InputSwapSpeed : MonoBehaviour
         
         // Reapplies when the setting for the device in use has changed since the last apply.
         if ((lastMouseSetting != _playerGlobalData.cameraSpeedMouse && lastMouseMode == newMouseMode) ||
-            (lastControllerSetting != _playerGlobalData.cameraSpeedController && lastMouseMode != newMouseMode))
+            (lastControllerSetting != _playerGlobalData.cameraSpeedController && lastMouseMode == newMouseMode))
         {
             ApplySpeed();
         }

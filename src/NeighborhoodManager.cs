@@ -73,6 +73,7 @@ public class NeighborhoodManager : MonoBehaviour
     [FoldoutGroup("ZoneEnterUI")]
     public CanvasGroup zoneEnterCanvas;
     private bool isZoneNameShowing;
+    private Coroutine zoneEnterAnim;
 
     void Awake()
     {
@@ -138,7 +139,7 @@ public class NeighborhoodManager : MonoBehaviour
         // marked not done and the title canvas stays hidden.
         if (DialogueLua.GetVariable(zoneRevealvar).AsBool == true)
         {
-            StartCoroutine(ZoneEnterAnim());
+            zoneEnterAnim = StartCoroutine(ZoneEnterAnim());
         }
         else
         {
@@ -216,9 +217,7 @@ public class NeighborhoodManager : MonoBehaviour
         if (isZoneNameShowing)
         {
             zoneEnterCanvas.DOKill();
-            // This starts a new enumerator instead of stopping the one that is running, so the
-            // running coroutine carries on and later sets neighbIntroDone.
-            StopCoroutine(ZoneEnterAnim());
+            StopCoroutine(zoneEnterAnim);
             zoneEnterCanvas.gameObject.SetActive(false);
         }
     }

@@ -719,6 +719,21 @@ public class PlayerTests : EngineTest
     }
 
     [Fact]
+    public void Zones_APauseBeforeTheTitleShowsCancelsIt()
+    {
+        CanvasGroup title = null;
+        DialogueLua.SetVariable("StoryFlag", 3);
+        EnterTown(() => title = town.zoneEnterCanvas);
+        Engine.RunFor(0.2f);
+        Press(KeyCode.Escape);
+        Assert.Equal(PlayerGlobalData.GameState.Pause, global.GAMESTATE);
+        Engine.RunFor(1f);
+        global.UIMANAGER.HidePause();
+        Engine.RunFor(2f);
+        Assert.False(title.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void Music_PastEastsKidiveIntroTheCompletionTrackPlaysOnRoofsToo()
     {
         DialogueLua.SetVariable("StoryFlag", 5);

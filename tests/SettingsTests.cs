@@ -238,6 +238,27 @@ public class SettingsTests : EngineTest
         Assert.Equal("4", view.opt_CameraSpeedMouse.value.text);
     }
 
+    // The title menu's copy tells no camera of its changes: the camera picks up the speed of the device in use itself.
+    [Fact]
+    public void CameraSpeed_ControllerSpeedFromTheTitleMenuReachesTheCameraWhileThePadIsInUse()
+    {
+        var (view, _) = SettingsScreen.Start();
+        Engine.RunFor(2.5f);
+        var speed = UnityEngine.Object.FindObjectOfType<CinemachineFreeLook_InputSwapSpeed>();
+        var cam = speed.GetComponent<Cinemachine.CinemachineFreeLook>();
+        Engine.SetPadControl("RightStickRight", 1f);
+        Engine.Step();
+        Engine.SetPadControl("RightStickRight", 0f);
+        Engine.Step();
+        var menu = SettingsScreen.MainMenuCopy(view);
+        SettingsScreen.Open(menu);
+        SettingsScreen.Press(menu.opt_CameraSpeedController, true, pad: true);
+        Engine.RunFor(0.5f);
+        var applied = cam.m_XAxis.m_MaxSpeed;
+        speed.ForceRefreshMultiplier(); // what the pause copy's change event applies
+        Assert.Equal(cam.m_XAxis.m_MaxSpeed, applied);
+    }
+
     [Fact]
     public void J7_Language_ChosenInSettingsIsStoredSetAndRefreshesTexts()
     {
