@@ -204,7 +204,7 @@ public class InteractablePushable : MonoBehaviour {
             float time = (Vector3.SqrMagnitude(from.transform.position - to.transform.position) / 10) * speed;
             t = Visual.transform.DOMove(to.transform.position, time);
             Visual.transform.rotation = to.transform.rotation;
-            to.OnWaypointLeft();
+            from.OnWaypointLeft();
             _currentWaypoint = to;
             SaveCurrentWaypoint();
             PlayClip(MoveClip);

@@ -784,8 +784,8 @@ public class MousePlayerController : BasicWalkerController
 
     /// <summary>
     /// Lets go of the ledge. The player is nudged 0.02 away from the wall so the catch capsule
-    /// doesn't hit the same edge. Gravity rises to 1.5× its initial value, and catching stays
-    /// disabled for 0.5 s.
+    /// doesn't hit the same edge. Gravity rises to 1.5× its initial value until the player lands,
+    /// and catching stays disabled for 0.5 s.
     /// </summary>
     void DropFallCatch()
     {
@@ -797,7 +797,6 @@ public class MousePlayerController : BasicWalkerController
         isInAutoClimbAnim = false;
        EnableSelector();
         ResetVelocity();
-        // gravity is not reset to initGravity in the code shown.
         gravity = initGravity * 1.5f;
         currentPlayerState = PlayerState.Normal;
        
@@ -2681,7 +2680,7 @@ public class MousePlayerController : BasicWalkerController
                 currentWireAnchor.LinkedAnchor.BoxBlocker.OnHit();
             }
             
-            if (currentWireAnchor.LinkedAnchor.WireBoxAnimator != null)
+            if (currentWireAnchor.LinkedAnchor.WireBoxAnimator != null && !isInExitSequence)
             {
                 currentWireAnchor.LinkedAnchor.AnimExit();
             }
@@ -3316,6 +3315,7 @@ public void EndSprint()
 
     private void OnMouseLanded(Vector3 v)
     {
+        gravity = initGravity;
         if (OVERRIDEMOVEMENT)
         { return; }
         // Fall distance is the drop from the last grounded height to the new ground point. A drop

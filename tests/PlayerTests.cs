@@ -297,6 +297,7 @@ public class PlayerTests : EngineTest
         Assert.Equal(11, sewerEvents);
         Assert.Equal(new Vector3(1.8f, 0, -0.9f), player.transform.position);
 
+        var gravity = player.gravity;
         Engine.SetKey(KeyCode.D, true);
         Assert.True(Engine.RunUntil(() => player.currentPlayerState == MousePlayerController.PlayerState.hanging, 1f));
         Engine.SetKey(KeyCode.D, false);
@@ -306,6 +307,7 @@ public class PlayerTests : EngineTest
         Assert.True(Engine.RunUntil(() => !player.isInReplacingSequence, 4f));
         Assert.Equal(new Vector3(1, 0, 1), player.transform.position);
         Assert.Equal("Checkpoint_south", global.lastCheckpoint);
+        Assert.Equal(gravity, player.gravity); // the drop's heavier fall ends on landing
     }
 
     [Fact]
@@ -562,6 +564,7 @@ public class PlayerTests : EngineTest
         far.AnimExitEnd();
         Engine.RunFor(0.1f);
 
+        Assert.False(far.isWaitingToExit); // its exit played once: it idles again
         Assert.Equal(MousePlayerController.PlayerState.Normal, player.currentPlayerState);
         Assert.Equal(far.ExitPosition.position, player.transform.position);
         Assert.False(near.IsLocked || far.IsLocked);
@@ -610,6 +613,8 @@ public class PlayerTests : EngineTest
             }).ToArray();
             points[0].topTarget = points[1];
             points[2].DeadEnd = true;
+            points[1].updateDialogueLuaVariable = true;
+            points[1].LinkedVariable = "BlockOnMiddle";
             block.waypoints = points;
             block._currentWaypoint = points[0];
             block.speed = 20f;
@@ -639,6 +644,7 @@ public class PlayerTests : EngineTest
         Hold(KeyCode.W, 0.4f);
         Shock();
         Assert.Equal(new Vector3(0, 0, 0.8f), block.Visual.position);
+        Assert.True(DialogueLua.GetVariable("BlockOnMiddle").asBool);
 
         Hold(KeyCode.W, 0.5f);
         Shock();
@@ -650,6 +656,7 @@ public class PlayerTests : EngineTest
         Shock();
         Assert.Equal(new Vector3(0, 0, 1.2f), block.Visual.position);
         Assert.True(block.Locked);
+        Assert.False(DialogueLua.GetVariable("BlockOnMiddle").asBool);
 
         Hold(KeyCode.W, 0.5f);
         Shock();
