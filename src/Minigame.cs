@@ -120,8 +120,9 @@ public class Minigame : MonoBehaviour
         for (int i = 0; i < MinigamesColliders.Length; i++)       //enable exit distance
         {
             MinigamesColliders[i].gameObject.SetActive(true);
-            // Subscriptions are added on every start and removed in CancelMinigame and
-            // WinMinigame; starting twice without either would fire the exit handler twice.
+            // Removed first so a restart (RestartMinigame then StartMinigame) keeps one handler;
+            // CancelMinigame and WinMinigame remove it.
+            MinigamesColliders[i].onTriggerEnter -= OnMinigameExitZone;
             MinigamesColliders[i].onTriggerEnter += OnMinigameExitZone;
         }
         if(SpiritFollowPlayer)
@@ -133,6 +134,7 @@ public class Minigame : MonoBehaviour
             for (int i = 0; i < neighborhoodExitColliders.Length; i++)       //enable exit distance
             {
                 neighborhoodExitColliders[i].gameObject.SetActive(true);
+                neighborhoodExitColliders[i].onTriggerEnter -= OnMinigameExitZone;
                 neighborhoodExitColliders[i].onTriggerEnter += OnMinigameExitZone;
             }
         }

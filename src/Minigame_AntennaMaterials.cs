@@ -434,6 +434,9 @@ public class Minigame_AntennaMaterials : Minigame
 
 	public override void CancelMinigame()
 	{
+		// Stops a running DigSeq before the base starts cancelSeq, so no dig reattaches the spirit.
+		StopAllCoroutines();
+		isDigging = false;
 		base.CancelMinigame();
 		// The pause and resume handlers added in StartMinigame are removed here, so a later start
 		// does not register them twice.

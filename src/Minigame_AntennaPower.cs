@@ -65,6 +65,7 @@ public class Minigame_AntennaPower : Minigame
     public override void CancelMinigame()
     {
         base.CancelMinigame();
+        _player.OnShockExplosion -= _player_OnShockExplosion;
         collisions.gameObject.SetActive(false);
         Kicoach._usable.enabled = true;
         _SpiritFragment.usable.enabled = true;
@@ -135,6 +136,7 @@ public class Minigame_AntennaPower : Minigame
         _SpiritFragment.usable.enabled = false;
         _SpiritFragment.TriggerCollider.enabled = false;
 
+        _player.OnShockExplosion -= _player_OnShockExplosion;
         _player.OnShockExplosion += _player_OnShockExplosion;
 
     }
@@ -391,6 +393,7 @@ public class Minigame_AntennaPower : Minigame
     public override void WinMinigame()
     {
         base.WinMinigame();
+        _player.OnShockExplosion -= _player_OnShockExplosion;
         collisions.gameObject.SetActive(false);
         Kicoach._usable.enabled = true;
         _SpiritFragment.usable.enabled = true;

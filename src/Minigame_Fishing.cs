@@ -130,6 +130,7 @@ public class Minigame_Fishing : Minigame
     public override void RestartMinigame()
     {
         base.RestartMinigame();
+        CancelInvoke();
         UnsubcribeIngredients();
     }
 

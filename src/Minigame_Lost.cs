@@ -43,7 +43,8 @@ public class Minigame_Lost : Minigame
     public override void StartMinigame()
     {
         base.StartMinigame();
-        // Subscribed on each start; both exit paths remove it so starts don't stack handlers.
+        // Removed first so a restart doesn't stack handlers; both exit paths remove it too.
+        TargetLocation.onTriggerEnter -= TargetLocation_onTriggerEnter;
         TargetLocation.onTriggerEnter += TargetLocation_onTriggerEnter;
     }
 

@@ -160,6 +160,7 @@ public class Minigame_Pharmacy : Minigame
     public override void StartMinigame()
     {
         base.StartMinigame();
+        currentIndex = 0;
 		PrepareLettersForMinigame();
 	}
 

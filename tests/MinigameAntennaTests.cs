@@ -177,7 +177,7 @@ public class MinigameAntennaTests : MinigameTest
         });
     }
 
-    void Dig(Minigame_AntennaMaterials game, Vector3 at)
+    void Dig(Minigame_AntennaMaterials game, Vector3 at, bool finish = true)
     {
         WalkTo(at, 0.1f);
         Assert.True(game.digPossible);
@@ -185,7 +185,7 @@ public class MinigameAntennaTests : MinigameTest
         Engine.RunFor(0.1f);
         Engine.SetKey(KeyCode.Space, false);
         Assert.True(game.isDigging);
-        Assert.True(Engine.RunUntil(() => !game.isDigging, 8));
+        if (finish) Assert.True(Engine.RunUntil(() => !game.isDigging, 8));
     }
 
     [Fact]
@@ -219,7 +219,8 @@ public class MinigameAntennaTests : MinigameTest
         Assert.Equal(1f, Player.MinigameOverrideSpeed);
     }
 
-    // Leaving the dig site takes the hat off and the dug dirt back to its pool.
+    // Leaving the dig site, even in the middle of a dig, takes the hat off and the dug dirt back to its pool,
+    // and leaves the spirit free to be talked to again.
     [Fact]
     public void AntennaMaterials_Cancel_TakesTheDirtAway()
     {
@@ -230,10 +231,15 @@ public class MinigameAntennaTests : MinigameTest
         Engine.RunFor(2.2f);
         Dig(game, new Vector3(0, 0, -1));
         Dig(game, new Vector3(1, 0, -1));
+        Dig(game, new Vector3(-1, 0, -1), false);
+        Engine.RunFor(2f); // the controls are back, the dig goes on
         WalkTo(exit.transform.position, 0.2f);
         Assert.Null(G.currentMinigame);
         Assert.Null(Player.BONE_Head.GetComponentInChildren<MouseHatLight>());
         Assert.Null(GameObject.Find("Dirt (0)"));
         Assert.Equal(2, SimplePool.InactiveCount(game.dirtprefab));
+        Engine.RunFor(5f);
+        Assert.False(game.isFollowingPlayer);
+        Assert.True(game._SpiritFragment.usable.enabled && game._SpiritFragment.TriggerCollider.enabled);
     }
 }

@@ -77,13 +77,19 @@ public class MinigameGatherTests : MinigameTest
         Request(game);
     }
 
-    // A request left unanswered for 20 s fails, and so does one shock more than asked.
+    // A request left unanswered for 20 s fails (after a restart, 20 s from the new request), and so does one
+    // shock more than asked.
     [Fact]
     public void Fishing_TimeoutAndOvershoot_FailTheRequest()
     {
         var game = Fishing();
         Request(game);
-        Engine.RunFor(20.1f);
+        Engine.RunFor(12f);
+        game.RestartMinigameRequest();
+        Assert.True(Engine.RunUntil(() => game.RequestTextBubbleGroup.alpha < 0.5f, 2)); // the new request
+        Request(game);
+        Assert.False(Engine.RunUntil(() => game.TMP_RequestText.text == "Not that!", 19f));
+        Engine.RunFor(1.1f);
         Assert.Equal("Not that!", game.TMP_RequestText.text);
         Request(game);
         ShockAt(game._requestedIngredient);

@@ -8,38 +8,60 @@ using static SceneData;
 // The games the player plays by shocking: a runner to boost, a ball to pass, letters to light.
 public class MinigameShockTests : MinigameTest
 {
-    [Fact]
-    public void J31_AntennaPower_ShockTheRunnerAtTheEdge()
+    Minigame_AntennaPower AntennaPower(int hitsToWin, CollisionEventsListener exit = null)
     {
         Say(Objective.objectiveTable, "ap", "Power the antenna");
-        int fails = 0;
         var game = Spirit<Minigame_AntennaPower>(new Vector3(-2, 0, 0), g =>
         {
             g.Kicoach = Actor(g, "Kicoach", new Vector3(-2.2f, 0, 0));
             g.kisprint_initPos = Point(new Vector3(-2, 0, 0)); g.kicoach_initPos = Point(new Vector3(-2.2f, 0, 0));
-            g.centerPos = Point(Vector3.zero); g.circleRad = 1; g.minSpeed = g.maxSpeed = 1; g.hitsToWin = 2;
+            g.centerPos = Point(Vector3.zero); g.circleRad = 1; g.minSpeed = g.maxSpeed = 1; g.hitsToWin = hitsToWin;
             g.showObjective = true; g.hideProgress = false; g.KeyTitle = g.KeyObjective = "ap";
-            g.OnFailed.AddListener(() => fails++);
+            g.MinigamesColliders = exit != null ? new[] { exit } : new CollisionEventsListener[0];
         });
         Player.transform.position = new Vector3(1.5f, 0, 0);
         Engine.Step();
         Talk(game);
-        bool AtEdge() => game.currentState == Minigame_AntennaPower.KisprintState.CenterToMouse
-            && (game.transform.position - game.targetPos).sqrMagnitude < 0.05f;
+        return game;
+    }
+
+    static bool AtEdge(Minigame_AntennaPower game) => game.currentState == Minigame_AntennaPower.KisprintState.CenterToMouse
+        && (game.transform.position - game.targetPos).sqrMagnitude < 0.05f;
+
+    [Fact]
+    public void J31_AntennaPower_ShockTheRunnerAtTheEdge()
+    {
+        int fails = 0;
+        var game = AntennaPower(2);
+        game.OnFailed.AddListener(() => fails++);
 
         Assert.True(Engine.RunUntil(() => fails == 1, 10));
         Assert.True(Engine.RunUntil(() => game.currentState == Minigame_AntennaPower.KisprintState.CenterToKicoach, 10));
         Assert.Equal("0%", Progress(Objective));
-        Assert.True(Engine.RunUntil(AtEdge, 15));
+        Assert.True(Engine.RunUntil(() => AtEdge(game), 15));
         Shock();
         Assert.True(Engine.RunUntil(() => game.currentState == Minigame_AntennaPower.KisprintState.CenterToKicoach, 10));
         Assert.Equal("50%", Progress(Objective));
-        Assert.True(Engine.RunUntil(AtEdge, 15));
+        Assert.True(Engine.RunUntil(() => AtEdge(game), 15));
         Shock();
         Assert.Equal(SpiritFragment.SpiritState.Completed, game._SpiritFragment._spiritState);
         Assert.False(game.collisions.gameObject.activeSelf);
         Assert.True(game.Kicoach._usable.enabled);
         Assert.Equal(1, fails);
+    }
+
+    // Once the player has left the game, a shock scores nothing: the cancelled runner cannot win.
+    [Fact]
+    public void AntennaPower_Cancelled_AShockScoresNothing()
+    {
+        var exit = Zone(new Vector3(0, 0, -4));
+        var game = AntennaPower(1, exit);
+        Assert.True(Engine.RunUntil(() => AtEdge(game), 15));
+        WalkTo(exit.transform.position);
+        Assert.Null(G.currentMinigame);
+        WalkTo(new Vector3(3, 0, 3), 1.2f);
+        Shock();
+        Assert.Equal((SpiritFragment.SpiritState.Idle, 0), (game._SpiritFragment._spiritState, game.currentHits));
     }
 
     [Fact]
@@ -94,9 +116,11 @@ public class MinigameShockTests : MinigameTest
     {
         var letters = new[] { Letter("P", 0), Letter("H", 0.5f), Letter("A", 1) };
         (p, h, a) = (letters[0], letters[1], letters[2]);
+        var exit = Zone(new Vector3(0, 0, -3));
         var game = Spirit<Minigame_Pharmacy>(new Vector3(0, 0, -1), g =>
         {
             g.Letters = letters; g.PuzzleSolution = solution.Select(i => letters[i]).ToArray(); g.PharmacyFixedVar = "Pharmacy.Fixed";
+            g.MinigamesColliders = new[] { exit };
         });
         Engine.Step();
         Talk(game);
@@ -111,7 +135,13 @@ public class MinigameShockTests : MinigameTest
         Assert.Equal(0, game.currentIndex);
         ShockAt(h); ShockAt(a);
         Assert.Equal(SpiritFragment.SpiritState.Started, game._SpiritFragment._spiritState);
+        WalkTo(game.MinigamesColliders[0].transform.position); // leaves with two letters right: the next start begins again
+        Press(KeyCode.W); // back to the keyboard after the mouse's shocks: this press only switches the prompts
+        WalkTo(Vector3.zero, 1.1f);
+        Talk(game);
         ShockAt(p);
+        Assert.Equal(SpiritFragment.SpiritState.Started, game._SpiritFragment._spiritState);
+        ShockAt(h); ShockAt(a); ShockAt(p);
         Assert.Equal(SpiritFragment.SpiritState.Completed, game._SpiritFragment._spiritState);
         Assert.True(DialogueLua.GetVariable("Pharmacy.Fixed").asBool);
         Engine.RunFor(1f);

@@ -445,11 +445,14 @@ public class MinigameTests : MinigameTest
 
         WalkTo(Vector3.zero, 1.1f);
         Talk(game);
+        game.RestartMinigameRequest();
+        Engine.Step();
         Assert.Same(game, G.currentMinigame);
         WalkTo(target.transform.position);
         Assert.Equal(SpiritFragment.SpiritState.Completed, game._SpiritFragment._spiritState);
         Assert.True(DialogueLua.GetVariable("WinTalk").asBool);
         Assert.False(game.enabled);
+        Assert.Single(Engine.Logs, l => l.Contains("Mini Game WON"));
     }
 
     // The spirit's question: the dial asks for 42; a right answer wins, a wrong one asks again.
