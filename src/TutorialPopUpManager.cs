@@ -97,9 +97,9 @@ public class TutorialPopUpManager : MonoBehaviour
         // Running tweens are completed first so a new pop-up always starts from the offscreen
         // position.
         this.DOComplete();
-        popupRoot.gameObject.SetActive(true);
-        group.transform.DOComplete();
+        group.DOComplete();
         popupRoot.DOComplete();
+        popupRoot.gameObject.SetActive(true);
         popupRoot.anchoredPosition = new Vector2(0f, -600f);
 
         group.DOFade(1, .25f);
@@ -124,9 +124,9 @@ public class TutorialPopUpManager : MonoBehaviour
         _currentShowDuration = 0;
         
         this.DOComplete();
-        popupRoot.gameObject.SetActive(true);
-        group.transform.DOComplete();
+        group.DOComplete();
         popupRoot.DOComplete();
+        popupRoot.gameObject.SetActive(true);
         popupRoot.anchoredPosition = new Vector2(0f, offscreenY);
 
         group.DOFade(1, .25f).SetUpdate(true);
@@ -146,9 +146,9 @@ public class TutorialPopUpManager : MonoBehaviour
         _currentShowDuration = 0;
         
         this.DOComplete();
-        popupRoot.gameObject.SetActive(true);
-        group.transform.DOComplete();
+        group.DOComplete();
         popupRoot.DOComplete();
+        popupRoot.gameObject.SetActive(true);
         popupRoot.anchoredPosition = new Vector2(0f, offscreenY);
 
         group.DOFade(1, .25f).SetUpdate(true);

@@ -540,6 +540,7 @@ public class UI_Manager : MonoBehaviour
     public void ShowAutoSaveProgress()
     {
         CanvasAutoSave.gameObject.SetActive(true);
+        CancelInvoke("HideAutoSaveProgress");
         Invoke("HideAutoSaveProgress", 2f);
     }
 

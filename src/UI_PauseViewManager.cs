@@ -53,7 +53,7 @@ public class UI_PauseViewManager : MonoBehaviour
 
     public void OnLanguageChangeSettingsLanguage()
     {
-        tmp_TitleRight.text = titleNoteJournal;
+        tmp_TitleRight.text = "";
         tmp_TitleLeft.text = titleQuest;
         tmp_TitleCenter.text = titleSettings;
     }
@@ -96,6 +96,7 @@ public class UI_PauseViewManager : MonoBehaviour
         // Paired with the removal in Hide. Each Show/Hide cycle adds and removes one handler, so
         // transitionComplete runs once per swipe.
         OnPageSwipeComplete += transitionComplete;
+        CheckIfCanUnstuck();
 
         // TabToShowOpen is set by ForceQuestView/ForceNoteView and by each finished swipe. When it
         // differs from the last tab, the menu opens on the last tab and swipes to the requested
@@ -168,8 +169,8 @@ public class UI_PauseViewManager : MonoBehaviour
            
             
         }
-        // Reached only when no swipe was started above; the swipe branches return early.
-        CheckIfCanUnstuck();
+        // Reached only when no swipe was started above; the swipe branches return early and
+        // transitionComplete sets the titles when their swipe ends.
         initLocalization();
     }
 

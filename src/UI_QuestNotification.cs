@@ -18,8 +18,7 @@ public class UI_QuestNotification : MonoBehaviour
         gameObject.SetActive(false);
         gameObject.SetActive(true);
         MasterAudio.PlaySoundAndForget(sound, 1);
-        // Each Show schedules another Hide, so earlier pending Hides can cut a repeated notice
-        // short.
+        CancelInvoke("Hide");
         Invoke("Hide", DisableAfter);
     }
 
