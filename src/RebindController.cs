@@ -429,8 +429,8 @@ public class RebindController : MonoBehaviour
     {
         Debug.Log("name = " + modifiedAction.Name + " | binding name = " + GetButtonName(newBinding));
 
-        // Kept so OnBindingsChanged can rebuild the prompt after InControl adds the binding. It is
-        // the raw binding and is not replaced by the LeftCommand conversion below.
+        // Kept so OnBindingsChanged can rebuild the prompt after the binding is added. It is the
+        // raw binding and is not replaced by the LeftCommand conversion below.
         currentNewBinding = newBinding;
 
         // Any input already bound to OpenMenu is refused first, in both subscreens and for every
@@ -546,7 +546,8 @@ public class RebindController : MonoBehaviour
 
         // Old bindings for the current device family are cleared only after every check has
         // passed. Returning true then lets InControl add newBinding, which raises
-        // OnBindingsChanged.
+        // OnBindingsChanged. InControl would add the raw button, so a converted Select-type button
+        // is added here as LeftCommand instead, which raises OnBindingsChanged the same way.
         if (currentSubScreen == RebindSubScreen.Controller)
             ClearControllersBindings(_actionBeingRebinded);
         else
@@ -555,7 +556,9 @@ public class RebindController : MonoBehaviour
         Debug.Log("Confirmed:" + modifiedAction.Name + " is remppaed to" + GetButtonName(newBinding));
         modifiedAction.StopListeningForBinding();
 
-        return true;
+        if (newBinding == currentNewBinding) return true;
+        modifiedAction.AddBinding(newBinding);
+        return false;
     }
     
     private void CancelForbbidenBind(PlayerAction modifiedAction, string errorKey)

@@ -16,7 +16,7 @@ public static class ControlsScreen
     {
         ("bind.desc", "Press a key"), ("warningbind1", "Use a pad"), ("warningbind2", "Use the keyboard"), ("warningbind3", "Used by {0}. Swap?"),
         ("warningbind4", "Reset bindings?"), ("forbidden", "Not allowed"), ("rebindcancel", "Reserved"), ("lockedAction", "Locked"),
-        ("bind.interact", "Interact"), ("bind.crouch", "Crouch"), ("bind.menu", "Menu"), ("bind.submit", "Confirm"),
+        ("bind.interact", "Interact"), ("bind.crouch", "Crouch"), ("bind.menu", "Menu"), ("bind.submit", "Confirm"), ("bind.cancel", "Cancel"),
     };
 
     static void Set(object o, string field, object value)
@@ -64,7 +64,8 @@ public static class ControlsScreen
         Bind(prompts.crouch, "crouch", RebindableActions.crouch, InputContext.game, "Button-East", "Shift");
         Bind(prompts.menu, "menu", RebindableActions.menu, InputContext.game, "Start", "Escape");
         Bind(prompts.submit, "submit", RebindableActions.submit, InputContext.menu, "Button-South", "Space");
-        prompts.gameBindings = new[] { prompts.interact, prompts.crouch, prompts.menu, prompts.submit };
+        Bind(prompts.cancel, "cancel", RebindableActions.cancel, InputContext.menu, "Button-East", "X");
+        prompts.gameBindings = new[] { prompts.interact, prompts.crouch, prompts.menu, prompts.submit, prompts.cancel };
         Set(prompts, "kbd", new DeviceStyleReferences { filledStyle = "KeyBoard-Filled" });
         Set(prompts, "xbox", new DeviceStyleReferences { filledStyle = "Xbox-Filled" });
         Set(prompts, "playstation", new DeviceStyleReferences { filledStyle = "PS-Filled" });
@@ -120,6 +121,21 @@ public static class ControlsScreen
         Engine.SetKey(key, false); Engine.Step(); Engine.Step();
     }
 
+    public static void PadTap(string control)
+    {
+        Engine.SetPadControl(control, 1); Engine.Step(); Engine.Step();
+        Engine.SetPadControl(control, 0); Engine.Step(); Engine.Step();
+    }
+
+    // Points at a row, confirms it with the pad's South button, then presses the new pad button.
+    public static void PadRebind(SettingMenuOption_Rebind row, string control)
+    {
+        Engine.PointerEnter(row.gameObject);
+        PadTap("Action1");
+        PadTap(control);
+        Engine.RunFor(0.3f);
+    }
+
     // Points at a row, confirms it with Space, then presses the new key.
     public static void Rebind(SettingMenuOption_Rebind row, KeyCode newKey)
     {
@@ -134,7 +150,7 @@ public static class ControlsScreen
 public class RebindingTests : EngineTest
 {
     static CharacterActionsSet Player => PersistentScene.Global.PLAYER.PlayerInputs;
-    static readonly BindingSource G = new KeyBindingSource(Key.G), Space = new KeyBindingSource(Key.Space);
+    static readonly BindingSource G = new KeyBindingSource(Key.G), Space = new KeyBindingSource(Key.Space), LeftCommand = new DeviceBindingSource(InputControlType.LeftCommand);
 
     [Fact]
     public void J6_Rebinding_NewKeyBecomesTheBindingAndPromptAndComesBackAtStart()
@@ -186,6 +202,25 @@ public class RebindingTests : EngineTest
         Assert.Equal("<sprite=\"KeyBoard-Filled\" name=\"Shift\">", rows[0].value.text);
         Assert.Equal("<sprite=\"KeyBoard-Filled\" name=\"Shift\">", ControlsScreen.Prompt("game/interact"));
         Assert.Null(view.popup.OnAccept);
+    }
+
+    [Fact]
+    public void Rebind_PadSelectButtonIsStoredAsLeftCommand_SoAnotherRowAsksToSwap()
+    {
+        var (view, page, rows) = ControlsScreen.Start();
+        ControlsScreen.PadTap("Action4");
+        ControlsScreen.Open(view, page);
+        var menu = view.MenuInputs;
+        ControlsScreen.PadRebind(rows[4], "Back");
+        Assert.True(menu.Cancel.HasBinding(LeftCommand));
+        Assert.False(menu.Cancel.HasBinding(new DeviceBindingSource(InputControlType.Back)));
+
+        ControlsScreen.PadRebind(rows[3], "Back");
+        Assert.True(view.rebindController.isWaitingForSwapConfirmation);
+        Assert.Equal("Used by Cancel. Swap?", ((TextMeshProUGUI)typeof(UI_Popup).GetField("txt_body", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view.popup)).text);
+        SettingsScreen.Answer(true);
+        Assert.True(menu.Submit.HasBinding(LeftCommand) && menu.Cancel.HasBinding(new DeviceBindingSource(InputControlType.Action1)));
+        Assert.Equal("<sprite=\"Xbox-Filled\" name=\"Select\">", rows[3].value.text);
     }
 
     [Fact]
