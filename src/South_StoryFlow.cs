@@ -317,8 +317,8 @@ public class South_StoryFlow : MonoBehaviour
 
 
         manager.AutoStartMusic = true;
-        PlayerGlobalData.Instance.MUSIC.OnZoneEnterSkipIntro(manager);
         manager.musicYTreshold = -50;
+        PlayerGlobalData.Instance.MUSIC.OnZoneEnterSkipIntro(manager);
         PlayerGlobalData.Instance.MUSIC.ResumeZoneMusic();
     }
 

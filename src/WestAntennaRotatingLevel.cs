@@ -125,6 +125,8 @@ public class WestAntennaRotatingLevel : MonoBehaviour
         {
             return;
         }
+        // Finishes any running turn first, so rapid presses never start from a half-rotated pose.
+        transform.DOComplete();
         // States wrap around, so four right turns bring the level back to where it started.
         if (currentState == 3)
         {
@@ -135,8 +137,6 @@ public class WestAntennaRotatingLevel : MonoBehaviour
             currentState++;
         }
         OnRotate?.Invoke();
-        // Finishes any running turn first, so rapid presses never start from a half-rotated pose.
-        transform.DOComplete();
         transform.DOLocalRotate(GetRotFromState(currentState), 1).SetEase(Ease.OutBounce).OnComplete(OnTurnComplete);
     }
 
@@ -147,6 +147,7 @@ public class WestAntennaRotatingLevel : MonoBehaviour
         {
             return;
         }
+        transform.DOComplete();
         if (currentState == 0)
         {
             currentState = 3;
@@ -156,7 +157,6 @@ public class WestAntennaRotatingLevel : MonoBehaviour
             currentState--;
         }
         OnRotate?.Invoke();
-        transform.DOComplete();
         transform.DOLocalRotate(GetRotFromState(currentState), 1).SetEase(Ease.OutBounce).OnComplete(OnTurnComplete);
     }
 

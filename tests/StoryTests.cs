@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using PixelCrushers;
 using PixelCrushers.DialogueSystem;
 using UnityEngine;
@@ -134,6 +135,7 @@ public class StoryTests : EngineTest
         DialogueLua.SetVariable("South.IntroFlag", 2);
         var south = LoadTown("GYM_SOUTH", South);
         var scarf = south.turnOffAfterScarf;
+        Assert.Equal(-50f, typeof(MusicManager).GetField("YTreshold", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(PersistentScene.Global.MUSIC)); // roof music all through the intro
         Assert.False(south.cutscene_intro.activeSelf);
         Assert.True(south.fx_rain.activeSelf);
         Assert.Equal(0.6f, Metallic(south));
@@ -448,11 +450,11 @@ public class StoryTests : EngineTest
         top.OnConnected.AddListener(() => connected++);
         bottom.currentState = middle.currentState = 0;
         top.TurnRight();
-        Engine.RunFor(1.2f);
+        Engine.RunFor(0.2f);
         Assert.Equal(3, top.currentState);
+        top.TurnRight(); // again, mid-turn: the tower connects once, when the ring is home
         Assert.Equal(0, connected);
-        top.TurnRight();
-        Engine.RunFor(1.2f);
+        Engine.RunFor(2f);
         Assert.Equal(0, top.currentState);
         Assert.Equal(1, connected);
         Assert.Equal(Color.green, Bulb(top));
