@@ -85,9 +85,6 @@ public class EletrickProjectileBridge : EletrickTarget
     
     public override void OnHit()
     {
-        // Marked done before the animation plays, even when the blocked curve will leave the
-        // bridge where it was.
-        done = true;
         StartCoroutine(BridgeSequence());
     }
     
@@ -130,6 +127,7 @@ public class EletrickProjectileBridge : EletrickTarget
   
     public void BridgeDone()
     {
+        done = true;
         // The player refreshes its far target first, since this bridge stops being a valid target
         // once untagged.
         player.GetFarElectrikTarget();

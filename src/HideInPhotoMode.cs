@@ -59,7 +59,7 @@ public class HideInPhotoMode : MonoBehaviour
         }
         else
         {
-            prevState = gameObject.activeInHierarchy;
+            prevState = gameObject.activeSelf;
             gameObject.SetActive(false);
         }
     }

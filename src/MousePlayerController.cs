@@ -2823,8 +2823,7 @@ public class MousePlayerController : BasicWalkerController
         else
         {
             _uiManager.gameView.ShowRadarEquipped(false);           
-             _uiManager.gameView.SetLightbulbIndicator(false);
-             VIZ_lightbulbtrackFX.SetActive(false);
+            EndLightbulbDetection();
         }
         
         Shader.SetGlobalFloat("GUARDIAN_MODE",0);

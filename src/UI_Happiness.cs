@@ -88,7 +88,7 @@ public class UI_Happiness : MonoBehaviour {
 
     [Button("GetHapiness")]
     public void GetHappiness() {
-        DOTween.Complete(this);
+        DOTween.Complete(root);
         StopAllCoroutines();
         Vector2 pos = root.anchoredPosition;
         pos.x -= 240;

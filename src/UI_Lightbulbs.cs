@@ -87,7 +87,7 @@ public class UI_Lightbulbs : MonoBehaviour {
 
     [Button("GetLightbulb")]
     public void GetLightbulb() {
-        DOTween.Complete(this);
+        DOTween.Complete(root);
         StopAllCoroutines();
         Vector2 pos = root.anchoredPosition;
         pos.x -= 240;

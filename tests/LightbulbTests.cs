@@ -73,7 +73,11 @@ public class LightbulbTests : EngineTest
         Assert.Contains("lightbulbs1", galaxy.StoredAchievements);
         Assert.DoesNotContain("lightbulbssouth", galaxy.Achievements);
 
+        Engine.RunFor(2.2f); // the counter slides out: the next bulb slides it in again
         WalkInto(bulbs[1]);
+        Engine.RunFor(1f);
+        Assert.True(hud.gameObject.activeSelf);
+        Assert.Equal("02", hud.TMP_Count.text);
         Assert.Equal(2, lb.south_found);
         Assert.Contains("lightbulbssouth", galaxy.Achievements);
         Assert.DoesNotContain("lightbulbsall", galaxy.Achievements);
@@ -129,5 +133,11 @@ public class LightbulbTests : EngineTest
         g.PLAYER.transform.position = new Vector3(21.2f, 0, 0);
         Engine.RunFor(0.6f);
         Assert.True(g.UIMANAGER.gameView.LightbulbIndicator.activeSelf);
+
+        // A new game has no radar: the town it loads stops the scanning.
+        g.NewGameResetValues();
+        g.loadEnterSceneEND();
+        Engine.RunFor(0.6f);
+        Assert.False(g.UIMANAGER.gameView.LightbulbIndicator.activeSelf);
     }
 }

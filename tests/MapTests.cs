@@ -110,6 +110,23 @@ public class MapTests : ScreenTest
         Assert.Equal(new Vector3(40, 0, 12), G.PLAYER.transform.position);
     }
 
+    // A pin clicked with the mouse (the pin prefab's click event) becomes the selection that Submit acts on.
+    [Fact]
+    public void Map_AClickedPinIsTheOneSubmitActsOn()
+    {
+        MapTown();
+        Press(KeyCode.M);
+        Engine.RunFor(0.3f);
+        Press(KeyCode.D, 25);
+        Engine.RunFor(1f);
+        map.GetComponentsInChildren<Pin>(true).First(p => p.PinData == cafe).OnMouseClicked();
+        Engine.RunFor(1f);
+        Press(KeyCode.Space);
+        Engine.RunFor(0.3f);
+        Assert.True(map.IsShown);
+        Assert.False(G.PLAYER.isInTeleportSequence);
+    }
+
     [Fact]
     public void Map_ZoomsByWheelAndStickAndPansByMouseDragWithinItsBounds()
     {

@@ -396,7 +396,7 @@ public class PlayerTests : EngineTest
     public void J11_Shock_HitsTheTargetsInReach()
     {
         EletrickProjectileSwitch lever = null;
-        EletrickProjectileBridge bridge = null;
+        EletrickProjectileBridge bridge = null, blocked = null;
         InteractableStaticProp bin = null;
         InteractablePuzzleGroup puzzle = null;
         SatelliteDishRotator dish = null;
@@ -414,6 +414,8 @@ public class PlayerTests : EngineTest
             bridge.RotationCurve = Linear;
             bridge.AnimationDuration = 0.5f;
             bridge.LayerFallenAnim = "Default";
+            blocked = Target<EletrickProjectileBridge>("BlockedBridge", new Vector3(-0.14f, 0.03f, -0.14f));
+            blocked.SetCanRotate(false);
             bin = Target<InteractableStaticProp>("TrashBin", new Vector3(0, 0.03f, 0.2f));
             bin.animator = bin.gameObject.AddComponent<Animator>();
             bin.visuals = new[] { new GameObject("BinMesh") { layer = PersistentScene.ConductiveLayer } };
@@ -455,6 +457,7 @@ public class PlayerTests : EngineTest
         Assert.True(lever.isON && lever.WIN_Object.activeSelf && !lever.LOOSE_Object.activeSelf);
         Assert.InRange(Quaternion.Angle(bridge.transform.rotation, bridge.FallenRotation), 0f, 5f);
         Assert.Equal("Untagged", bridge.tag);
+        Assert.False(blocked.done); // a blocked bridge stays where it was, and is saved so
         Assert.Equal(energy + 1, global.ENERGY);
         Assert.Equal(0, bin.visuals[0].layer);
         Assert.True(DialogueLua.GetVariable("FusesOn").asBool);

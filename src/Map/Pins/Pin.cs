@@ -38,7 +38,7 @@ namespace Map.Pins
             }
             
             
-            
+            _mapController._pinController._currentSnapTarget = this;
             SetSelected(true);
         }
 
