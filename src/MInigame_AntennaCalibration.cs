@@ -59,7 +59,7 @@ public class MInigame_AntennaCalibration : Minigame
             bottom.OnRotationComplete -= OnRotationCompleteCheck;
 
             // The top target only counts once the rings are aligned; OnFinalTargetShocked removes
-            // this handler again.
+            // (or CancelMinigame) this handler again.
             topTarget.onShocked +=OnFinalTargetShocked;
             control_collisions.SetActive(false);
             control_collisions_lastPart.SetActive(true);
@@ -122,6 +122,10 @@ public class MInigame_AntennaCalibration : Minigame
         control_collisions_lastPart.SetActive(false);
         control_switches.SetActive(false);
         FogAntenna.gameObject.SetActive(false);
+        topTarget.onShocked -= OnFinalTargetShocked;
+        top.canRotate = true;
+        middle.canRotate = true;
+        bottom.canRotate = true;
         base.CancelMinigame();
     }
 

@@ -451,6 +451,14 @@ public class Minigame_AntennaMaterials : Minigame
 			ElementsToGather[i].Hide();
 		}
 		PlayerGlobalData.Instance.currentMinigame = null;
+		foreach (GameObject item in spawnedTrash)
+		{
+			if (item != null)
+			{
+				global::UnityEngine.Object.Destroy(item);
+			}
+		}
+		spawnedTrash.Clear();
 		// The count is reset before UpdateBagVisual, so every pile stage is hidden.
 		_gatheredMaterials = 0;
 		UpdateBagVisual();

@@ -216,6 +216,7 @@ public class UI_NumberResponseMenu : MonoBehaviour
     public void CancelResponse()
     {
         MouseUI.gameObject.SetActive(false);
+        isInExitSeq = true;
         Hide();
         DialogueManager.StopConversation();
         PlayerGlobalData.Instance.currentMinigame.CancelMinigameRequest();

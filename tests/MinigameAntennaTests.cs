@@ -58,6 +58,15 @@ public class MinigameAntennaTests : MinigameTest
         foreach (var s in new[] { turnTop, turnTop, turnTop, turnBottom }) { ShockAt(s); Engine.RunFor(1.1f); }
         Assert.Equal((0, 0, 0), (top.currentState, middle.currentState, bottom.currentState));
         Assert.False(top.canRotate);
+        WalkTo(exit.transform.position); // leaves once aligned: the top no longer counts, the rings turn again
+        ShockAt(game.topTarget);
+        Assert.False(gog.StatsAndAchievements.GetAchievement("gadx"));
+        Press(KeyCode.W); // back to the keyboard after the mouse's shocks
+        WalkTo(Vector3.zero, 1.1f);
+        Talk(game);
+        ShockAt(turnTop);
+        Assert.Equal(1, top.currentState);
+        foreach (var s in new[] { turnTop, turnTop, turnTop }) { ShockAt(s); Engine.RunFor(1.1f); }
         Engine.RunFor(4f);
         Assert.True(game.passageBottom[0].activeSelf);
         Assert.True(game.antenna_treillis.activeSelf);
@@ -219,8 +228,8 @@ public class MinigameAntennaTests : MinigameTest
         Assert.Equal(1f, Player.MinigameOverrideSpeed);
     }
 
-    // Leaving the dig site, even in the middle of a dig, takes the hat off and the dug dirt back to its pool,
-    // and leaves the spirit free to be talked to again.
+    // Leaving the dig site, even in the middle of a dig, takes the hat off, the dug dirt back to its pool and the
+    // dug-up scraps away, and leaves the spirit free to be talked to again.
     [Fact]
     public void AntennaMaterials_Cancel_TakesTheDirtAway()
     {
@@ -230,7 +239,7 @@ public class MinigameAntennaTests : MinigameTest
         Talk(game);
         Engine.RunFor(2.2f);
         Dig(game, new Vector3(0, 0, -1));
-        Dig(game, new Vector3(1, 0, -1));
+        Dig(game, new Vector3(0, 0, 1.6f));
         Dig(game, new Vector3(-1, 0, -1), false);
         Engine.RunFor(2f); // the controls are back, the dig goes on
         WalkTo(exit.transform.position, 0.2f);
@@ -238,6 +247,7 @@ public class MinigameAntennaTests : MinigameTest
         Assert.Null(Player.BONE_Head.GetComponentInChildren<MouseHatLight>());
         Assert.Null(GameObject.Find("Dirt (0)"));
         Assert.Equal(2, SimplePool.InactiveCount(game.dirtprefab));
+        Assert.Null(GameObject.Find("Scrap(Clone)"));
         Engine.RunFor(5f);
         Assert.False(game.isFollowingPlayer);
         Assert.True(game._SpiritFragment.usable.enabled && game._SpiritFragment.TriggerCollider.enabled);

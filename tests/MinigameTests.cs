@@ -494,7 +494,7 @@ public class MinigameTests : MinigameTest
         Assert.Equal(SpiritFragment.SpiritState.Completed, game._SpiritFragment._spiritState);
     }
 
-    // Each question wants a move on the dial before it takes an answer; cancelling leaves the game.
+    // Each question wants a move on the dial before it takes an answer; cancelling leaves the game and the dial.
     [Fact]
     public void NumberDial_NeedsAMoveBeforeEachAnswer_AndCancelStopsIt()
     {
@@ -512,5 +512,7 @@ public class MinigameTests : MinigameTest
         Assert.False(menu.DefaultSelectorsContainer.activeSelf);
         Assert.Null(G.currentMinigame);
         Assert.Equal(SpiritFragment.SpiritState.Idle, game._SpiritFragment._spiritState);
+        Dial(KeyCode.W, KeyCode.W, KeyCode.X);
+        Assert.Equal("0000", string.Concat(menu.defaultSelectors.Select(d => d.TMP_Number.text)));
     }
 }
