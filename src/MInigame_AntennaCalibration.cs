@@ -58,8 +58,8 @@ public class MInigame_AntennaCalibration : Minigame
             middle.OnRotationComplete -= OnRotationCompleteCheck;
             bottom.OnRotationComplete -= OnRotationCompleteCheck;
 
-            // The top target only counts once the rings are aligned; OnFinalTargetShocked removes
-            // (or CancelMinigame) this handler again.
+            // The top target only counts once the rings are aligned; OnFinalTargetShocked
+            // and CancelMinigame remove this handler again.
             topTarget.onShocked +=OnFinalTargetShocked;
             control_collisions.SetActive(false);
             control_collisions_lastPart.SetActive(true);
