@@ -64,6 +64,9 @@ public class Minigame_AntennaPower : Minigame
 
     public override void CancelMinigame()
     {
+        StopAllCoroutines();
+        CancelInvoke("KirunIdeaComplete");
+        SFX_runSteps.gameObject.SetActive(false);
         base.CancelMinigame();
         _player.OnShockExplosion -= _player_OnShockExplosion;
         collisions.gameObject.SetActive(false);

@@ -52,6 +52,7 @@ public class Minigame_Fishing : Minigame
         base.Start();
          _endPos = endPosTr.position;
         DectivateFishingIngredients();
+        ResumeNeigbMusic();
     }
     float waitTimeBeforeValidate = 1.5f;
     float requestTime = 20f;
@@ -115,6 +116,8 @@ public class Minigame_Fishing : Minigame
         base.CancelMinigame();
   
        UnsubcribeIngredients();
+        DectivateFishingIngredients();
+        ResumeNeigbMusic();
 
 
         PlayerGlobalData.Instance.PLAYER.ShockMeleeRadius = 0.15f;
@@ -324,6 +327,7 @@ public class Minigame_Fishing : Minigame
         base.WinMinigame();
 
         DectivateFishingIngredients();
+        ResumeNeigbMusic();
         PlayerGlobalData.Instance.PLAYER.ShockMeleeRadius = 0.15f;
         minigameBlockerObject.gameObject.SetActive(false);
 

@@ -447,6 +447,7 @@ public class Minigame_HideSeek : Minigame
 			
 		}
         UI_HideSeek.gameObject.SetActive(true);
+        UI_HideSeek.alpha = 1;
         UpdateUI();
         ShowCrosses();        
     }

@@ -8,7 +8,7 @@ using static SceneData;
 // The games of fetching and gathering: ingredients asked for by the spirit, objects found around the town.
 public class MinigameGatherTests : MinigameTest
 {
-    Minigame_Fishing Fishing()
+    Minigame_Fishing Fishing(CollisionEventsListener exit = null)
     {
         foreach (var (k, v) in new[] { ("ing.fish", "fish"), ("ing.kelp", "kelp"), ("ing.shell", "shell"), ("fish.ask", "Bring me [var=FishCount] [var=FishItem]!"), ("fish.fail", "Not that!") })
             Say(Texts, k, v);
@@ -25,6 +25,7 @@ public class MinigameGatherTests : MinigameTest
             g.PartsFoundVariable = "FishParts"; g.ingredientCountVariable = "FishCount"; g.requestedIngredientVariable = "FishItem";
             g.RequestCompleteDialogueEntry = 20; g.ThrowPrefab = Prefab("Thrown"); g.endPosTr = Point(new Vector3(0, 0, -1));
             g.showObjective = true; g.hideProgress = false; g.KeyTitle = g.KeyObjective = "fish";
+            g.MinigamesColliders = exit != null ? new[] { exit } : new CollisionEventsListener[0];
         });
         Engine.Step();
         Assert.All(ingredients, i => Assert.False(i.gameObject.activeSelf));
@@ -98,6 +99,20 @@ public class MinigameGatherTests : MinigameTest
         Assert.Equal("Not that!", game.TMP_RequestText.text);
         Engine.RunFor(2f);
         Assert.Equal(0, game.foundParts);
+    }
+
+    // Leaving the game through the exit zone takes the ingredients away and brings the town's music back.
+    [Fact]
+    public void Fishing_Cancelled_IngredientsGoAndTheTownMusicComesBack()
+    {
+        var zone = G.MUSIC.GetComponentsInChildren<DarkTonic.MasterAudio.PlaylistController>().First(c => c.name == "_ZoneMusicPlaylistController");
+        var exit = Zone(new Vector3(0, 0, -4));
+        var game = Fishing(exit);
+        Request(game);
+        WalkTo(exit.transform.position, 2.5f);
+        Assert.Null(G.currentMinigame);
+        Assert.All(game.EletrickTargetIngredients, i => Assert.False(i.gameObject.activeSelf));
+        Assert.Equal((false, 1f), (zone.IsPaused, zone.PlaylistVolume));
     }
 
     // Something to find: the player uses it, a camera shows it, it counts as found.

@@ -64,6 +64,22 @@ public class MinigameShockTests : MinigameTest
         Assert.Equal((SpiritFragment.SpiritState.Idle, 0), (game._SpiritFragment._spiritState, game.currentHits));
     }
 
+    // Left at its start, or just after a miss, the runner stays still: no steps, no run, no return leg.
+    [Fact]
+    public void AntennaPower_Cancelled_TheRunnerStaysStill()
+    {
+        var exit = Zone(new Vector3(0, 0, -4));
+        var game = AntennaPower(1, exit);
+        bool Still() => !game.SFX_runSteps.activeSelf && game._SpiritFragment._kibblinAnimationController.animator.GetCurrentAnimatorStateInfo(0).IsName("Idle");
+        WalkTo(exit.transform.position, 3f);
+        Assert.True(Still());
+        Talk(game);
+        Assert.True(Engine.RunUntil(() => !game.canRun, 10));
+        WalkTo(exit.transform.position, 3f);
+        Assert.Null(G.currentMinigame);
+        Assert.True(Still());
+    }
+
     [Fact]
     public void J32_Electriball_ShockWhenTheBallComes()
     {
@@ -244,7 +260,7 @@ public class MinigameShockTests : MinigameTest
 
     // Five hiding places; round one hides the two friends and the spirit in the first three, round two in the
     // last three. The last find of a round is told by the spirit, or a friend, who starts the next round or wins.
-    Minigame_HideSeek HideSeek(out InteractableStaticProp[] props)
+    Minigame_HideSeek HideSeek(out InteractableStaticProp[] props, CollisionEventsListener exit = null)
     {
         const string spirit = "Spirit Minigame_HideSeek";
         Entry("Spirit", 3, "", "Delay(0.5)", "", 50, 51).DialogueText = "Found!";
@@ -273,6 +289,7 @@ public class MinigameShockTests : MinigameTest
             g.setupB1 = g.setupB2 = g.setupB3 = g.setupB4 = places.Skip(2).ToList();
             g.UI_CrossPrefab = cross; g.MaxMisses = 2; g.RoundVar = "Round2"; g.PlayerPosition = Point(Vector3.zero);
             g.showObjective = true; g.hideProgress = false; g.KeyTitle = g.KeyObjective = "hide";
+            g.MinigamesColliders = exit != null ? new[] { exit } : new CollisionEventsListener[0];
         });
     }
 
@@ -323,5 +340,19 @@ public class MinigameShockTests : MinigameTest
         Assert.Equal(2, game.UI_CrossesRoot.transform.childCount);
         ShockAt(props[0]);
         Assert.Equal(1, game.foundPlayers);
+    }
+
+    // A game left through the exit zone fades the miss panel out; the next game shows it again.
+    [Fact]
+    public void HideSeek_Cancelled_NextGameShowsTheMissPanel()
+    {
+        var exit = Zone(new Vector3(0, 0, -4));
+        var game = HideSeek(out _, exit);
+        Engine.Step();
+        Talk(game);
+        WalkTo(exit.transform.position, 1.1f);
+        Assert.Equal((null, 0f), (G.currentMinigame, game.UI_HideSeek.alpha));
+        Talk(game);
+        Assert.Equal((game, 1f), (G.currentMinigame, game.UI_HideSeek.alpha));
     }
 }
