@@ -52,7 +52,6 @@ public class Minigame_Fishing : Minigame
         base.Start();
          _endPos = endPosTr.position;
         DectivateFishingIngredients();
-        ResumeNeigbMusic();
     }
     float waitTimeBeforeValidate = 1.5f;
     float requestTime = 20f;
@@ -327,7 +326,6 @@ public class Minigame_Fishing : Minigame
         base.WinMinigame();
 
         DectivateFishingIngredients();
-        ResumeNeigbMusic();
         PlayerGlobalData.Instance.PLAYER.ShockMeleeRadius = 0.15f;
         minigameBlockerObject.gameObject.SetActive(false);
 
