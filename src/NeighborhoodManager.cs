@@ -261,7 +261,7 @@ public class NeighborhoodManager : MonoBehaviour
         particles.Stop();
         lineAnim.Play("Stop");
         // The 3.5 s delay leaves time for the line's "Stop" animation before the object is hidden;
-        // a ShowTrackVisual within that window is still disabled when the delayed call fires.
+        // a ShowTrackVisual within that window cancels it.
         Invoke("DelayedDisable", 3.5f);
     }
 
@@ -273,6 +273,7 @@ public class NeighborhoodManager : MonoBehaviour
 
     public void ShowTrackVisual()
     {
+        CancelInvoke("DelayedDisable");
         // Stopping first restarts the particles from a clean state even if they were already
         // playing.
         particles.Stop();
