@@ -3487,7 +3487,7 @@ public void EndSprint()
     {
         DisableFallColliders();
         NormalCamera();
-        movementSpeed = initSpeed * MinigameOverrideSpeed * _currentSprintSpeedMult;
+        movementSpeed = (isInSewers ? sewerSpeed : initSpeed) * MinigameOverrideSpeed * _currentSprintSpeedMult;
         isCrouching = false;
     }
    
@@ -3915,6 +3915,7 @@ public void EndSprint()
         Debug.Log("Replace after fall");
         ResetVelocity();
         transform.position = _playerGlobalData._neighborhoodManager.Checkpoint_default.position + new Vector3(0,0.1f,0);
+        groundHeight = transform.position.y;
         modelRoot.transform.rotation = _playerGlobalData._neighborhoodManager.Checkpoint_default.rotation;
         isInReplacingSequence = true;
         yield return new WaitForSeconds(0.5f);

@@ -138,15 +138,15 @@ public class UI_Manager : MonoBehaviour
         }
       
        
-        // Menus stay closed while blockAllMenus is set, the player is in a wire, or a replacing
-        // sequence is running.
-        if (!blockAllMenus && _player.isInWire == false && _player.isInReplacingSequence == false)
+        // Menus stay closed while blockAllMenus is set, the player is in a wire, a replacing
+        // sequence is running, or a scene is loading.
+        if (!blockAllMenus && _player.isInWire == false && _player.isInReplacingSequence == false && PlayerGlobalData.Instance.isInLoading == false)
         {
             if (_playerGlobalData.GAMESTATE == PlayerGlobalData.GameState.Game && _playerGlobalData.PLAYER.IsGrounded() == true && _playerGlobalData.PLAYER.currentPlayerState != MousePlayerController.PlayerState.inConversation && _playerGlobalData.PLAYER.isInTeleportSequence == false)
             {
-                // IsPressed holds true for every frame the key is down, so ShowMap can be called
-                // again each frame; it has no _inPauseTransition guard, unlike HideMap.
-                if (_playerGlobalData.PLAYER.PlayerInputs.OpenMap.IsPressed == true)
+                // WasPressed, as for closing, so a key still held from closing the map does not open
+                // it again.
+                if (_playerGlobalData.PLAYER.PlayerInputs.OpenMap.WasPressed == true)
                 {
                     ShowMap();
                 }

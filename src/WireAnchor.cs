@@ -218,7 +218,7 @@ public class WireAnchor : EletrickTarget
     
     public void AnimEnterEnd()
     {
-      
+        isWaitingToExit = false;
         if (WireBoxAnimator != null)
         {
             WireBoxAnimator.enabled = true;

@@ -110,6 +110,25 @@ public class MapTests : ScreenTest
         Assert.Equal(new Vector3(40, 0, 12), G.PLAYER.transform.position);
     }
 
+    // The map opens on a press: not on a key still held from closing it, nor while a scene loads.
+    [Fact]
+    public void Map_OpensOnAPressNotOnAHeldKeyNorWhileLoading()
+    {
+        MapTown();
+        Press(KeyCode.M);
+        Engine.RunFor(0.3f);
+        Assert.True(map.IsShown);
+        Press(KeyCode.M, 20);
+        Engine.RunFor(0.3f);
+        Assert.Equal((false, 1f), (map.IsShown, Time.timeScale));
+
+        G.LoadingScreenStart();
+        Press(KeyCode.M);
+        G.loadEnterSceneEND();
+        Engine.RunFor(0.3f);
+        Assert.Equal((PlayerGlobalData.GameState.Game, 1f, false), (G.GAMESTATE, Time.timeScale, map.IsShown));
+    }
+
     // A pin clicked with the mouse (the pin prefab's click event) becomes the selection that Submit acts on.
     [Fact]
     public void Map_AClickedPinIsTheOneSubmitActsOn()

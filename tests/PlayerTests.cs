@@ -291,6 +291,9 @@ public class PlayerTests : EngineTest
         Assert.True(player.isInSewers);
         Assert.True(sewerCam.activeSelf);
         Assert.Equal(1, sewerEvents);
+        var sewerSpeed = player.movementSpeed;
+        Hold(KeyCode.LeftShift, 0.2f); // crouching and standing up keep the sewers' speed
+        Assert.Equal(sewerSpeed, player.movementSpeed);
         Shock(0.7f);
         Assert.False(player.isInSewers);
         Assert.False(sewerCam.activeSelf);
@@ -308,6 +311,29 @@ public class PlayerTests : EngineTest
         Assert.Equal(new Vector3(1, 0, 1), player.transform.position);
         Assert.Equal("Checkpoint_south", global.lastCheckpoint);
         Assert.Equal(gravity, player.gravity); // the drop's heavier fall ends on landing
+    }
+
+    [Fact]
+    public void Traversal_AFallOutOfTheWorldFromARoofRespawnsWithoutAHeavyLanding()
+    {
+        EnterTown(() =>
+        {
+            Box("Roof", new Vector3(2.2f, 0.75f, 0), new Vector3(0.6f, 1.5f, 0.6f));
+            player.transform.position = new Vector3(2.2f, 1.5f, 0);
+        });
+        player.fallHeight = 1f;
+        int impacts = 0;
+        player.OnFallImpact += () => impacts++;
+        Engine.SetKey(KeyCode.D, true);
+        Assert.True(Engine.RunUntil(() => player.currentPlayerState == MousePlayerController.PlayerState.hanging, 1f));
+        Engine.SetKey(KeyCode.D, false);
+        Engine.RunFor(0.6f);
+        Press(KeyCode.LeftShift);
+        Assert.True(Engine.RunUntil(() => player.transform.position.y < -2.9f, 3f));
+        Assert.True(Engine.RunUntil(() => !player.isInReplacingSequence, 4f));
+        Engine.RunFor(0.5f);
+        Assert.Equal(new Vector3(1, 0, 1), player.transform.position);
+        Assert.Equal(0, impacts);
     }
 
     [Fact]
@@ -567,7 +593,7 @@ public class PlayerTests : EngineTest
         far.AnimExitEnd();
         Engine.RunFor(0.1f);
 
-        Assert.False(far.isWaitingToExit); // its exit played once: it idles again
+        Assert.False(near.isWaitingToExit || far.isWaitingToExit); // each box played its animation once: both idle again
         Assert.Equal(MousePlayerController.PlayerState.Normal, player.currentPlayerState);
         Assert.Equal(far.ExitPosition.position, player.transform.position);
         Assert.False(near.IsLocked || far.IsLocked);
