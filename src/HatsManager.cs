@@ -67,7 +67,6 @@ public class HatsManager : MonoBehaviour
     [Button("Hide Hat")]
     public void HideHat()
     {
-        DoReverb = false;
         isShowingHat = false;
         HatRootPlayer.gameObject.SetActive(false);
     }

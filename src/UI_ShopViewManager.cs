@@ -249,6 +249,8 @@ public class UI_ShopViewManager : MonoBehaviour
         }
 
         PlayerGlobalData.Instance.QUALITY.SetMenuQuality(false);
+        // Deactivating stops a running energy countdown before it stops its loop sound.
+        MasterAudio.StopAllOfSound(shopsounds);
         gameObject.SetActive(false);
         statueManager.OnShopClosed(_boughtSomething);
         CameraShop.SetActive(false);

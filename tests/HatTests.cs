@@ -83,6 +83,10 @@ public class HatTests : EngineTest
         hats.NextHat();
         Assert.Equal(3, hats.currentHatData.currentEquipped);
         Assert.True(hats.DoReverb);
+        var player = PersistentScene.Global.PLAYER;
+        player.HidePlayerCutscene(); // a cutscene hides and shows the player: the kidive hat still echoes
+        player.UnHidePlayerCutscene();
+        Assert.True(hats.DoReverb && hats.isShowingHat);
         hats.NextHat();
         Engine.Step();
         Assert.Equal(0, hats.currentHatData.currentEquipped);

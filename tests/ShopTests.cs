@@ -227,6 +227,25 @@ public class ShopTests : EngineTest
         Assert.Equal("Come back soon.", Line);
     }
 
+    // Closing the shop while the spent energy still counts down stops the countdown's loop sound.
+    [Fact]
+    public void Shop_ClosedDuringTheEnergyCountdownStopsItsLoop()
+    {
+        LoadSouth();
+        var g = PersistentScene.Global;
+        g.upg_radar.PriceEnergy = 200;
+        g.ENERGY = 300;
+        shop.shopsounds = "shopsounds";
+        Visit();
+        while (Selected != "upg_radar") Press(KeyCode.S);
+        Ready();
+        Press(KeyCode.Space);
+        Ready();
+        Assert.True(g.upg_radar.purchased);
+        Leave();
+        Assert.Contains("shopsounds", DarkTonic.MasterAudio.MasterAudio.StoppedSounds);
+    }
+
     [Fact]
     public void Shop_TheClueHintsABulbAPurchaseAndTheGoldenSkinComesFirst()
     {
