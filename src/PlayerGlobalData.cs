@@ -306,6 +306,10 @@ public class PlayerGlobalData : MonoBehaviour
         UIMANAGER.gameView.ShowRadarEquipped(false);
         UIMANAGER.blockAllMenus = false;
         UIMANAGER.forceHideQuestTrackingText = false;
+        UIMANAGER.CancelInvoke("showQuestNotification");
+        UIMANAGER.gameView.questStartEndNotification.CancelInvoke();
+        UIMANAGER.gameView.questStartEndNotification.Hide();
+        UIMANAGER.pauseView.questView.OnUntrack();
         PLAYER.isBetweenNeibghs = false;
 
 

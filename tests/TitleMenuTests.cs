@@ -395,4 +395,55 @@ public class TitleMenuTests : EngineTest
         Assert.True(select.isLoading);
         Assert.Equal(1, PersistentScene.Global.currentSaveSlot);
     }
+
+    // Seconds after a quest starts, the player leaves for the title through the pause menu's settings page, then starts a
+    // new game: the pending quest notice neither saves over another slot nor stays up, and the new game tracks its quest.
+    [Fact]
+    public void ExitToTitle_DropsThePendingQuestNoticeAndTheTrackedQuest()
+    {
+        Boot();
+        var g = PersistentScene.Global;
+        var quests = g.UIMANAGER.pauseView.questView;
+        quests.savedTrackedQuest = "TrackedQuest";
+        quests.ObjectiveMarker.Quests = new[] { new QuestMakers { quest = "001.The Spirit", entriesMarkers = new[] { new QuestEntryObjectiveMarkers() } } };
+        g.UIMANAGER.gameView.mainQuestTracker.targetTable.SetFieldTextForLanguage("001.The Spirit.1", 0, "Follow");
+        g.UIMANAGER.gameView.questStartEndNotification.table.SetFieldTextForLanguage("queststarted", 0, "New quest");
+        foreach (var k in new[] { "backtitle", "settings" }) g.SETTINGS.tableSettings.SetFieldTextForLanguage(k, 0, k);
+        g.SETTINGS.topLevelSubView.options = new SettingMenuOption[] { g.SETTINGS.screenResOptions };
+        g.SETTINGS.topLevelSubView.ViewTitle = "settings";
+        g.SETTINGS.topLevelSubView.tableSettings = g.SETTINGS.tableSettings;
+        TownScene.Register("GYM_EAST", TownZone.East, "cp_market", new Vector3(12, 3, 4));
+        TownScene.Register("GYM_SOUTH", TownZone.South, "introSpawn", new Vector3(-5, 1, 8));
+        SaveGameInSlot(0, TownZone.North, "cp", 7, 1, 10); // another player's game
+        SaveGameInSlot(1, TownZone.East, "cp_market", 42, 7, 3723);
+        var slot0 = System.IO.Path.Combine(Application.persistentDataPath, "saves", "save0.dat");
+        var other = System.IO.File.ReadAllText(slot0);
+
+        OpenSaveSelect();
+        Press(KeyCode.S);
+        Press(KeyCode.Space);
+        Engine.RunFor(0.5f);
+        Press(KeyCode.Space);
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "GYM_EAST", 5f));
+        Lua.Run("ActivateQuest('001.The Spirit')");
+        Engine.RunFor(1.5f); // the banner is up, its notice (and save) 5 s away
+        Press(KeyCode.Escape);
+        Press(KeyCode.E);
+        Press(KeyCode.E);
+        g.SETTINGS.OnExitToTitle();
+        SettingsScreen.Answer(true);
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 5f));
+        Engine.RunFor(8f);
+        Assert.Equal(other, System.IO.File.ReadAllText(slot0));
+        Assert.False(g.UIMANAGER.gameView.questStartEndNotification.gameObject.activeSelf);
+
+        OpenSaveSelect();
+        Press(KeyCode.S);
+        Press(KeyCode.S);
+        Press(KeyCode.Space); // slot 2 is empty: a new game
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "GYM_SOUTH", 5f));
+        Lua.Run("ActivateQuest('001.The Spirit')");
+        Engine.RunFor(7f);
+        Assert.Equal(("001.The Spirit", "001.The Spirit"), (quests._currentTrackedQuest, DialogueLua.GetVariable("TrackedQuest").AsString));
+    }
 }
