@@ -4072,13 +4072,13 @@ public void EndSprint()
     public void MINIGAMEOVERRIDECONTROL(float speedmult)
     {
         MinigameOverrideSpeed = speedmult;
-        movementSpeed = (isInSewers ? sewerSpeed : initSpeed) * MinigameOverrideSpeed * _currentSprintSpeedMult;
+        movementSpeed = (isCrouching ? crouchSpeed : isInSewers ? sewerSpeed : initSpeed) * MinigameOverrideSpeed * _currentSprintSpeedMult;
     }
 
     public void FINISHMINIGAMEOVERRIDE()
     {
         MinigameOverrideSpeed = 1f;
-        movementSpeed = (isInSewers ? sewerSpeed : initSpeed) * MinigameOverrideSpeed * _currentSprintSpeedMult;
+        movementSpeed = (isCrouching ? crouchSpeed : isInSewers ? sewerSpeed : initSpeed) * MinigameOverrideSpeed * _currentSprintSpeedMult;
     }
 
     public void RETURNCONTROLSDIALOGUE()

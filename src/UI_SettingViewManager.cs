@@ -705,10 +705,10 @@ public class UI_SettingViewManager : MonoBehaviour {
             gameManager.PLAYER.ForceExitWallClimb();
         }
         gameManager.FORCESave();
-        gameManager.MUSIC.PauseZoneMusic();
         if (gameManager.currentMinigame != null) {
             gameManager.currentMinigame.CancelMinigame();
         }
+        gameManager.MUSIC.PauseZoneMusic();
 
         yield return new WaitForEndOfFrame();
         yield return new WaitForEndOfFrame();

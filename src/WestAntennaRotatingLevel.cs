@@ -121,12 +121,13 @@ public class WestAntennaRotatingLevel : MonoBehaviour
     [Button("Turn Right")]
     public void TurnRight()
     {
+        // Finishes any running turn first, so rapid presses never start from a half-rotated pose;
+        // a finished turn that completes the tower stops the rings before this one turns.
+        transform.DOComplete();
         if (!canRotate)
         {
             return;
         }
-        // Finishes any running turn first, so rapid presses never start from a half-rotated pose.
-        transform.DOComplete();
         // States wrap around, so four right turns bring the level back to where it started.
         if (currentState == 3)
         {
@@ -143,11 +144,11 @@ public class WestAntennaRotatingLevel : MonoBehaviour
     [Button("Turn Left")]
     public void TurnLeft()
     {
+        transform.DOComplete();
         if (!canRotate)
         {
             return;
         }
-        transform.DOComplete();
         if (currentState == 0)
         {
             currentState = 3;

@@ -81,6 +81,30 @@ public class MinigameAntennaTests : MinigameTest
         Assert.Single(Engine.Logs, l => l.Contains("Mini Game WON"));
     }
 
+    // A ring pressed again while its turn aligns the tower: the tower is solved aligned, and the press turns nothing.
+    [Fact]
+    public void AntennaCalibration_APressWhileTheAligningTurnRunsTurnsNothing()
+    {
+        Entry("Spirit", 70, "");
+        var (top, middle, bottom) = (Ring("Top", 3, 2), Ring("Middle", 0, 1), Ring("Bottom", 0, 0));
+        top.isTopLevel = true; top.levelBelow = middle; middle.levelBelow = bottom; bottom.isBottomLevel = true;
+        var game = Spirit<MInigame_AntennaCalibration>(new Vector3(0, 0, -1), g =>
+        {
+            g.top = top; g.middle = middle; g.bottom = bottom;
+            g.topTarget = Target<EletrickProjectileSwitch>("Antenna top", new Vector3(0, 0, 2));
+            g.entry_antennaCalibrated = 70;
+        });
+        Engine.Step();
+        Talk(game);
+        Engine.RunFor(0.5f);
+        top.TurnRight();
+        Engine.RunFor(0.3f);
+        top.TurnRight();
+        Engine.RunFor(1.5f);
+        Assert.Equal((0, false), (top.currentState, top.canRotate));
+        Assert.True(game.control_collisions_lastPart.activeSelf);
+    }
+
     Minigame_AntennaConstruction Construction(CollisionEventsListener exit = null)
     {
         for (int i = 0; i < 4; i++) { Say(Texts, "antennaconstruct." + i, "Find part " + i); Say(Texts, "antennaconstruct.good." + i, "Part " + i + "!"); }

@@ -115,6 +115,28 @@ public class MinigameGatherTests : MinigameTest
         Assert.Equal((false, 1f), (zone.IsPaused, zone.PlaylistVolume));
     }
 
+    // Leaving for the title during the game cancels it and leaves the town's music paused.
+    [Fact]
+    public void Fishing_ExitToTitleKeepsTheTownMusicPaused()
+    {
+        var zone = G.MUSIC.GetComponentsInChildren<DarkTonic.MasterAudio.PlaylistController>().First(c => c.name == "_ZoneMusicPlaylistController");
+        var game = Fishing();
+        Request(game);
+        foreach (var k in new[] { "backtitle", "settings" }) G.SETTINGS.tableSettings.SetFieldTextForLanguage(k, 0, k);
+        G.SETTINGS.topLevelSubView.options = new SettingMenuOption[] { G.SETTINGS.screenResOptions };
+        G.SETTINGS.topLevelSubView.ViewTitle = "settings";
+        G.SETTINGS.topLevelSubView.tableSettings = G.SETTINGS.tableSettings;
+        DialogueLua.SetVariable("StoryFlag", G.CurrentStoryFlag = 5); // past the South intro, whose story flow this town does not hold
+        Press(KeyCode.Escape); // the pause menu's settings page
+        Press(KeyCode.E);
+        Press(KeyCode.E);
+        G.SETTINGS.OnExitToTitle();
+        SettingsScreen.Answer(true);
+        Engine.RunFor(2f);
+        Assert.Null(G.currentMinigame);
+        Assert.True(zone.IsPaused);
+    }
+
     // Something to find: the player uses it, a camera shows it, it counts as found.
     GatherElement Gatherable(string name, Vector3 pos, string variable, bool instant = false)
     {

@@ -318,7 +318,11 @@ public class MinigameTests : MinigameTest
         Lua.Run("RefreshObjective('1/3')");
         Assert.Equal("1/3", Progress(Objective));
 
+        Engine.SetKey(KeyCode.LeftShift, true); // crouched as the game ends: crouch speed after it
+        Engine.RunFor(0.3f);
         WalkTo(exit.transform.position, 0.2f);
+        Assert.Equal(Player.crouchSpeed, Player.movementSpeed, 3);
+        Engine.SetKey(KeyCode.LeftShift, false);
         Assert.Null(G.currentMinigame);
         Assert.False(Objective.gameObject.activeSelf);
         Assert.Equal(1f, Player.MinigameOverrideSpeed);
