@@ -431,6 +431,7 @@ public class PlayerGlobalData : MonoBehaviour
         if (!inMenuScene)
         {
             PLAYER.OnLoadingOver();
+            NOTES.RefreshNotePersistentNotif();
             if (_neighborhoodManager != null)
             {
                 _neighborhoodManager.EnterSceneLoadDone();

@@ -87,6 +87,7 @@ public class UI_QuestStartEndNotification : MonoBehaviour
         wasPlaying = true;
         gameObject.SetActive(false);
         gameObject.SetActive(true);
+        CancelInvoke("Hide");
         Invoke("Hide", _showDuration);
         // When the banner ends, the UI manager shows the quest notice, updates the tracker and saves.
         PlayerGlobalData.Instance.UIMANAGER.Invoke("showQuestNotification", _showDuration);

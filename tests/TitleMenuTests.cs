@@ -291,7 +291,12 @@ public class TitleMenuTests : EngineTest
     {
         Boot();
         TownScene.Register("GYM_EAST", TownZone.East, "cp_market", new Vector3(12, 3, 4));
+        var note = ScriptableObject.CreateInstance<NoteJournalEntryData>();
+        (note.ID, note.savedClueVariable) = (5, "Note5");
+        PersistentScene.Global.NOTES.JournalEntries.Add(5, note);
+        DialogueLua.SetVariable("Note5", 1); // the slot's game holds a note
         SaveGameInSlot(1, TownZone.East, "cp_market", 42, 7, 3723);
+        DialogueLua.SetVariable("Note5", 0);
 
         var select = OpenSaveSelect();
         var slot = TitleScene.Slots[1];
@@ -313,6 +318,7 @@ public class TitleMenuTests : EngineTest
         Assert.Equal(new Vector3(12, 3, 4), global.PLAYER.transform.position);
         Assert.Equal((1, 42, 7, "cp_market"), (global.currentSaveSlot, global.ENERGY, global.HAPPINESS, global.lastCheckpoint));
         Assert.InRange(global.playTime, 3723f, 3724f); // restored, and counting again
+        Assert.True(global.UIMANAGER.gameView.noteJournalPersistentNotif.gameObject.activeSelf);
         Assert.Equal(PlayerGlobalData.GameState.Game, global.GAMESTATE);
         Assert.False(global.PLAYER.OVERRIDEMOVEMENT);
     }
