@@ -154,6 +154,7 @@ public class Minigame_HideSeek : Minigame
     public override void CancelMinigame()
     {
         base.CancelMinigame();
+        InputManager.ActiveDevice.StopVibration();
 
         foreach (var hidingPlace in HidingPlaces)
         {

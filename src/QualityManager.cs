@@ -55,6 +55,7 @@ public class QualityManager : MonoBehaviour
     {
         currentURPasset = (UniversalRenderPipelineAsset)
 QualitySettings.renderPipeline;
+        lastUprAsset = currentURPasset;
     }
 
     /// <summary>
@@ -169,7 +170,7 @@ QualitySettings.renderPipeline;
         {
             isInMenuMode = false;
 
-            // Restores the last pipeline chosen through SetQuality.
+            // Restores the last pipeline chosen through SetQuality, or the one the game started with.
             QualitySettings.renderPipeline = lastUprAsset;
 
             settings.RestoreFramerateVsyncAfterMenu();

@@ -342,7 +342,7 @@ public class MinigameShockTests : MinigameTest
         Assert.Equal(1, game.foundPlayers);
     }
 
-    // A game left through the exit zone fades the miss panel out; the next game shows it again.
+    // A game left through the exit zone fades the miss panel out and stops the pad's rumble; the next game shows the panel again.
     [Fact]
     public void HideSeek_Cancelled_NextGameShowsTheMissPanel()
     {
@@ -350,8 +350,10 @@ public class MinigameShockTests : MinigameTest
         var game = HideSeek(out _, exit);
         Engine.Step();
         Talk(game);
+        WalkTo(new Vector3(0, 0, 1.5f), 0.5f); // searching near the hiding places rumbles the pad
+        Assert.True(InControl.InputManager.ActiveDevice.IsVibrating);
         WalkTo(exit.transform.position, 1.1f);
-        Assert.Equal((null, 0f), (G.currentMinigame, game.UI_HideSeek.alpha));
+        Assert.Equal((null, 0f, false), (G.currentMinigame, game.UI_HideSeek.alpha, InControl.InputManager.ActiveDevice.IsVibrating));
         Talk(game);
         Assert.Equal((game, 1f), (G.currentMinigame, game.UI_HideSeek.alpha));
     }

@@ -259,6 +259,21 @@ public class SettingsTests : EngineTest
         Assert.Equal(cam.m_XAxis.m_MaxSpeed, applied);
     }
 
+    // A first start (no settings file): closing a menu gives back the render pipeline the game started with.
+    [Fact]
+    public void Quality_AFirstStartGetsItsPipelineBackAfterAMenu()
+    {
+        var project = ScriptableObject.CreateInstance<UniversalRenderPipelineAsset>();
+        QualitySettings.renderPipeline = project;
+        SettingsScreen.Start();
+        PersistentScene.Global.RestoreSettings();
+        PersistentScene.Global.UIMANAGER.ShowPause();
+        Engine.RunFor(0.5f);
+        PersistentScene.Global.UIMANAGER.HidePause();
+        Engine.RunFor(0.5f);
+        Assert.Same(project, QualitySettings.renderPipeline);
+    }
+
     [Fact]
     public void J7_Language_ChosenInSettingsIsStoredSetAndRefreshesTexts()
     {
@@ -381,5 +396,6 @@ public class SettingsTests : EngineTest
         Assert.All(Rows(view), r => Assert.True(r.applied(), r.row.name));
         Assert.Equal(1, view.opt_FullScreen.currentIndex);
         Assert.Equal(1, view.screenResOptions.currentIndex);
+        Assert.Equal((1600, FullScreenMode.FullScreenWindow), (Screen.width, Screen.fullScreenMode)); // the player keeps the screen's own
     }
 }

@@ -20,20 +20,29 @@ namespace UnityEngine
     public static class Screen
     {
         static Resolution current;
+        static FullScreenMode mode;
         static Screen() { Reset(); Engine.OnReset += Reset; }
-        static void Reset() { current = new Resolution { width = 1920, height = 1080, refreshRate = 60 }; fullScreen = true; fullScreenMode = FullScreenMode.FullScreenWindow; }
+        // As the player does, a start comes back to the last resolution and mode.
+        static void Reset()
+        {
+            current = new Resolution { width = PlayerPrefs.GetInt("Screenmanager Resolution Width", 1920), height = PlayerPrefs.GetInt("Screenmanager Resolution Height", 1080), refreshRate = 60 };
+            mode = (FullScreenMode)PlayerPrefs.GetInt("Screenmanager Fullscreen mode", (int)FullScreenMode.FullScreenWindow);
+            fullScreen = mode != FullScreenMode.Windowed;
+        }
         public static int width => current.width;
         public static int height => current.height;
         public static Resolution currentResolution => current;
         public static Resolution[] resolutions => new[] { (1280, 720), (1600, 900), (1920, 1080), (2560, 1440) }
             .Select(r => new Resolution { width = r.Item1, height = r.Item2, refreshRate = 60 }).ToArray();
         public static bool fullScreen { get; set; }
-        public static FullScreenMode fullScreenMode { get; set; }
+        public static FullScreenMode fullScreenMode { get => mode; set { mode = value; PlayerPrefs.SetInt("Screenmanager Fullscreen mode", (int)value); } }
         public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate = 0)
             => SetResolution(width, height, fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed, preferredRefreshRate);
         public static void SetResolution(int width, int height, FullScreenMode fullscreenMode, int preferredRefreshRate = 0)
         {
             current = new Resolution { width = width, height = height, refreshRate = preferredRefreshRate > 0 ? preferredRefreshRate : current.refreshRate };
+            PlayerPrefs.SetInt("Screenmanager Resolution Width", width);
+            PlayerPrefs.SetInt("Screenmanager Resolution Height", height);
             fullScreenMode = fullscreenMode;
             fullScreen = fullscreenMode != FullScreenMode.Windowed;
         }
