@@ -122,10 +122,7 @@ public class MinigameGatherTests : MinigameTest
         var zone = G.MUSIC.GetComponentsInChildren<DarkTonic.MasterAudio.PlaylistController>().First(c => c.name == "_ZoneMusicPlaylistController");
         var game = Fishing();
         Request(game);
-        foreach (var k in new[] { "backtitle", "settings" }) G.SETTINGS.tableSettings.SetFieldTextForLanguage(k, 0, k);
-        G.SETTINGS.topLevelSubView.options = new SettingMenuOption[] { G.SETTINGS.screenResOptions };
-        G.SETTINGS.topLevelSubView.ViewTitle = "settings";
-        G.SETTINGS.topLevelSubView.tableSettings = G.SETTINGS.tableSettings;
+        SettingsScreen.TopLevelPage(G.SETTINGS);
         DialogueLua.SetVariable("StoryFlag", G.CurrentStoryFlag = 5); // past the South intro, whose story flow this town does not hold
         Press(KeyCode.Escape); // the pause menu's settings page
         Press(KeyCode.E);

@@ -117,6 +117,16 @@ public static class SettingsScreen
         Engine.Step(); Engine.Step();
     }
 
+    // The pause menu's settings page as the scene holds it: the resolution row on the top-level view, its texts.
+    public static void TopLevelPage(UI_SettingViewManager settings)
+    {
+        settings.screenResOptions.DontLocalize = true;
+        settings.topLevelSubView.options = new SettingMenuOption[] { settings.screenResOptions };
+        settings.topLevelSubView.ViewTitle = "menu.settings";
+        foreach (var (table, key) in new[] { (settings.topLevelSubView.tableSettings, "menu.settings"), (settings.tableSettings, "menu.lastsaved"), (settings.tableSettings, "backtitle") })
+            table.SetFieldTextForLanguage(key, 0, key);
+    }
+
     // The title menu's settings screen: the same screen, flagged as the main-menu copy.
     public static UI_SettingViewManager MainMenuCopy(UI_SettingViewManager pause)
     {

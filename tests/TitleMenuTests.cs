@@ -414,10 +414,7 @@ public class TitleMenuTests : EngineTest
         quests.ObjectiveMarker.Quests = new[] { new QuestMakers { quest = "001.The Spirit", entriesMarkers = new[] { new QuestEntryObjectiveMarkers() } } };
         g.UIMANAGER.gameView.mainQuestTracker.targetTable.SetFieldTextForLanguage("001.The Spirit.1", 0, "Follow");
         g.UIMANAGER.gameView.questStartEndNotification.table.SetFieldTextForLanguage("queststarted", 0, "New quest");
-        foreach (var k in new[] { "backtitle", "settings" }) g.SETTINGS.tableSettings.SetFieldTextForLanguage(k, 0, k);
-        g.SETTINGS.topLevelSubView.options = new SettingMenuOption[] { g.SETTINGS.screenResOptions };
-        g.SETTINGS.topLevelSubView.ViewTitle = "settings";
-        g.SETTINGS.topLevelSubView.tableSettings = g.SETTINGS.tableSettings;
+        SettingsScreen.TopLevelPage(g.SETTINGS);
         TownScene.Register("GYM_EAST", TownZone.East, "cp_market", new Vector3(12, 3, 4));
         TownScene.Register("GYM_SOUTH", TownZone.South, "introSpawn", new Vector3(-5, 1, 8));
         SaveGameInSlot(0, TownZone.North, "cp", 7, 1, 10); // another player's game
