@@ -451,6 +451,15 @@ public class Minigame_AntennaMaterials : Minigame
 			ElementsToGather[i].Hide();
 		}
 		PlayerGlobalData.Instance.currentMinigame = null;
+		DestroySpawnedTrash();
+		spawnedTrash.Clear();
+		// The count is reset before UpdateBagVisual, so every pile stage is hidden.
+		_gatheredMaterials = 0;
+		UpdateBagVisual();
+	}
+
+	void DestroySpawnedTrash()
+	{
 		foreach (GameObject item in spawnedTrash)
 		{
 			if (item != null)
@@ -458,10 +467,6 @@ public class Minigame_AntennaMaterials : Minigame
 				global::UnityEngine.Object.Destroy(item);
 			}
 		}
-		spawnedTrash.Clear();
-		// The count is reset before UpdateBagVisual, so every pile stage is hidden.
-		_gatheredMaterials = 0;
-		UpdateBagVisual();
 	}
 
 	public override void CancelMinigameRequest()
@@ -555,13 +560,7 @@ public class Minigame_AntennaMaterials : Minigame
 			PlayerGlobalData.Instance.UIMANAGER.gameView.HideMinigameObjective();
 			PlayerGlobalData.Instance.UIMANAGER.gameView.isShowingZoneObjective = false;
 		}
-		foreach (GameObject item in spawnedTrash)
-		{
-			if (item != null)
-			{
-				global::UnityEngine.Object.Destroy(item);
-			}
-		}
+		DestroySpawnedTrash();
 		canDig = false;
 		((Behaviour)this).enabled = false;
 		SpiritFollowPlayer = false;
