@@ -3,13 +3,18 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Returns this object to SimplePool despawnTime seconds after Start, in scaled time.
+/// Returns this object to SimplePool despawnTime seconds after it is enabled, in scaled time.
 /// </summary>
 public class AutoDespawnPool : MonoBehaviour
 {
     public float despawnTime;
-    // Start is called before the first frame update
-    IEnumerator Start()
+    // OnEnable is called each time the object is spawned or respawned
+    void OnEnable()
+    {
+        StartCoroutine(DespawnAfterDelay());
+    }
+
+    private IEnumerator DespawnAfterDelay()
     {
         yield return new WaitForSeconds(despawnTime);
         SimplePool.Despawn(this.gameObject);
