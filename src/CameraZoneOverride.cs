@@ -31,7 +31,7 @@ public class CameraZoneOverride : MonoBehaviour
 
     /// <summary>
     /// Waits five frames so the global player reference exists before it is read. Trigger events
-    /// that fire earlier use a null _player.
+    /// that fire earlier are ignored for zones without an override camera.
     /// </summary>
     public IEnumerator Start()
     {
@@ -111,6 +111,9 @@ public class CameraZoneOverride : MonoBehaviour
             return;
         }
 
+        if (_player == null)
+            return;
+
         switch (type)
         {
             case camType.defaultCam:
@@ -155,7 +158,8 @@ public class CameraZoneOverride : MonoBehaviour
             return;
         }
 
-        _player.NormalCamera();
+        if (_player != null)
+            _player.NormalCamera();
     }
 
 
@@ -178,6 +182,9 @@ public class CameraZoneOverride : MonoBehaviour
             
             return;
         }
+
+        if (_player == null)
+            return;
 
         switch (type)
         {
