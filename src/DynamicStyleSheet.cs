@@ -27,6 +27,7 @@ public class DynamicStyleSheet : MonoBehaviour
 
     public void TMPStyleSheet_Clear()
     {
+        if (m_finfoTMPStyleSheet_m_StyleList == null) TMP_StyleHack_Init();
         TMP_StyleSheet tmpStyleSheet = TMP_Settings.GetStyleSheet();
         List<TMP_Style> tmpStyleList = (List<TMP_Style>)m_finfoTMPStyleSheet_m_StyleList.GetValue(tmpStyleSheet);
 

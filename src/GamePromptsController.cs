@@ -76,6 +76,7 @@ public class GamePromptsController : MonoBehaviour
 
     public void TMPStyleSheet_Clear()
     {
+        if (m_finfoTMPStyleSheet_m_StyleList == null) TMP_StyleHack_Init();
         TMP_StyleSheet tmpStyleSheet = TMP_Settings.GetStyleSheet();
         System.Collections.Generic.List<TMP_Style> tmpStyleList = (System.Collections.Generic.List<TMP_Style>)m_finfoTMPStyleSheet_m_StyleList.GetValue(tmpStyleSheet);
 
