@@ -168,7 +168,7 @@ public class EletrickProjectileSwitch : EletrickTarget
         if(DoOnce && CanSwitch)
         {
             CanSwitch = false;
-        }else if (TurnOffAfter != 0)
+        }else if (TurnOffAfter != 0 && CanSwitch)
         {
             CanSwitch = false;
             // The turn-off and re-enable share one delay, so the switch can be used again exactly

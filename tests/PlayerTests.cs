@@ -421,7 +421,7 @@ public class PlayerTests : EngineTest
     [Fact]
     public void J11_Shock_HitsTheTargetsInReach()
     {
-        EletrickProjectileSwitch lever = null;
+        EletrickProjectileSwitch lever = null, once = null;
         EletrickProjectileBridge bridge = null, blocked = null;
         InteractableStaticProp bin = null;
         InteractablePuzzleGroup puzzle = null;
@@ -434,6 +434,9 @@ public class PlayerTests : EngineTest
             lever.DoOnce = false;
             lever.WIN_Object = new GameObject("SwitchWin");
             lever.LOOSE_Object = new GameObject("SwitchLose");
+            once = Target<EletrickProjectileSwitch>("OnceSwitch", new Vector3(-0.14f, 0.03f, 0.14f));
+            once.isON = false;
+            once.TurnOffAfter = 0.5f;
             bridge = Target<EletrickProjectileBridge>("Bridge", new Vector3(-0.2f, 0.03f, 0));
             bridge.InitialRotation = Quaternion.identity;
             bridge.FallenRotation = Quaternion.Euler(90, 0, 0);
@@ -494,6 +497,7 @@ public class PlayerTests : EngineTest
 
         Shock(1f);
         Assert.False(lever.isON);
+        Assert.True(once.isON && !once.CanSwitch); // a switch used once stays as it was left
         Assert.Equal(energy + 1, global.ENERGY);
         Assert.True(dish.isRotating);
     }
