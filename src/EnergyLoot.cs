@@ -22,10 +22,14 @@ public class EnergyLoot : MonoBehaviour
 
     public void SpawnEnergyManual()
     {
+        bool wasActive = gameObject.activeInHierarchy;
         // Detaching lets it become active even under an inactive parent.
         transform.parent = null;
         gameObject.SetActive(true);
-        StartCoroutine(SpawnEnergy());
+        if (wasActive || !spawnOnEnable)
+        {
+            StartCoroutine(SpawnEnergy());
+        }
     }
 
 
