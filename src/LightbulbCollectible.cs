@@ -56,7 +56,7 @@ public class LightbulbCollectible : MonoBehaviour
         // The position is stored in world space, yet RevealSeq jumps back to it in local space;
         // this only lines up once Reveal has removed the parent.
         initPos = transform.position;
-        initScale = transform.localScale;
+        if (initScale == Vector3.zero) { initScale = transform.localScale; }
         // With overrideEnableAnim set, the visible state is left to other code, so nothing is
         // hidden here.
         if (overrideEnableAnim) { return;}
@@ -78,6 +78,7 @@ public class LightbulbCollectible : MonoBehaviour
         // A bulb that has already been collected never comes back.
         if (hasBeenFound) return;
         transform.parent= null;
+        if (initScale == Vector3.zero) { initScale = transform.localScale; }
         if (!overrideEnableAnim) { transform.localScale = initScale*0.2f;}
         gameObject.SetActive(true);        
         StartCoroutine(RevealSeq());
