@@ -266,9 +266,8 @@ namespace Map
 			_pinController.UpdatePins(didPan, didZoom, _zoom.Current);
 			// Check for Interactions.
 			Pin snapTarget = _pinController.CurrentSnapTarget;
-			// Submit is read with IsPressed, so holding it fires the interaction on every frame it
-			// stays held.
-			if(snapTarget != null	&& _inputs.Submit.IsPressed	&& snapTarget.PinData.Interactable())
+			// Submit is read with WasPressed, so holding it fires the interaction once per press.
+			if(snapTarget != null	&& _inputs.Submit.WasPressed	&& snapTarget.PinData.Interactable())
 			{
 				snapTarget.PinData.TriggerInteraction();
 				PinInteraction?.Invoke(snapTarget.PinData);
