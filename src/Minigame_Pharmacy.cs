@@ -36,6 +36,8 @@ public class Minigame_Pharmacy : Minigame
     {
         // A wrong letter resets to zero and does not count as the first step, so if it is also
         // PuzzleSolution[0] the player has to shock it again.
+        if (currentIndex >= PuzzleSolution.Length)
+            return;
         if (target == PuzzleSolution[currentIndex])
         {
             currentIndex++;

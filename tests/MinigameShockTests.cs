@@ -160,6 +160,7 @@ public class MinigameShockTests : MinigameTest
         ShockAt(h); ShockAt(a); ShockAt(p);
         Assert.Equal(SpiritFragment.SpiritState.Completed, game._SpiritFragment._spiritState);
         Assert.True(DialogueLua.GetVariable("Pharmacy.Fixed").asBool);
+        ShockAt(h); // before the letters are let go
         Engine.RunFor(1f);
         ShockAt(h);
         Assert.All(new[] { p, h, a }, l => Assert.True(l.isON));
