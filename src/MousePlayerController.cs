@@ -2622,6 +2622,13 @@ public class MousePlayerController : BasicWalkerController
     /// </summary>
     public void ExitWireSequenceStart()
     {
+        if (currentWireAnchor == null)
+        {
+            ForceExitWire();
+            VIZ_EnterWireFx.SetActive(false);
+            shaderWirePos.OnDisable();
+            return;
+        }
         if (currentWireAnchor.isQuickTravelWire)
         {
             VIZ_Electrik.SetActive(false);
@@ -2632,14 +2639,6 @@ public class MousePlayerController : BasicWalkerController
         {
             if (!isInExitSequence)
             {
-                // Even after ForceExitWire, execution continues and reads
-                // currentWireAnchor.LinkedAnchor.
-                if (currentWireAnchor == null)
-                {
-                    ForceExitWire();
-                }
-                
-
                 VIZ_Electrik.SetActive(false);
                 isInExitSequence = true;
                 
@@ -3013,8 +3012,9 @@ public class MousePlayerController : BasicWalkerController
     {
         SetPlayerShaderEletrik(false, "exit Elec");
         _currentElecModeTime = 99 ;
-        // Speed is computed before EndSprint resets the multiplier, so it keeps the boosted value
-        // until something else recomputes it.
+        // EndSprint resets the multiplier before speed is computed, so the boosted value does not
+        // persist.
+        EndSprint();
         if (isInSewers)
         { movementSpeed = sewerSpeed * MinigameOverrideSpeed * _currentSprintSpeedMult; }
         else
@@ -3026,7 +3026,6 @@ public class MousePlayerController : BasicWalkerController
         Invoke("EnableFallCatchDetection", 1f);
         VIZ_AutoShockFX.gameObject.SetActive(false);
         StartCoroutine(VIZ_PowerDown());
-        EndSprint();
     }
 
 
