@@ -36,6 +36,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
             else
             {
                 Debug.LogError("sequencer PlayerMoveTo() target not found ");
+                Stop();
             }
         }
 
