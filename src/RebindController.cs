@@ -78,7 +78,7 @@ public class RebindController : MonoBehaviour
         listenOptionControllers.IncludeUnknownControllers = true;
 
         // Non-standard and unknown controllers are accepted so pads without a known profile can
-        // still be remapped. Their bindings are still checked against the forbidden list.
+        // still be remapped. Bindings from known devices are still checked against the forbidden list.
         listenOptionControllers.IncludeNonStandardControls = true;
         
         listenOptionControllers.IncludeMouseButtons = false;
@@ -476,7 +476,8 @@ public class RebindController : MonoBehaviour
             // checks run, so each check compares the same generic binding that ends up stored.
             // Without this, Select on one pad and Back on another would count as two different
             // inputs.
-            DeviceBindingSource converted = ConvertToGenericBinding((DeviceBindingSource) newBinding);
+            DeviceBindingSource deviceBinding = newBinding as DeviceBindingSource;
+            DeviceBindingSource converted = deviceBinding != null ? ConvertToGenericBinding(deviceBinding) : null;
             if (converted != null) newBinding = converted;
         }
 
@@ -586,10 +587,13 @@ public class RebindController : MonoBehaviour
 
         if (currentNewBinding != null)
         {
-            // In Controller mode a non-null currentNewBinding is cast to DeviceBindingSource. The
-            // device listen options include no keys or mouse buttons.
+            // In Controller mode the prompt is updated only when currentNewBinding is a
+            // DeviceBindingSource. The device listen options include no keys or mouse buttons.
             if (currentSubScreen == RebindSubScreen.Controller)
-                UpdatePromptController((DeviceBindingSource) currentNewBinding, _dataBeingRebinded);
+            {
+                if (currentNewBinding is DeviceBindingSource)
+                    UpdatePromptController((DeviceBindingSource) currentNewBinding, _dataBeingRebinded);
+            }
             else
                 UpdatePromptKeyboard(currentNewBinding, _dataBeingRebinded);
 
@@ -830,8 +834,10 @@ public class RebindController : MonoBehaviour
 
         if (currentSubScreen == RebindSubScreen.Controller)
         {
-            UpdatePromptController((DeviceBindingSource) swap_bindingQueued, swap_currentBindData);
-            UpdatePromptController((DeviceBindingSource) swap_conflictBindingQueued, swap_conflictBindData);
+            if (swap_bindingQueued is DeviceBindingSource)
+                UpdatePromptController((DeviceBindingSource) swap_bindingQueued, swap_currentBindData);
+            if (swap_conflictBindingQueued is DeviceBindingSource)
+                UpdatePromptController((DeviceBindingSource) swap_conflictBindingQueued, swap_conflictBindData);
         }
         else
         {
@@ -1192,12 +1198,13 @@ public class RebindController : MonoBehaviour
 
     public bool isLegalBinding(BindingSource b)
     {
-        // Every source that is not a key or mouse binding is treated as a DeviceBindingSource and
-        // checked against the forbidden list. Key and mouse bindings are always legal.
+        // Every DeviceBindingSource is checked against the forbidden list. Key, mouse and
+        // unknown-device bindings are always legal.
         if (b.BindingSourceType != BindingSourceType.KeyBindingSource &&
             b.BindingSourceType != BindingSourceType.MouseBindingSource)
         {
-            DeviceBindingSource test = (DeviceBindingSource) b;
+            DeviceBindingSource test = b as DeviceBindingSource;
+            if (test == null) return true;
             foreach (InputControlType c in forbiddenControllersButtons)
                 if (test.Control == c)
                     return false;
