@@ -174,10 +174,10 @@ public class SatelliteDishRotator : MonoBehaviour
     if (isRotating && doUpdate)
     {
       localTime += Time.deltaTime;
-      // t swings between 0 and 1 on a sine; checkAnswer tests this value, not the rotation factor
-      // on the next line.
+      // t swings between 0 and 1 on a sine; checkAnswer tests this value, which is also the
+      // rotation factor on the next line.
       t = (Mathf.Sin(localTime * speed) + 1) / 2;
-      transform.rotation = Slerp(MinRotation, MaxRotation, Mathf.Sin(t * speed),shortWay);
+      transform.rotation = Slerp(MinRotation, MaxRotation, t,shortWay);
     }
   }
 

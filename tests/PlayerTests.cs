@@ -466,6 +466,7 @@ public class PlayerTests : EngineTest
             dish.VIZ_ball = dish.VIZ_ball2 = dish.gameObject.AddComponent<MeshRenderer>();
             dish.answer = 0.9f;
             dish._answerRange = 0.01f;
+            dish.OnValidate(); // the turn's ends, as the editor stores them
             dish.SFX_Wrong = "dish_wrong";
             dishTarget.OnShocked.AddListener(dish.OnShocked);
             var bellTarget = Target<EletrickTarget>("Bell", new Vector3(0.14f, 0.03f, 0.14f));
@@ -500,6 +501,8 @@ public class PlayerTests : EngineTest
         Assert.True(once.isON && !once.CanSwitch); // a switch used once stays as it was left
         Assert.Equal(energy + 1, global.ENERGY);
         Assert.True(dish.isRotating);
+        Engine.RunFor(0.3f); // the dish shows the turn its stop is judged on, the angle a win settles at
+        Assert.InRange(Quaternion.Angle(Quaternion.Euler(0, Mathf.Lerp(dish.minAngle, dish.maxAngle, dish.t), 0), dish.transform.rotation), 0f, 1f);
     }
 
     [Fact]
