@@ -54,8 +54,7 @@ public class SettingMenuOption_Rebind : SettingMenuOption
     private string defaultLabel = "";
     /// <summary>
     /// This hides the base OnEnable, so base listeners and refreshLabel do not run. _manager is
-    /// read before its fallback lookup below, so it must be assigned for rebindController to
-    /// resolve.
+    /// looked up from the parents when unassigned, so rebindController can resolve through it.
     /// </summary>
     void OnEnable()
     {
@@ -65,6 +64,10 @@ public class SettingMenuOption_Rebind : SettingMenuOption
 
         if (rebindController == null)
         {
+            if (_manager == null)
+            {
+                _manager = GetComponentInParent<UI_SettingsSubview>();
+            }
             rebindController = _manager.manager.rebindController;
 
         }
