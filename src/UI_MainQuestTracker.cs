@@ -182,6 +182,7 @@ public class UI_MainQuestTracker : MonoBehaviour {
         OnUpdate?.Invoke();
         questlog.UpdateObjectiveMarkerLoc();
         gameObject.SetActive(true);
+        isShowing = true;
         // The fitter is refreshed a second time now that the object is active and the new text is
         // set.
         RefreshFitter();
