@@ -131,9 +131,11 @@ public class UI_NoteJournalViewManager : MonoBehaviour
             Destroy(child.gameObject);
         }
 
-        if (isInZoom)
+        if (isInZoom || zoomCanvas.gameObject.activeSelf)
         {
             isInZoom = false;
+            PlayerGlobalData.Instance.UIMANAGER.pauseView.canScrollPages = true;
+            PlayerGlobalData.Instance.UIMANAGER.isInPopup = false;
             zoomCanvas.alpha = 0;
             clueImage.sprite = null;
             zoomCanvas.gameObject.SetActive(false);
@@ -168,7 +170,7 @@ public class UI_NoteJournalViewManager : MonoBehaviour
         {
             // IsPressed is true for every frame the button is held, but isInZoom turns false at
             // once, so HideZoom starts only once.
-            if (MenuInputs.Submit.IsPressed || MenuInputs.Cancel.IsPressed || MenuInputs.Close.IsPressed)
+            if (MenuInputs.Submit.WasPressed || MenuInputs.Cancel.IsPressed || MenuInputs.Close.IsPressed)
             {
                 StartCoroutine(HideZoom());
                 return;
