@@ -157,6 +157,17 @@ public class UI_ObjectiveMarker : MonoBehaviour
         CinemachineCore.CameraUpdatedEvent.AddListener(CamUpdate);
     }
 
+    private void OnDestroy()
+    {
+        CinemachineCore.CameraUpdatedEvent.RemoveListener(CamUpdate);
+
+        if (_playerGlobalData != null && _playerGlobalData.UIMANAGER != null)
+        {
+            _playerGlobalData.UIMANAGER.OnPause -= OnGamePaused;
+            _playerGlobalData.UIMANAGER.OnResume -= OnGameResumed;
+        }
+    }
+
     public void OnGamePaused()
     {
         _isInPause = true;
