@@ -40,7 +40,7 @@ public class UI_OptionMenu : MonoBehaviour
 
         // Cancel or the player's menu button only closes the screen from the top sub-view, so
         // deeper sub-views keep handling their own back input.
-        if (manager.MenuInputs.Cancel.IsPressed || PlayerGlobalData.Instance.PLAYER.PlayerInputs.OpenMenu.IsPressed)
+        if (manager.MenuInputs.Cancel.WasPressed || PlayerGlobalData.Instance.PLAYER.PlayerInputs.OpenMenu.WasPressed)
         {
             if (settingsView.currentSubView == settingsView.topLevelSubView)
             {

@@ -243,7 +243,7 @@ public class UI_PauseViewManager : MonoBehaviour
             }
             
             
-            if (manager.MenuInputs.Cancel.IsPressed || manager.MenuInputs.Close.IsPressed)
+            if (manager.MenuInputs.Cancel.WasPressed || manager.MenuInputs.Close.WasPressed)
             {
                 if (canHide)
                 {
