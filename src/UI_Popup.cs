@@ -25,21 +25,25 @@ public class UI_Popup : MonoBehaviour
     }
     public void Show(string desc)
     {
-        // Spins until the manager reference is set, so Show blocks the frame if it never becomes
-        // non-null.
-        while (manager == null)
+        // Looks up the manager reference if it is not set yet; Show does nothing while it is still
+        // null.
+        if (manager == null)
         {
             manager = PlayerGlobalData.Instance.UIMANAGER;
         }
+        if (manager == null)
+        {
+            return;
+        }
+        // Finishes any running fade first so its completion callback cannot fire after the new
+        // fade starts.
+        group.DOComplete();
         currentInputDelay = 0;
         isInFade = true;
         txt_body.text = desc;
         gameObject.SetActive(true);
         manager.isInPopup = true;
         manager._inPauseTransition = true;
-        // Finishes any running fade first so its completion callback cannot fire after the new
-        // fade starts.
-        group.DOComplete();
         group.alpha = 0;
 
         // SetUpdate(true) runs the fade on unscaled time, so it still plays while the game is
@@ -73,6 +77,8 @@ public class UI_Popup : MonoBehaviour
     public void Hide()
     {
         group.DOComplete();
+        isInFade = true;
+        currentInputDelay = 0;
         group.alpha = 1;
         // Blocks pause transitions until the fade-out completes; EndFadeExit clears the flag.
         manager._inPauseTransition = true;
