@@ -109,8 +109,8 @@ public class UI_QuestViewManager : MonoBehaviour
 
             i++;
         }
-        // Index of the last cell: 3*3-1 = 8.
-        gridSize = (cols * rows) - 1;
+        // Index of the last built tile, at most 3*3-1 = 8.
+        gridSize = Mathf.Min(cols * rows, QuestTiles.Count) - 1;
         // Keeps the previous selection index across reopenings of the menu.
         SelectQuest(SelectedQuestIndex);
     }
@@ -205,8 +205,9 @@ public class UI_QuestViewManager : MonoBehaviour
     void GridMoveRight()
     {
         int target = SelectedQuestIndex;
-        // At the right edge, index 2 goes to 3 (start of the row below) and 8 wraps to 0.
-        if ((SelectedQuestIndex + 1) % cols == 0) //Right edge
+        // At the right edge, index 2 goes to 3 (start of the row below), and the last tile (8 in a
+        // full grid) wraps to 0.
+        if ((SelectedQuestIndex + 1) % cols == 0 || SelectedQuestIndex == gridSize) //Right edge
         {
             if (SelectedQuestIndex == gridSize)//corner
             {
