@@ -179,7 +179,7 @@ public class UI_SaveSlot : MonoBehaviour, ISelectHandler
         completedGameIndicator.SetActive(false);
         NewSaveGrp.alpha = 0;
         NewSave.SetActive(true);
-        NewSaveGrp.DOFade(1, 0.5f);
+        NewSaveGrp.DOFade(1, 0.5f).SetUpdate(true);
 
         // While a start confirmation is open, the slot must not take clicks.
         if(saveSelection.isInStartConfirmation)
