@@ -499,7 +499,7 @@ public class UI_SettingViewManager : MonoBehaviour {
         } else if (fullscreenmode == 1) {
             Screen.fullScreen = false;
             Screen.fullScreenMode = FullScreenMode.FullScreenWindow;
-            Screen.SetResolution((int)res.x, (int)res.y, false, Screen.currentResolution.refreshRate);
+            Screen.SetResolution((int)res.x, (int)res.y, FullScreenMode.FullScreenWindow, Screen.currentResolution.refreshRate);
         } else if (fullscreenmode == 2) {
             Screen.fullScreen = false;
             Screen.fullScreenMode = FullScreenMode.Windowed;
