@@ -13,9 +13,9 @@ public class UsableIncontrol : MonoBehaviour
 
     public void Update()
     {
-        // Fires every frame while Interact is held, not only on the press, and only in the Game
+        // Fires once when Interact is pressed, and only in the Game
         // state.
-        if (PlayerGlobalData.Instance.GAMESTATE == PlayerGlobalData.GameState.Game && _player.PlayerInputs.Interact.IsPressed) selector.UseCurrentSelection();
+        if (PlayerGlobalData.Instance.GAMESTATE == PlayerGlobalData.GameState.Game && _player.PlayerInputs.Interact.WasPressed) selector.UseCurrentSelection();
 
     }
 }
