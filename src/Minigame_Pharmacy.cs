@@ -34,10 +34,10 @@ public class Minigame_Pharmacy : Minigame
 
     public void OnLetterShocked(EletrickTarget target)
     {
-        // A wrong letter resets to zero and does not count as the first step, so if it is also
-        // PuzzleSolution[0] the player has to shock it again.
         if (currentIndex >= PuzzleSolution.Length)
             return;
+        // A wrong letter resets to zero and does not count as the first step, so if it is also
+        // PuzzleSolution[0] the player has to shock it again.
         if (target == PuzzleSolution[currentIndex])
         {
             currentIndex++;

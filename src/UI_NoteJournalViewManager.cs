@@ -168,8 +168,9 @@ public class UI_NoteJournalViewManager : MonoBehaviour
 
         if (isInZoom)
         {
-            // IsPressed is true for every frame the button is held, but isInZoom turns false at
-            // once, so HideZoom starts only once.
+            // Submit counts only on a new press, so the press that opened the picture does not
+            // close it. Cancel and Close use IsPressed, but isInZoom turns false at once, so
+            // HideZoom starts only once.
             if (MenuInputs.Submit.WasPressed || MenuInputs.Cancel.IsPressed || MenuInputs.Close.IsPressed)
             {
                 StartCoroutine(HideZoom());
