@@ -205,6 +205,6 @@ public class SettingMenuOption_Slider : SettingMenuOption
         var valueStep = Mathf.CeilToInt(val / slider.maxValue * numberOfSteps);
         //multiply the current amount of steps with the step amount, if the Increment of every step should be 25 and we are in step 3 then 3*25 is 75
         var steppedValue = valueStep * StepAmount;
-        return (int)steppedValue;
+        return steppedValue;
     }
 }

@@ -364,7 +364,7 @@ public class UI_ObjectiveMarker : MonoBehaviour
         // shows as 18.
         distance *= 2;
 
-        TMP_distance.text = (((int) Mathf.RoundToInt(distance))).ToString();
+        TMP_distance.text = Mathf.RoundToInt(distance).ToString();
     }
 
     public void Show()
