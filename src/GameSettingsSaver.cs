@@ -89,8 +89,7 @@ public class GameSettingsSaver : MonoBehaviour
     /// </summary>
     public void LoadSettingsData()
     {
-        string s = storer.RetrieveSettingsData();
-        ApplyData(s);
+        ApplyData(storer.RetrieveSettingsData());
     }
 
     void ApplyData(string s)

@@ -49,8 +49,7 @@ public class GatherElement : MonoBehaviour
         // outside.
         if(!doGatherCompleteOnRestore){return;}
 
-        bool val = DialogueLua.GetVariable(variableName).AsBool;
-        hasBeenFound= val ; 
+        hasBeenFound = DialogueLua.GetVariable(variableName).AsBool;
         if(hasBeenFound)
         {
             // On restore only GatherComplete fires; OnGathered does not.

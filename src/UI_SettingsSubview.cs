@@ -94,8 +94,7 @@ public class UI_SettingsSubview : MonoBehaviour
     [Button("Get Options")]
     public void GetChildrenOptions()
     {
-        var array = gameObject.GetComponentsInChildren<SettingMenuOption>();
-        options = array;
+        options = gameObject.GetComponentsInChildren<SettingMenuOption>();
     }
     public void CloseSubView()
     {

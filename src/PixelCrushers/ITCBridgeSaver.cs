@@ -22,8 +22,7 @@ namespace PixelCrushers
         {
             // The key is "<town>_<object name>", e.g. "<town>_Bridge01". Two bridges with the same
             // name in one town would share one save entry.
-            var key = string.Format("{0}_{1}", town.ToString(), gameObject.name);
-            this.key = key;
+            this.key = string.Format("{0}_{1}", town.ToString(), gameObject.name);
             _bridge = GetComponent<EletrickProjectileBridge>();
         }
 

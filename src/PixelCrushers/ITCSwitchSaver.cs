@@ -19,8 +19,7 @@ namespace PixelCrushers
         {
             // The key is "<town>_<object name>", so two switches with the same name in one town
             // share one save entry.
-            var key = string.Format("{0}_{1}", town.ToString(), gameObject.name);
-            this.key = key;
+            this.key = string.Format("{0}_{1}", town.ToString(), gameObject.name);
             _switch = GetComponent<EletrickProjectileSwitch>();
         }
 

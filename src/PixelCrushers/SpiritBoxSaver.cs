@@ -23,8 +23,7 @@ namespace PixelCrushers
         public void GenerateName()
         {
             // The key is "<town>_<object name>", like the switch savers.
-            var key = string.Format("{0}_{1}", town.ToString(), gameObject.name);
-            this.key = key;
+            this.key = string.Format("{0}_{1}", town.ToString(), gameObject.name);
             _box = GetComponent<SpiritBox>();
         }
 

@@ -25,8 +25,7 @@ namespace PixelCrushers
         {
             _fragment = GetComponentInChildren<SpiritFragment>(true);
             // The key is "<town>_<spirit name>", like the switch savers.
-            var key = string.Format("{0}_{1}", town.ToString(), _fragment.gameObject.name);
-            this.key = key;
+            this.key = string.Format("{0}_{1}", town.ToString(), _fragment.gameObject.name);
         }
 
         public override string RecordData()
