@@ -2625,11 +2625,8 @@ public class MousePlayerController : BasicWalkerController
         if (currentWireAnchor == null)
         {
             ForceExitWire();
-            VIZ_EnterWireFx.SetActive(false);
-            shaderWirePos.OnDisable();
-            return;
         }
-        if (currentWireAnchor.isQuickTravelWire)
+        else if (currentWireAnchor.isQuickTravelWire)
         {
             VIZ_Electrik.SetActive(false);
             transform.position = currentWireAnchor.LinkedAnchor.ExitPosition.position;
