@@ -83,6 +83,18 @@ public class PlayerTests : EngineTest
         Engine.RunFor(after);
     }
 
+    // Walks right off the ledge into a hang, lets go, falls out of the world within fallSeconds and waits for the respawn.
+    void HangDropOutOfTheWorld(float fallSeconds)
+    {
+        Engine.SetKey(KeyCode.D, true);
+        Assert.True(Engine.RunUntil(() => player.currentPlayerState == MousePlayerController.PlayerState.hanging, 1f));
+        Engine.SetKey(KeyCode.D, false);
+        Engine.RunFor(0.6f);
+        Press(KeyCode.LeftShift);
+        Assert.True(Engine.RunUntil(() => player.transform.position.y < -2.9f, fallSeconds));
+        Assert.True(Engine.RunUntil(() => !player.isInReplacingSequence, 4f));
+    }
+
     static Animator Rig(MousePlayerController p) => p.animControllerTEMP.animator;
 
     static bool Playing(Animator animator, string state) => animator.GetCurrentAnimatorStateInfo(0).IsName(state);
@@ -301,13 +313,7 @@ public class PlayerTests : EngineTest
         Assert.Equal(new Vector3(1.8f, 0, -0.9f), player.transform.position);
 
         var gravity = player.gravity;
-        Engine.SetKey(KeyCode.D, true);
-        Assert.True(Engine.RunUntil(() => player.currentPlayerState == MousePlayerController.PlayerState.hanging, 1f));
-        Engine.SetKey(KeyCode.D, false);
-        Engine.RunFor(0.6f);
-        Press(KeyCode.LeftShift);
-        Assert.True(Engine.RunUntil(() => player.transform.position.y < -2.9f, 2f));
-        Assert.True(Engine.RunUntil(() => !player.isInReplacingSequence, 4f));
+        HangDropOutOfTheWorld(2f);
         Assert.Equal(new Vector3(1, 0, 1), player.transform.position);
         Assert.Equal("Checkpoint_south", global.lastCheckpoint);
         Assert.Equal(gravity, player.gravity); // the drop's heavier fall ends on landing
@@ -324,13 +330,7 @@ public class PlayerTests : EngineTest
         player.fallHeight = 1f;
         int impacts = 0;
         player.OnFallImpact += () => impacts++;
-        Engine.SetKey(KeyCode.D, true);
-        Assert.True(Engine.RunUntil(() => player.currentPlayerState == MousePlayerController.PlayerState.hanging, 1f));
-        Engine.SetKey(KeyCode.D, false);
-        Engine.RunFor(0.6f);
-        Press(KeyCode.LeftShift);
-        Assert.True(Engine.RunUntil(() => player.transform.position.y < -2.9f, 3f));
-        Assert.True(Engine.RunUntil(() => !player.isInReplacingSequence, 4f));
+        HangDropOutOfTheWorld(3f);
         Engine.RunFor(0.5f);
         Assert.Equal(new Vector3(1, 0, 1), player.transform.position);
         Assert.Equal(0, impacts);
