@@ -6,13 +6,28 @@ using UnityEngine.UI;
 /// </summary>
 public class CutoutMaskUI : Image
 {
+    Material cutoutMaterial;
+    Material cutoutBase;
+
     public override Material materialForRendering
     {
         get {
-            // A new Material is made on every get of this property.
-            Material material = new Material(base.materialForRendering);
-            material.SetInt("_StencilComp", (int)UnityEngine.Rendering.CompareFunction.NotEqual);
-            return material;
+            // The copy is made again only when the base material changes; the old copy is destroyed.
+            Material baseMaterial = base.materialForRendering;
+            if (cutoutMaterial == null || cutoutBase != baseMaterial)
+            {
+                Destroy(cutoutMaterial);
+                cutoutMaterial = new Material(baseMaterial);
+                cutoutMaterial.SetInt("_StencilComp", (int)UnityEngine.Rendering.CompareFunction.NotEqual);
+                cutoutBase = baseMaterial;
+            }
+            return cutoutMaterial;
         }
+    }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        Destroy(cutoutMaterial);
     }
 }

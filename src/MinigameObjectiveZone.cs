@@ -87,9 +87,9 @@ public class MinigameObjectiveZone : MonoBehaviour
                 if (!currentMiniGame.CanBeInterupted)
                     return;
 
-                // Leaving this zone while another activity's zone is showing only clears the flag;
-                // hiding here would remove the other zone's objective and music.
-                if (currentMiniGame!=TargetMinigame && currentMiniGame._MinigameObjectiveZone.isShowing)
+                // Leaving this zone while another activity's zone is showing, or while that activity
+                // has no zone yet, only clears the flag; hiding here would remove its objective and music.
+                if (currentMiniGame!=TargetMinigame && (currentMiniGame._MinigameObjectiveZone == null || currentMiniGame._MinigameObjectiveZone.isShowing))
                 {
                     isShowing = false;
                     return;

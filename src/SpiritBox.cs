@@ -577,6 +577,7 @@ public class SpiritBox : MonoBehaviour
     public void CancelFeedSequence()
     {
         _collider.enabled = true;
+        Destroy(_energycollectfx);
         PlayerGlobalData.Instance.UIMANAGER.gameView.HideInteractButton();
         PlayerGlobalData.Instance.UIMANAGER.gameView.CloseFeedSequence();
         // Continue mode is set before the conversation is stopped and the stop-feed entry is

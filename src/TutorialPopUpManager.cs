@@ -91,6 +91,8 @@ public class TutorialPopUpManager : MonoBehaviour
     /// </summary>
     public void Show(tutos targetTuto)
     {
+        // As in ShowInPause, an older AutoHide is stopped so it cannot hide this pop-up early.
+        this.StopAllCoroutines();
         txt.text = table.GetField(keyFromTuto(targetTuto)).GetTextForLanguage(PlayerGlobalData.Instance.LANGUAGE_ID);
         _currentShowDuration = 0;
         

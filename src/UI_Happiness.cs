@@ -31,6 +31,10 @@ public class UI_Happiness : MonoBehaviour {
         PlayerGlobalData.Instance.UIMANAGER.OnPause += OnPause;
     }
 
+    void OnDestroy() {
+        PlayerGlobalData.Instance.UIMANAGER.OnPause -= OnPause;
+    }
+
     [Button("Show")]
     public void Show() {
         // Finishing any running tween on root first means the offset below starts from its end
@@ -44,7 +48,7 @@ public class UI_Happiness : MonoBehaviour {
         pos.x -= 240;
         root.anchoredPosition = pos;
         gameObject.SetActive(true);
-        root.DOMoveX(0,1.0f, false).SetEase(Ease.OutExpo).OnComplete(ShowDone);
+        root.DOAnchorPosX(0,1.0f, false).SetEase(Ease.OutExpo).OnComplete(ShowDone);
     }
 
     void ShowDone() {
@@ -58,7 +62,7 @@ public class UI_Happiness : MonoBehaviour {
         pos.x = 0;
         root.anchoredPosition = pos;
         DOTween.Complete(root);
-        root.DOMoveX(-240,1.0f, false).SetEase(Ease.OutExpo).OnComplete(HideDone);
+        root.DOAnchorPosX(-240,1.0f, false).SetEase(Ease.OutExpo).OnComplete(HideDone);
     }
 
     public void HideInstant() {
@@ -89,6 +93,7 @@ public class UI_Happiness : MonoBehaviour {
     [Button("GetHapiness")]
     public void GetHappiness() {
         DOTween.Complete(root);
+        CancelInvoke();
         StopAllCoroutines();
         Vector2 pos = root.anchoredPosition;
         pos.x -= 240;
@@ -127,7 +132,7 @@ public class UI_Happiness : MonoBehaviour {
         }
         TMP_Count.text = prestr;
         DOTween.Complete(root);
-        root.DOMoveX(0,1.0f, false).SetEase(Ease.OutExpo);
+        root.DOAnchorPosX(0,1.0f, false).SetEase(Ease.OutExpo);
         // 0.9 s is just short of the 1 s slide, so the number changes as the panel settles.
         yield return new WaitForSeconds(0.9f);
         TMP_Count.text = str;

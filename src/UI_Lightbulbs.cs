@@ -31,6 +31,10 @@ public class UI_Lightbulbs : MonoBehaviour {
         PlayerGlobalData.Instance.UIMANAGER.OnPause += OnPause;
     }
 
+    void OnDestroy() {
+        PlayerGlobalData.Instance.UIMANAGER.OnPause -= OnPause;
+    }
+
     [Button("Show")]
     public void Show() {
         CancelInvoke();
@@ -41,7 +45,7 @@ public class UI_Lightbulbs : MonoBehaviour {
         pos.x -= 240;
         root.anchoredPosition = pos;
         gameObject.SetActive(true);
-        root.DOMoveX(0,1.0f, false).SetEase(Ease.OutExpo).OnComplete(ShowDone);
+        root.DOAnchorPosX(0,1.0f, false).SetEase(Ease.OutExpo).OnComplete(ShowDone);
     }
 
     void ShowDone() {
@@ -57,7 +61,7 @@ public class UI_Lightbulbs : MonoBehaviour {
         pos.x = 0;
         root.anchoredPosition = pos;
         DOTween.Complete(root);
-        root.DOMoveX(-260,1.0f, false).SetEase(Ease.OutExpo).OnComplete(HideDone);
+        root.DOAnchorPosX(-260,1.0f, false).SetEase(Ease.OutExpo).OnComplete(HideDone);
     }
 
      public void HideInstant() {
@@ -88,6 +92,7 @@ public class UI_Lightbulbs : MonoBehaviour {
     [Button("GetLightbulb")]
     public void GetLightbulb() {
         DOTween.Complete(root);
+        CancelInvoke();
         StopAllCoroutines();
         Vector2 pos = root.anchoredPosition;
         pos.x -= 240;
@@ -128,7 +133,7 @@ public class UI_Lightbulbs : MonoBehaviour {
         }
         TMP_Count.text = prestr;
         DOTween.Complete(root);
-        root.DOMoveX(0,1.0f, false).SetEase(Ease.OutExpo);
+        root.DOAnchorPosX(0,1.0f, false).SetEase(Ease.OutExpo);
         // Swaps the number just before the one-second slide ends.
         yield return new WaitForSeconds(0.9f);
         TMP_Count.text = str;

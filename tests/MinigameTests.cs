@@ -392,7 +392,7 @@ public class MinigameTests : MinigameTest
     [Fact]
     public void ObjectiveZone_HigherPriorityTakesTheObjective_AndGivesItBack()
     {
-        foreach (var k in new[] { "a", "b" }) Say(Objective.objectiveTable, k, "Game " + k);
+        foreach (var k in new[] { "a", "b", "c" }) Say(Objective.objectiveTable, k, "Game " + k);
         Minigame Game(string key, float x) => Spirit<Minigame>(new Vector3(x, 0, 2), g =>
         {
             g.CanBeInterupted = true; g.showObjective = true; g.KeyTitle = key; g.KeyObjective = key;
@@ -413,6 +413,14 @@ public class MinigameTests : MinigameTest
         Assert.True(Objective.gameObject.activeSelf);
         Assert.Equal("Game a", Objective.TMP_Title.text);
         Assert.False(zb.isShowing);
+
+        // A game with no zone of its own runs: stepping out of a's zone leaves its objective up.
+        a.CancelMinigame();
+        var c = Game("c", -1);
+        Talk(c);
+        WalkTo(new Vector3(-2.5f, 0, 0));
+        Assert.True(Objective.gameObject.activeSelf);
+        Assert.Equal("Game c", Objective.TMP_Title.text);
     }
 
     [Fact]
